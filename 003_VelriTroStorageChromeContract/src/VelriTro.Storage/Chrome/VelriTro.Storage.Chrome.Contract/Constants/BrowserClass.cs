@@ -1,0 +1,10 @@
+namespace VelriTro.Storage.Chrome.Contract.Constants
+{
+    public enum BrowserClass
+    {
+        Chrome,
+        Edge,
+        Brave,
+        Vivaldi
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+using WelmeLio.Core.Data.Model.Attributes;
+using WelmeLio.Core.Data.Model.Interfaces.Lifetime;
+
+namespace VelriTro.Storage.Persistence.Model.Table
+{
+    [Table("PageImage")]
+    public class PageImageEntity : ITrackItem
+    {
+        [Key]
+        [Index("Lookup")]
+        public long PageID { get; set; }
+
+        [Key]
+        public long ImagePageID { get; set; }
+
+        public DateTime DateCreated { get; set; }
+        public DateTime? DateModified { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace VelriTro.Engine.Interfaces;
+
+public interface IMessageResult
+{
+    string Message { get; }
+}

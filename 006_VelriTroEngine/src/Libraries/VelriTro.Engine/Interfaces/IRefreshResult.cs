@@ -1,0 +1,8 @@
+using VelriTro.Engine.Constant;
+
+namespace VelriTro.Engine.Interfaces;
+
+public interface IRefreshResult
+{
+    DisplayElements Elements { get; }
+}

@@ -1,0 +1,11 @@
+using VelriTro.Engine.Constant;
+using VelriTro.Storage.Contract.Interface.Common;
+
+namespace VelriTro.Engine.Interfaces;
+
+public interface IRefreshResultLink
+{
+    DisplayElements Elements { get; }
+
+    ILinkID[] LinkUrls { get; }
+}

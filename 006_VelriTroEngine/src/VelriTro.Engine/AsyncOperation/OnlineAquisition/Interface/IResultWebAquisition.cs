@@ -1,0 +1,9 @@
+using VelriTro.Engine.AsyncOperation.OnlineCheck.Extras;
+
+namespace VelriTro.Engine.AsyncOperation.OnlineAquisition.Interface
+{
+  public interface IResultAnalysisAquired
+  {
+    PageInfo PageInfo { get; }
+  }
+}

@@ -1,0 +1,10 @@
+namespace VelriTro.Engine.Exchange.Constant
+{
+  public enum TextDisposition
+  {
+    Unknown,
+    Text,
+    TextLine,
+    HTML
+  }
+}

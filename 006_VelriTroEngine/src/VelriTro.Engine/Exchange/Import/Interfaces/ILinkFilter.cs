@@ -1,0 +1,9 @@
+using WelmeLio.Core.WEB.Location;
+
+namespace VelriTro.Engine.Exchange.Import.Interfaces
+{
+  public interface ILinkFilter
+  {
+    bool Filter(Url urlLink);
+  }
+}

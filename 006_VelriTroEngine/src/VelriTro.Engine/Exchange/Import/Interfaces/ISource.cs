@@ -1,0 +1,9 @@
+using WelmeLio.Core.Architecture.Interface;
+
+namespace VelriTro.Engine.Exchange.Import.Interfaces
+{
+  public interface ISource
+  {
+    void Process(IMonitor monitor);
+  }
+}

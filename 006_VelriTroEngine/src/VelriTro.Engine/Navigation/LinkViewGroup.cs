@@ -1,0 +1,12 @@
+namespace VelriTro.Engine.Navigation;
+
+public enum LinkViewGroup
+{
+	/// <summary>
+	/// List of links
+	/// </summary>
+	None,
+	Status,
+	Rating,
+	Site
+}

@@ -1,0 +1,13 @@
+namespace VelriTro.Engine.Navigation;
+
+public enum LinkViewSort
+{
+	Name,
+	Rating,
+	Link,
+	Site,
+	DateAdded,
+	DatePublished,
+	DateLastChecked,
+	DateLastClicked
+}

@@ -1,0 +1,11 @@
+namespace VelriTro.Engine.Navigation;
+
+public enum ViewType
+{
+	Unknown,
+	Folder,
+	Tags,
+	Group,
+	Open,
+	Construct
+}

@@ -1,0 +1,8 @@
+namespace VelriTro.Engine.AsyncOperation.OnlineCheck.Constant
+{
+  public enum CheckPeriod
+  {
+    Always,
+    BetweenTimes
+  }
+}

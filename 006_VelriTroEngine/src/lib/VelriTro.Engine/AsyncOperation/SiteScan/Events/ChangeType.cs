@@ -1,0 +1,8 @@
+namespace VelriTro.Engine.AsyncOperation.SiteScan.Events
+{
+  public enum ChangeType
+  {
+    Added,
+    Updated
+  }
+}

@@ -1,0 +1,12 @@
+using System.Text;
+
+using WelmeLio.Core.Text.Extensions.LineBreak;
+
+namespace VelriTro.Engine.ExchangeEdit.Interface
+{
+  public interface IContainer
+  {
+    IReaderText CreateReader(Encoding encText);
+    IWriterText CreateWriter(Encoding encText, Format lineSeperator);
+  }
+}

@@ -1,0 +1,9 @@
+namespace VelriTro.Engine.Function.AutoFile.Constants
+{
+  public enum RuleType
+  {
+    LinkDelete,
+    LinkMove,
+    LinkTag
+  }
+}

@@ -1,0 +1,10 @@
+namespace VelriTro.Engine.Function.AutoFile.Events
+{
+  public enum RuleChangeAction
+  {
+    Added,
+    Changed,
+    Removed,
+    Moved
+  }
+}

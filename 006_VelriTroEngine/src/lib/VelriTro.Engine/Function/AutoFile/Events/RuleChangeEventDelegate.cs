@@ -1,0 +1,4 @@
+namespace VelriTro.Engine.Function.AutoFile.Events
+{
+  public delegate void RuleChangeEventDelegate(AutoFiler sender, RuleChangeEventArgs args);
+}

@@ -1,0 +1,11 @@
+namespace VelriTro.Engine.Function.AutoFile.Rules.Constants
+{
+  public enum ElementComparision
+  {
+    Equal,
+    StartWith,
+    EndWith,
+    Contain,
+    MatchWildCard
+  }
+}

@@ -1,0 +1,7 @@
+namespace VelriTro.Engine.Function.AutoFile.Rules.Interface
+{
+  public interface IRuleElement
+  {
+    IRuleElement Parent { get; }
+  }
+}

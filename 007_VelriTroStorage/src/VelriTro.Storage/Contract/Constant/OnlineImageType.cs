@@ -1,0 +1,9 @@
+namespace VelriTro.Storage.Contract.Constant
+{
+    public enum OnlineImageType
+    {
+            SiteIcon = 0,
+
+            PageImage = 1
+    }
+}

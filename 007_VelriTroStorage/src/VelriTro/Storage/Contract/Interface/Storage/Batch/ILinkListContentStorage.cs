@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+using VelriTro.Storage.Contract.Interface.Common;
+using VelriTro.Storage.Contract.Model.Composite;
+
+namespace VelriTro.Storage.Contract.Interface.Storage.Batch
+{
+    public interface ILinkListContentStorage
+    {
+        IEnumerable<LinkContent> FetchItems(IEnumerable<ILinkIDEquate> enumLinks);
+        void DeleteItems(IEnumerable<ILinkIDEquate> enumLinks);
+    }
+}

@@ -1,0 +1,11 @@
+namespace VelriTro.WPFGUI.Constant
+{
+    public enum SourcePage
+    {
+        Folders,
+        Tags,
+        Groups,
+        Views,
+        Filter
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelriTro.WPFGUI.Constant
+{
+    public enum SourceType
+    {
+        Folder,
+        Tags,
+        Group,
+        View
+    }
+}

@@ -1,0 +1,9 @@
+namespace VelriTro.WPFGUI.Constant
+{
+    public enum StartupFileMode
+    {
+        None,
+        LastFileOpened,
+        FileList
+    }
+}

@@ -1,0 +1,10 @@
+namespace VelriTro.WPFGUI.Constant
+{
+    public enum StoredStatus
+    {
+        None,
+        Checking,
+        LocalData,
+        Internet
+    }
+}

@@ -1,0 +1,12 @@
+using WelmeLio.Core.MVVM.Messages;
+using VelriTro.Storage.Contract.Constant;
+
+namespace VelriTro.WPFGUI.Messages
+{
+    public struct OpenLinkRef
+    {
+        public string LinkUrl;
+        public string BrowserID;
+        public LinkOpenMode OpenMode;
+    }
+}

@@ -1,0 +1,9 @@
+namespace VelriTro.WPFGUI.WindowView.EnterPassword.Constant
+{
+    public enum PasswordMode
+    {
+        Initialise,
+        Change,
+        Enter
+    }
+}

@@ -1,0 +1,48 @@
+using System.Security.AccessControl;
+using WelmeLio.ApplicationCore.WPF.ViewModel;
+using WelmeLio.Core.Architecture.ZoneManager;
+using WelmeLio.Core.MVVM.Helper;
+using VelriTro.WPFGUI.Messages;
+using VelriTro.WPFGUI.WindowView.Main.Interface;
+
+namespace VelriTro.WPFGUI.WindowView.Main.PanelPopup
+{
+	public class PanelQuickAddTextModel : BaseComponentViewModel, IPopupPanel
+	{
+		#region Constructor(s)
+
+		public PanelQuickAddTextModel(ZoneArea zoneAreaParent) : base(zoneAreaParent)
+		{
+		}
+
+		#endregion
+
+		protected override void DisposeObject()
+		{
+			base.DisposeObject();
+		}
+
+		#region Commands
+
+		private RelayCommand _cmdAddText;
+
+		public RelayCommand CommandAddText
+		{
+			get
+			{
+				return _cmdAddText ?? (_cmdAddText = new RelayCommand(ActionAddText, ActionCanAddText));
+			}
+		}
+
+		private void ActionAddText(object objParams)
+		{
+		}
+
+		private bool ActionCanAddText(object objParams)
+		{
+			return false;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,36 @@
+namespace VelriTro.WPFGUI.WindowView.EditFolder.Mapper;
+
+using WelmeLio.Core.Collections;
+
+using VelriTro.Engine.Function.LocationActiveStore.Model;
+using VelriTro.WPFGUI.WindowView.EditFolder.ActivePanel;
+using VelriTro.WPFGUI.WindowView.EditFolder.Interface;
+
+public static class ActiveViewMapper
+{
+    private static readonly TypeToConstructorMappper s_objectMapOperationToOperationModel;
+
+    static ActiveViewMapper()
+    {
+        s_objectMapOperationToOperationModel = new TypeToConstructorMappper();
+
+        s_objectMapOperationToOperationModel.Register<ActiveConfigFeed, PanelActiveFeedModel>();
+    }
+
+    public static IActivePanel CreateActiveViewModel(ActiveConfigBase tRule)
+    {
+        object objReturn = null;
+
+        if (tRule != null)
+        {
+            objReturn = s_objectMapOperationToOperationModel.Create(tRule, tRule);
+        }
+
+        if (objReturn == null)
+        {
+            objReturn = new PanelActiveNoneModel();
+        }
+
+        return objReturn as IActivePanel;
+    }
+}

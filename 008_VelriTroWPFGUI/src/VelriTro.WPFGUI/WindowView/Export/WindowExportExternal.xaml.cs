@@ -1,0 +1,93 @@
+using WelmeLio.ApplicationCore.WPF.SettingsSpecialised;
+using WelmeLio.Core.WPFGUI.Visuals.Interop;
+using WelmeLio.Core.WPFGUI.Visuals.Theme.WindowStyle;
+
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+
+namespace VelriTro.WPFGUI.WindowView.Export {
+	public partial class WindowExportExternal : ThemeWindow {
+		private CommandBindingCollection _routedCommandBindings;
+
+		public WindowExportExternal() {
+			InitializeComponent();
+
+			Loaded += WindowMain_Loaded;
+			Closing += WindowView_Closing;
+			Closed += WindowView_Closed;
+
+			CommandBindings.AddRange(RoutedCommandBindings);
+		}
+
+		protected override void OnSourceInitialized(EventArgs e) {
+			if (Owner != null) {
+				Icon = Owner.Icon;
+			}
+
+			IconHelper.HideMinimizeAndMaximizeBoxes(this);
+			base.OnSourceInitialized(e);
+		}
+
+		public WindowExportExternalModel ViewModel { get { return (WindowExportExternalModel)DataContext; } }
+
+		public CommandBindingCollection RoutedCommandBindings {
+			get {
+				if (_routedCommandBindings == null) {
+					_routedCommandBindings = new CommandBindingCollection {
+						new CommandBinding( ApplicationCommands.Close, ActionClose, CanClose )
+					};
+				}
+
+				return _routedCommandBindings;
+			}
+		}
+
+		private void ActionClose(object sender, ExecutedRoutedEventArgs e) {
+			DialogResult = ViewModel.CompleteOperation(e.Parameter as string);
+			Close();
+		}
+
+		private void CanClose(object sender, CanExecuteRoutedEventArgs e) {
+			if (ViewModel == null) {
+				return;
+			}
+
+			e.CanExecute = ViewModel.CanCompleteOperation(e.Parameter as string);
+		}
+
+		private void WindowMain_Loaded(object sender, RoutedEventArgs e) {
+			new WindowPosition(ViewModel.ViewSettings.AddPath("Position")).SettingsToWindow(this, 900, 700);
+		}
+
+		private void WindowView_Closing(object sender, CancelEventArgs e) {
+		}
+
+		private void WindowView_Closed(object sender, EventArgs e) {
+			new WindowPosition(ViewModel.ViewSettings.AddPath("Position")).WindowToSettings(this);
+
+			Loaded -= WindowMain_Loaded;
+			Closing -= WindowView_Closing;
+			Closed -= WindowView_Closed;
+
+			ViewModel.Parameters = null;
+		}
+
+		private void Window_PreviewKeyDown(object sender, KeyEventArgs e) {
+			if ((Keyboard.Modifiers & ModifierKeys.Control) != ModifierKeys.Control) {
+				return;
+			}
+
+			switch (e.Key) {
+				case Key.Up:
+					e.Handled = true;
+					return;
+				case Key.Down:
+					e.Handled = true;
+					return;
+			}
+		}
+
+	}
+}

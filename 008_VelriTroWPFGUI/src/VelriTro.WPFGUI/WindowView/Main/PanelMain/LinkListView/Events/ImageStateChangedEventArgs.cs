@@ -1,0 +1,4 @@
+namespace VelriTro.WPFGUI.WindowView.Main.PanelMain.LinkListView.Events
+	{
+	public delegate void ImageStateChangedEventHandler(object sender,ImageStateChangedEventArgs e);
+	}

@@ -1,0 +1,4 @@
+namespace VelriTro.WPFGUI.WindowView.Main.Model
+	{
+	public enum QuickPanelType {QuickAdd, QuickAddText, None}
+	}
