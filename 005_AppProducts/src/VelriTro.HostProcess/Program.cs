@@ -1,4 +1,3 @@
-using WelmeLio.ApplicationCore.Boot;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.ApplicationCore.Boot.Services;
 using WelmeLio.Core.Architecture.Logging.Direct;
@@ -124,7 +123,7 @@ namespace VelriTro.MessageHost
       static string MakeOutputPath()
       {
          var root = GetOutputRoot();
-         return string.Format(@"{0}\{1}.json", root, DateTime.Now.Ticks);
+         return System.IO.Path.Combine(root, DateTime.Now.Ticks + ".json");
       }
 
       static string GetOutputRoot()

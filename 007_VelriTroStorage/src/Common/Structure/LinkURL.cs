@@ -2,7 +2,6 @@ using System;
 using WelmeLio.Core.WEB.Location;
 using VelriTro.Storage.Contract.Interface.Common;
 using WelmeLio.Core.Encrypt.Hash.FNV;
-using WelmeLio.Core.Encrypt.Hash.Core;
 using System.Text;
 
 namespace VelriTro.Storage.Contract.Structure

@@ -4,6 +4,11 @@ namespace VelriTro.Storage.Contract.Constant
     {
         None = 0,
 
-            NewsFeed = 1
+            NewsFeed = 1,
+
+        // Synonyms used by callers (same stored value)
+        Undefined = None,
+        AutoFiler = None,           // column default; LocationActive defaults to None
+        Feed = NewsFeed
     }
 }

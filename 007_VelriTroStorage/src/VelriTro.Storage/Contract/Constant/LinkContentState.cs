@@ -6,6 +6,10 @@ namespace VelriTro.Storage.Contract.Constant
         Transient = 0,
 
         /* Item was stored in the publish/feed history */
-        Stored = 1
+        Stored = 1,
+
+        // Synonyms used by callers (same stored value)
+        None = Transient,
+        Pending = Transient
     }
 }

@@ -6,6 +6,12 @@ namespace VelriTro.Storage.Contract.Constant
 
         NewWindow = 1,
 
-        Private = 2
+        Private = 2,
+
+        // Synonyms used by callers (same stored value)
+        Default = Normal,
+        DefaultApp = Normal,
+        Undefined = Normal,
+        AccordingTo = Normal
     }
 }

@@ -9,5 +9,12 @@ namespace VelriTro.Storage.Contract.Constant
         Group = 2,
 
         Open = 3,
+
+        // Synonyms used by callers (same stored value)
+        Folders = Folder,
+        Tags = Tag,
+        Groups = Group,
+        LocationGroup = Group,
+        Views = Open,
     }
 }

@@ -6,6 +6,12 @@ namespace VelriTro.Storage.Contract.Constant
 
             Link = 1,
 
-            Embedded = 2
+            Embedded = 2,
+
+            // Synonyms used by callers (same stored value)
+            Tag = Fact,
+            Reference = Link,
+            Path = Link,            // URL-valued meta excluded from "www"/"https" searches
+            LinkData = Embedded     // embedded image link data
     }
 }

@@ -1,0 +1,28 @@
+// Replacement of the maker's WelmeLio framework (not served): written from the project's callers.
+using System;
+using System.Text;
+
+namespace WelmeLio.Core.Text.Extensions
+{
+    public static class StringBuilderExtensions
+    {
+        /// <summary>True when the last character matches.</summary>
+        public static bool EndsWithAny(this StringBuilder sb, Func<char, bool> funcMatch)
+        {
+            return sb.Length > 0 && funcMatch(sb[sb.Length - 1]);
+        }
+
+        /// <summary>Removes the trailing characters that match.</summary>
+        public static StringBuilder RTrim(this StringBuilder sb, Func<char, bool> funcMatch)
+        {
+            int iLength = sb.Length;
+            while (iLength > 0 && funcMatch(sb[iLength - 1]))
+            {
+                iLength--;
+            }
+
+            sb.Length = iLength;
+            return sb;
+        }
+    }
+}

@@ -1,0 +1,53 @@
+// Replacement of the maker's WelmeLio framework (not served): written from the project's callers, on System.Uri.
+using System;
+using System.Text.RegularExpressions;
+
+namespace WelmeLio.Core.WEB.Location
+{
+    /// <summary>A web address; text without a scheme takes the default scheme given.</summary>
+    public class Url
+    {
+        private static readonly Regex _regexScheme = new Regex(@"^([a-z][a-z0-9+.\-]*://|(mailto|javascript|data|about|news|tel):)", RegexOptions.IgnoreCase);
+
+        private readonly string _strText;
+        private readonly Uri _uri;
+
+        public Url(string strUrl, string strDefaultScheme = null)
+        {
+            _strText = strUrl?.Trim() ?? string.Empty;
+
+            string strAbsolute = _strText;
+            if (strAbsolute.Length > 0 && strDefaultScheme != null && !_regexScheme.IsMatch(strAbsolute))
+            {
+                strAbsolute = strDefaultScheme + "://" + strAbsolute.TrimStart('/');
+            }
+
+            Uri.TryCreate(strAbsolute, UriKind.Absolute, out _uri);
+        }
+
+        public Uri Uri => _uri;
+
+        /// <summary>True for an absolute address; with requireHost, only one that names a host.</summary>
+        public bool IsAbsolute(bool requireHost)
+        {
+            return _uri != null && (!requireHost || !string.IsNullOrEmpty(_uri.Host));
+        }
+
+        /// <summary>Scheme and authority, e.g. "https://example.com:8080".</summary>
+        public string SchemaAndDomain()
+        {
+            return _uri == null ? string.Empty : _uri.GetLeftPart(UriPartial.Authority);
+        }
+
+        /// <summary>Everything after the authority: path, query and fragment.</summary>
+        public string PathAndQuery()
+        {
+            return _uri == null ? _strText : _uri.AbsoluteUri.Substring(SchemaAndDomain().Length);
+        }
+
+        public override string ToString()
+        {
+            return _uri == null ? _strText : _uri.AbsoluteUri;
+        }
+    }
+}
