@@ -5,6 +5,7 @@ namespace VelriTro.Storage.Chrome.Contract.Constants
         Chrome,
         Edge,
         Brave,
-        Vivaldi
+        Vivaldi,
+        Google = Chrome
     }
 }
