@@ -460,7 +460,7 @@ namespace VelriTro.Storage.Persistence.Macro
 			using (IScopeInstance scopeInstance = scopeConnection.EnterUpdate())
 			{
 				DTOMacro.Execute(scopeInstance,
-					@"DELETE FROM OnlineContent WHERE ContentHTML NOT LIKE x'1F8B08'"); // gzip
+					@"DELETE FROM OnlineContent WHERE substr(ContentHTML, 1, 3) <> x'1F8B08'"); // not gzip (LIKE never matches a BLOB)
 
 				DTOMacro.Execute(scopeInstance,
 					@"DELETE FROM PageNote WHERE (Note IS NULL OR length(Note)=0) AND (NoteSecret IS NULL OR length(NoteSecret)=0)");

@@ -18,7 +18,7 @@ namespace VelriTro.Storage.Persistence.Mapper
         /// </summary>
         /// <param name="entity">The entity to convert</param>
         /// <returns>the newly populated LocationMeta</returns>
-        internal static LocationMeta ToDTO(LocationMetaEntity entity)
+        internal static LocationMeta ToDTO(this LocationMetaEntity entity)
         {
             if (entity == null)
             {
@@ -34,7 +34,7 @@ namespace VelriTro.Storage.Persistence.Mapper
         /// <param name="entity">The entity to pull the values from</param>
         /// <param name="dto">The object to populate</param>
         /// <returns>the LocationMeta object that was populated</returns>
-        internal static LocationMeta UpdateDTO(LocationMetaEntity entity, LocationMeta dto)
+        internal static LocationMeta UpdateDTO(this LocationMetaEntity entity, LocationMeta dto)
         {
             if (entity == null)
             {
@@ -50,7 +50,7 @@ namespace VelriTro.Storage.Persistence.Mapper
         /// </summary>
         /// <param name="dto">The LocationMeta object to pull the values from</param>
         /// <returns>the newly populated LocationMetaEntity</returns>
-        internal static LocationMetaEntity ToEntity(LocationMeta dto)
+        internal static LocationMetaEntity ToEntity(this LocationMeta dto)
         {
             LocationMetaEntity result = new LocationMetaEntity
             {
@@ -67,7 +67,7 @@ namespace VelriTro.Storage.Persistence.Mapper
         /// <param name="dto">The LocationMeta object to pull the values from</param>
         /// <param name="entity">The entity to populate</param>
         /// <returns>the newly populated LocationMetaEntity</returns>
-        internal static LocationMetaEntity UpdateEntity(LocationMeta dto, LocationMetaEntity entity)
+        internal static LocationMetaEntity UpdateEntity(this LocationMeta dto, LocationMetaEntity entity)
         {
             entity.Layout = dto.Layout;
             return entity;

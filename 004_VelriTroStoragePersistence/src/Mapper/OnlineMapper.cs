@@ -167,7 +167,7 @@ namespace VelriTro.Storage.Persistence.Mapper
         /// </summary>
         /// <param name="entity">The DB entity to pull the values from.</param>
         /// <returns>The new entity.</returns>
-        internal static OnlineImage ToDTO(OnlineImageEntity entity)
+        internal static OnlineImage ToDTO(this OnlineImageEntity entity)
         {
             if (entity == null)
                 return null;
@@ -186,7 +186,7 @@ namespace VelriTro.Storage.Persistence.Mapper
         /// <param name="linkID">The ILinkID for this image.</param>
         /// <param name="imageData">The image file content.</param>
         /// <returns>the newly constructed OnlineImageEntity</returns>
-        public static OnlineImageEntity CreateOnlineImage(ILinkID linkID, byte[] imageData)
+        public static OnlineImageEntity CreateOnlineImage(this ILinkID linkID, byte[] imageData = null)
         {
             return new OnlineImageEntity()
                        {

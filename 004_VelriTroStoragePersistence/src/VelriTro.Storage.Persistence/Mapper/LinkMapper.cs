@@ -1,7 +1,6 @@
 using System;
 using WelmeLio.Core.WEB.Common.MIMETypes;
 using VelriTro.Storage.Contract.Constant;
-using VelriTro.Storage.Contract.Exception;
 using VelriTro.Storage.Contract.Model.Storage;
 using VelriTro.Storage.Contract.Model.Storage.LinkEditParts;
 using VelriTro.Storage.Persistence.Helper;

@@ -1,6 +1,5 @@
 using System.IO.Compression;
 using VelriTro.Storage.Contract.Constant;
-using VelriTro.Storage.Contract.Exception;
 using VelriTro.Storage.Contract.Interface.Storage;
 using VelriTro.Storage.Contract.Model.Composite;
 using VelriTro.Storage.Contract.Model.Other;

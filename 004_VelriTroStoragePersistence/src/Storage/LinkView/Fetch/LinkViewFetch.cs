@@ -50,7 +50,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Fetch
                     Page.ID			            as PageID,
                     Page.Path			        as PagePath", null, dynParams);
 
-                foreach (LinkURLConstruct record in scopeInstance.FetchAll<DTOMacro>(strQuery, dynParams))
+                foreach (LinkURLConstruct record in DTOMacro.FetchAll<LinkURLConstruct>(scopeInstance, strQuery, dynParams))
                     yield return new LinkURL(record);
             }
         }
@@ -74,7 +74,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Fetch
 
                 dynParams.linkCount = linkCount;
 
-                foreach (LinkBrowseConstruct record in scopeInstance.FetchAll<DTOMacro>(strQuery, dynParams))
+                foreach (LinkBrowseConstruct record in DTOMacro.FetchAll<LinkBrowseConstruct>(scopeInstance, strQuery, dynParams))
                     yield return LinkViewMapper.ToDTO(record);
             }
         }
@@ -85,7 +85,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Fetch
             var strQuery = MakeFetchQuery(@"Page.ID", null, dynParams);
             using (var scopeInstance = _scopeConnection.EnterUpdate())
             {
-                foreach (long record in scopeInstance.FetchAll<DTOMacro>(strQuery, dynParams))
+                foreach (long record in DTOMacro.FetchAll<long>(scopeInstance, strQuery, dynParams))
                     yield return record;
             }
         }
@@ -116,7 +116,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Fetch
                 FolderList.NameComparer folderNameComparer = null;
                 if (_includeFolders) folderNameComparer = new FolderList.NameComparer();
 
-                foreach (LinkViewConstruct linkView in scopeInstance.FetchAll<DTOMacro>(strQuery, dynParams))
+                foreach (LinkViewConstruct linkView in DTOMacro.FetchAll<LinkViewConstruct>(scopeInstance, strQuery, dynParams))
                 {
                     LinkView storageModel;
                     if(pageLinks.TryGetValue(linkView.PageID, out storageModel)==false)

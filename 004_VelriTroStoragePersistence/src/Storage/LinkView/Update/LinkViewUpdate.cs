@@ -44,7 +44,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Update
 
          var crudOperatorSite = CRUDOperatorCache.Operator<SiteEntity>(_scopeConnection);
 
-         var site = crudOperatorSite.FetchSingle(_scopeConnection, new { SiteID = item.SiteID });
+         var site = crudOperatorSite.FetchSingle(_scopeConnection, new { ID = item.SiteID });
 
          if (site == null)
          {

@@ -93,7 +93,7 @@ namespace VelriTro.Storage.Persistence.Storage.Batch
                                     JOIN Site ON (Site.ID = Page.SiteID)
                                     LEFT JOIN SiteOnline ON (SiteOnline.PageID = Page.ID AND SiteOnline.SiteID = Page.SiteID)
 		                            LEFT JOIN PageOnline ON (PageOnline.PageID = Page.ID AND PageOnline.SiteID = Page.SiteID)
-		                            LEFT JOIN OnlineContent ON (OnlineContent.PageID = Page.ID)");
+		                            LEFT JOIN OnlineContent ON (OnlineContent.PageID = Page.ID AND OnlineContent.ContentType = (SELECT MIN(ContentType) FROM OnlineContent oc WHERE oc.PageID = Page.ID))");
 
             sbQuery.AppendLine("WHERE Page.ID IN @pageIDList");
 

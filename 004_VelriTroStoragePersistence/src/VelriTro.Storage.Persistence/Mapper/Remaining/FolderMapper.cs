@@ -1,5 +1,4 @@
 using System;
-using VelriTro.Storage.Contract.Exception;
 using VelriTro.Storage.Contract.Model.Storage;
 using VelriTro.Storage.Persistence.Helper;
 using VelriTro.Storage.Persistence.Model.Table;
@@ -8,7 +7,7 @@ namespace VelriTro.Storage.Persistence.Mapper
 {
     internal static class FolderMapper
     {
-        internal static Folder ToDTO(FolderEntity entity)
+        internal static Folder ToDTO(this FolderEntity entity)
         {
             if (entity == null)
             {

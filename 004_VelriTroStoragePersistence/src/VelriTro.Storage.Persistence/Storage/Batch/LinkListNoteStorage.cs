@@ -1,7 +1,6 @@
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
 using WelmeLio.Core.Data.Persistance.CRM.Macro;
 using WelmeLio.Core.Data.Schema.Model.Table;
-using WelmeLio.Core.WEB.Service;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;

@@ -46,14 +46,14 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
 
             List<Folder> enumItems;
             string strSQL = _crudOperator.SelectStatement;
-            strSQL       += @"WHERE Name IN (SELECT Name FROM Folder GROUP BY ParentID, Name HAVING COUNT(ID) > 1) ORDER BY ID";
+            strSQL       += @"WHERE EXISTS (SELECT 1 FROM Folder fldDup WHERE fldDup.ParentID = Folder.ParentID AND fldDup.Name = Folder.Name AND fldDup.ID <> Folder.ID) ORDER BY ID";
 
             foreach (FolderEntity entity in _crudOperator.FetchWhere(_scopeConnection, strSQL))
             {
-                if (!results.TryGetValue(entity.Name, out enumItems))
+                if (!results.TryGetValue(entity.ParentID + "/" + entity.Name, out enumItems))
                 {
                     enumItems       = new List<Folder>();
-                    results[entity.Name] = enumItems;
+                    results[entity.ParentID + "/" + entity.Name] = enumItems;
                 }
 
                 enumItems.Add(FolderMapper.ToDTO(entity));

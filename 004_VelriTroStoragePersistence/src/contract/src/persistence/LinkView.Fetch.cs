@@ -110,7 +110,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Fetch
 				dynParams.ratingMax = _locationGroup.RatingMax;
 			}
 
-			base.AddScopeWHEREExpression(sqlLines, dynParams, bNoTags);
+			base.AddScopeWHEREExpression(sqlLines, (object)dynParams, bNoTags);
 		}
 
 	}
@@ -130,7 +130,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Fetch
 
 		protected override void AddScopeWHEREExpression(List<string> sqlLines, dynamic dynParams, bool bNoTags)
 		{
-			base.AddScopeWHEREExpression(sqlLines, dynParams, bNoTags);
+			base.AddScopeWHEREExpression(sqlLines, (object)dynParams, bNoTags);
 		}
 
 	}

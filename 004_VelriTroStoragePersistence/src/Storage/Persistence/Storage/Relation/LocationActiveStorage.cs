@@ -133,7 +133,7 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
         public DateTime? GetNextCheck()
         {
             const string selectSql = @"SELECT
-                                                MIN(IFNULL(NextCheck, datetime('now')))
+                                                MIN(IFNULL(NextCheck, @checkDate))
                                             FROM
                                                 LocationActive
                                             WHERE
@@ -141,6 +141,7 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
 
             dynamic searchParams = new ExpandoObject();
             searchParams.sourceStatus = ActiveLocationState.Checking;
+            searchParams.checkDate = DateTime.Now;
 
             using (var dbInst = _scopeConnection.EnterUpdate())
             {

@@ -1,5 +1,5 @@
 using VelriTro.Storage.Contract.Interface.Common;
-using VelriTro.Storage.Contract.Interface.Storage.LinkView;
+using VelriTro.Storage.Contract.Interface.Storage.ListView;
 using VelriTro.Storage.Contract.Model.Composite;
 using VelriTro.Storage.Persistence.Model.Table;
 using VelriTro.Storage.Persistence.Mapper;
@@ -28,14 +28,14 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Update
             _crudOperatorPage.DeleteWhere(Connection, new { id = linkUrl.PageID, siteID = linkUrl.SiteID });
         }
         //--------------------------------------------------
-        public override void AddItem(LinkView item)
+        public override void AddItem(Contract.Model.Composite.LinkView item)
         {
             using (var scopeInstance = Connection.EnterUpdate())
             {
                 EnsureLinkExists(scopeInstance, item);
             }
         }
-        public override void DeleteItem(LinkView item)
+        public override void DeleteItem(Contract.Model.Composite.LinkView item)
         {
             _crudOperatorPage.DeleteWhere(Connection, new { id = item.PageID, siteID = item.SiteID });
         }

@@ -6,7 +6,7 @@ using VelriTro.Storage.Persistence.Macro;
 using VelriTro.Storage.Persistence.Mapper;
 using VelriTro.Storage.Persistence.Model.Table;
 using VelriTro.Storage.Contract.Interface.Common;
-using VelriTro.Storage.Contract.Interface.Storage.LinkView;
+using VelriTro.Storage.Contract.Interface.Storage.ListView;
 using VelriTro.Storage.Contract.Model.Composite;
 using VelriTro.Storage.Contract.Model.Parameter;
 
@@ -52,7 +52,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Update
             }
         }
         //--------------------------------------------------
-        public override void AddItem(LinkView item)
+        public override void AddItem(Contract.Model.Composite.LinkView item)
         {
             using (var scopeInstance = Connection.EnterUpdate())
             {
@@ -64,7 +64,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Update
                 PageStorageOperations.UpdateLinkPageModified(scopeInstance, item);
             }
         }
-        public override void DeleteItem(LinkView item)
+        public override void DeleteItem(Contract.Model.Composite.LinkView item)
         {
             using (var scopeInstance = Connection.EnterUpdate())
             {

@@ -23,7 +23,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Fetch
             sqlLines.Add("Page.ID IN (SELECT PageID FROM FolderPage WHERE FolderID = @folderID)");
             dynParams.folderID = _guidFolderID;
 
-            base.AddScopeWHEREExpression(sqlLines, dynParams, bNoTags);
+            base.AddScopeWHEREExpression(sqlLines, (object)dynParams, bNoTags);
         }
     }
 }

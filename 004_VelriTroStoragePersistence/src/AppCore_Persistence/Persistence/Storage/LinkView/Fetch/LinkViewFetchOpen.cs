@@ -140,7 +140,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Fetch
             if (!string.IsNullOrWhiteSpace(strWhere))
                 sqlLines.Add(strWhere);
 
-            base.AddScopeWHEREExpression(sqlLines, dynParams, bNoTags);
+            base.AddScopeWHEREExpression(sqlLines, (object)dynParams, bNoTags);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Fetch
             sqlLines.Add("Page.ID IN (SELECT PageID FROM TagPage WHERE TagID IN @tagIDs)");
             dynParams.tagIDs = _aguidTagID;
 
-            base.AddScopeWHEREExpression(sqlLines, dynParams, bNoTags);
+            base.AddScopeWHEREExpression(sqlLines, (object)dynParams, bNoTags);
         }
     }
 }

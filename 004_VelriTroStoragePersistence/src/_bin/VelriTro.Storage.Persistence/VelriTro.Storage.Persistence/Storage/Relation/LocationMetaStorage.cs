@@ -36,7 +36,7 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
         public LocationMeta GetItem(LocationType locationType, Guid locationID)
         {
             LocationMeta        locationMeta    = null;
-            var                 metaEntity      = _crudOperator.FetchSingle(_scopeConnection, (z => (z.LocationType == locationType) && (z.LocationID == locationID)));
+            var                 metaEntity      = _crudOperator.FetchSingle(_scopeConnection, new { LocationType = locationType, LocationID = locationID });
             if(metaEntity != null)
             {
                 locationMeta    = metaEntity.ToDTO();
@@ -48,7 +48,7 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
         public LocationMeta AddItem(LocationMeta item)
         {
             return  _crudOperator.FetchUpdate(_scopeConnection, 
-                        z => (z.LocationType == item.LocationType) && (z.LocationID == item.LocationID),
+                        new { LocationType = item.LocationType, LocationID = item.LocationID },
                         ()  => item.ToEntity(),
                         dto => item.UpdateEntity(dto)).UpdateDTO(item);
         }
@@ -56,19 +56,19 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
         public LocationMeta UpdateItem(LocationMeta item)
         {
             return  _crudOperator.FetchUpdate(_scopeConnection,
-                        z => (z.LocationType == item.LocationType) && (z.LocationID == item.LocationID),
+                        new { LocationType = item.LocationType, LocationID = item.LocationID },
                         ()  => item.ToEntity(),
                         dto => item.UpdateEntity(dto)).UpdateDTO(item);
         }
 
         public void DeleteItem(LocationMeta item)
         {
-            _crudOperator.DeleteWhere(_scopeConnection, z => (z.LocationType == item.LocationType) && (z.LocationID == item.LocationID));
+            _crudOperator.DeleteWhere(_scopeConnection, new { LocationType = item.LocationType, LocationID = item.LocationID });
         }
 
         public void DeleteByID(LocationType locationType, Guid locationID)
         {
-            _crudOperator.DeleteWhere(_scopeConnection, z => (z.LocationType == locationType) && (z.LocationID == locationID));
+            _crudOperator.DeleteWhere(_scopeConnection, new { LocationType = locationType, LocationID = locationID });
         }
     }
 }

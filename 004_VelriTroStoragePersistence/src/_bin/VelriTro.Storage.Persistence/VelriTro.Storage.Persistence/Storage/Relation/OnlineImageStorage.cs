@@ -33,14 +33,14 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
         public OnlineImage FetchImage(ILinkID linkID)
         {
             using (_scopeConnection.EnterLock())
-                return _crudOpOnlineImage.FetchSingle(_scopeConnection, z => (z.SiteID == linkID.SiteID) && (z.PageID == linkID.PageID)).ToDTO();
+                return _crudOpOnlineImage.FetchSingle(_scopeConnection, new { PageID = linkID.PageID }).ToDTO();
         }
 
         public void UpdateImage(OnlineImage onlineImage)
         {
             using (_scopeConnection.EnterUpdate())
                 _crudOpOnlineImage.FetchUpdate(_scopeConnection,
-                        z => (z.SiteID == onlineImage.ImageURL.SiteID) && (z.PageID == onlineImage.ImageURL.PageID),
+                        new { PageID = onlineImage.ImageURL.PageID },
                         ()  => onlineImage.ImageURL.CreateOnlineImage(),
                         dto => OnlineMapper.UpdateEntity(onlineImage, dto));
         }
@@ -48,7 +48,7 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
         public void DeleteImage(ILinkID linkID)
         {
             using (_scopeConnection.EnterLock())
-                _crudOpOnlineImage.DeleteWhere(_scopeConnection, z => (z.SiteID == linkID.SiteID) && (z.PageID == linkID.PageID));
+                _crudOpOnlineImage.DeleteWhere(_scopeConnection, new { PageID = linkID.PageID });
         }
 
         public void ClearAllImages(OnlineImageType imageType)
@@ -59,7 +59,7 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
                 dynamic cmdParams       = new System.Dynamic.ExpandoObject();
                 cmdParams.imageType     = imageType;    
 
-                scopeInstance.Execute<DTOMacro>(cmdText, cmdParams);
+                DTOMacro.Execute(scopeInstance, cmdText, cmdParams);
             }
         }
 
@@ -68,7 +68,7 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
             using (_scopeConnection.EnterUpdate())
                 foreach (var onlineImage in onlineImages)
                     yield return  _crudOpOnlineImage.FetchUpdate(_scopeConnection,
-                            z => (z.SiteID == onlineImage.ImageURL.SiteID) && (z.PageID == onlineImage.ImageURL.PageID),
+                            new { PageID = onlineImage.ImageURL.PageID },
                             ()  => onlineImage.ImageURL.CreateOnlineImage(onlineImage.Image),
                             dto =>
                             {
@@ -92,7 +92,7 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
                 cmdParams.imageStatusLoading = ImageOnlineState.Loading;
                 cmdParams.lastModified  = DateTime.Now;
 
-                scopeInstance.Execute<DTOMacro>(cmdText, cmdParams);
+                DTOMacro.Execute(scopeInstance, cmdText, cmdParams);
             }
         }
     }

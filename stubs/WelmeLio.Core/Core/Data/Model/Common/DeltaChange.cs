@@ -1,0 +1,12 @@
+// Replacement of the maker's WelmeLio framework (not served): written from the project's callers.
+namespace WelmeLio.Core.Data.Model.Common
+{
+    /// <summary>What a delta read returned.</summary>
+    public enum DeltaChange
+    {
+        NotSet,
+        None,
+        All,
+        Delta
+    }
+}
