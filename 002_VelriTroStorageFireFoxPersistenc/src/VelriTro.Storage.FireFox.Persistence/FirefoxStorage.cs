@@ -48,7 +48,7 @@ namespace VelriTro.Storage.FireFox.Persistence
 			{
 				if (bDisposing)
 				{
-					_scopeConnection.ExecuteCleanup();
+					_scopeConnection.Dispose();
 				}
 			}
 			_bDisposed = true;

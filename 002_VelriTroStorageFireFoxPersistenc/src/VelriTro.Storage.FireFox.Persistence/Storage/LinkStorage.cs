@@ -52,7 +52,7 @@ WHERE
 	moz_bookmarks.parent not in
 	(
 		SELECT 	moz_bookmarks.id
-		FROM	moz_bookmarks JOIN moz_bookmarks tagsRoot ON moz_bookmarks.parent = tagsRoot.id AND tagsRoot.title = 'Tags'
+		FROM	moz_bookmarks JOIN moz_bookmarks tagsRoot ON moz_bookmarks.parent = tagsRoot.id AND tagsRoot.title = 'Tags' COLLATE NOCASE
 	)";
 
 		private const String _strLinkCount = @"

@@ -57,7 +57,7 @@ FROM
 	moz_bookmarks tagChild
 		JOIN moz_bookmarks tag ON tag.parent = tagChild.id
 		JOIN moz_bookmarks linkTag ON tag.fk = linkTag.fk
-		JOIN moz_bookmarks tagsRoot ON tagChild.parent = tagsRoot.id AND tagsRoot.title = 'Tags'
+		JOIN moz_bookmarks tagsRoot ON tagChild.parent = tagsRoot.id AND tagsRoot.title = 'Tags' COLLATE NOCASE
 WHERE
 	linkTag.id = @linkID";
 	}
