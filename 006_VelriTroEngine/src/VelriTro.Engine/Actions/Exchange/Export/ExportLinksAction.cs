@@ -22,8 +22,8 @@ using VelriTro.Storage.Contract.Model.Setting.Construct;
 using VelriTro.Storage.Contract.Model.Storage;
 using VelriTro.Storage.Contract.Model.Transport;
 using VelriTro.Storage.Contract.Structure;
-using VelriTro.Storage.Firefox.Contract.Model;
-using VelriTro.Storage.Firefox.Persistence;
+using VelriTro.Storage.FireFox.Contract.Model;
+using VelriTro.Storage.FireFox.Persistence;
 
 namespace VelriTro.Engine.Actions.Exchange.Export
 {
