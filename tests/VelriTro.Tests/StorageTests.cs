@@ -5,7 +5,9 @@ using System.Linq;
 using Microsoft.Data.Sqlite;
 using VelriTro.Storage.Contract.Constant;
 using VelriTro.Storage.Contract.Interface.Storage;
+using VelriTro.Storage.Contract.Interface.Storage.ListView;
 using VelriTro.Storage.Contract.Model.Composite;
+using VelriTro.Storage.Contract.Model.Other;
 using VelriTro.Storage.Contract.Model.Parameter;
 using VelriTro.Storage.Contract.Model.Storage;
 using VelriTro.Storage.Persistence.Macro;
@@ -126,7 +128,7 @@ namespace VelriTro.Tests
         }
 
         [Fact]
-        public void Deltas_SecondReadReturnsOnlyWhatChangedWithLinkCounts()
+        public void Deltas_CountLinksAndASecondReadReturnsOnlyWhatChanged()
         {
             using VelriTroStorage storage = CreateDocument(NewPath());
             Tag tag = storage.TagStorage.AddItem(Tag.Create("first", 1));
@@ -134,9 +136,13 @@ namespace VelriTro.Tests
             storage.LinkEditStorage.SaveLink(link);
             storage.LinkTagStorage.UpdateTags(link.Page.ID, new[] { tag.ID }, true);
 
+            Folder folder = storage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Reading"));
+            storage.LinkFolderStorage.UpdateFolders(link.Page.ID, new[] { folder.ID }, true);
+
             DeltaMonitor monitor = new DeltaMonitor(null);
             List<TagView> all = storage.TagFetch.FetchAll(monitor).ToList();
             Assert.Equal(1, all.Single().LinkCount);
+            Assert.Equal(1, storage.FolderFetch.FetchAll(new DeltaMonitor(null)).Single(f => f.ID == folder.ID).LinkCount);
 
             System.Threading.Thread.Sleep(20);
             storage.TagStorage.AddItem(Tag.Create("second", 2));
@@ -192,6 +198,96 @@ namespace VelriTro.Tests
             Assert.Empty(storage.GetUncheckedLinks());
             storage.ResetLoadingStatus(link);
             Assert.Single(storage.GetUncheckedLinks());
+        }
+    
+        [Fact]
+        public void LinkViews_TagsOpenViewAndGroupSelectTheirLinks()
+        {
+            using VelriTroStorage storage = CreateDocument(NewPath());
+            Tag news = storage.TagStorage.AddItem(Tag.Create("news", 1));
+            Tag tech = storage.TagStorage.AddItem(Tag.Create("tech", 2));
+            Folder folder = storage.FolderStorage.AddItem(KnownFolder.Home, Folder.Create(KnownFolder.Home, "Reading"));
+            LinkEdit Save(string url, int rating)
+            {
+                LinkEdit link = storage.LinkEditStorage.OpenCreateLink(url, out _);
+                link.Page.Rating = rating;
+                storage.LinkEditStorage.SaveLink(link);
+                return link;
+            }
+            LinkEdit inFolder = Save("https://folder.example.com/", 5);
+            LinkEdit tagged = Save("https://news.example.com/", 1);
+            LinkEdit loose = Save("https://loose.example.com/", 3);
+            storage.CreateLinkViewUpdateFolder(folder).AddLink(inFolder);
+            storage.CreateLinkViewUpdateTags(new[] { news }).AddLink(tagged);
+            storage.CreateLinkViewUpdateTags(new[] { tech }).AddLink(inFolder);
+
+            List<string> Paths(ILinkViewFetch fetch) => fetch.FetchAll(new DeltaMonitor(null)).Select(l => l.FullPath).OrderBy(p => p).ToList();
+
+            Assert.Equal(new[] { tagged.FullPath }, Paths(storage.CreateLinkViewFetchTags(new[] { news }, null)));
+            Assert.Equal(new[] { inFolder.FullPath, tagged.FullPath }, Paths(storage.CreateLinkViewFetchOpen(OpenType.All, null)));
+            Assert.Equal(new[] { loose.FullPath }, Paths(storage.CreateLinkViewFetchOpen(OpenType.Misfits, null)));
+            Assert.Equal(new[] { inFolder.FullPath, tagged.FullPath }, Paths(storage.CreateLinkViewFetchGroup(
+                new LocationGroupCompiled { Folders = new HashSet<Guid> { folder.ID }, Tags = new HashSet<Guid> { news.ID }, RatingMax = 5 }, null)));
+            Assert.Equal(new[] { inFolder.FullPath }, Paths(storage.CreateLinkViewFetchGroup(
+                new LocationGroupCompiled { Folders = new HashSet<Guid> { folder.ID }, Tags = new HashSet<Guid> { news.ID }, RatingMin = 4, RatingMax = 5 }, null)));
+
+            storage.CreateLinkViewUpdateTags(new[] { news }).DeleteLink(tagged);
+            Assert.Empty(Paths(storage.CreateLinkViewFetchTags(new[] { news }, null)));
+        }
+
+        [Fact]
+        public void NamedLists_LocationGroupsAndAutoFilersKeepNamesAndData()
+        {
+            using VelriTroStorage storage = CreateDocument(NewPath());
+
+            LocationGroupRef group = storage.LocationGroupStorage.AddItem(new LocationGroupRef { Name = "Daily" });
+            storage.LocationGroupStorage.UpdateData(group.ID, "{\"Folders\":[]}");
+            Assert.Equal(group.ID, storage.LocationGroupStorage.FindItem("Daily").ID);
+            Assert.Equal("{\"Folders\":[]}", storage.LocationGroupStorage.FetchData(group.ID));
+            storage.LocationGroupStorage.DeleteItem(group);
+            Assert.Empty(storage.LocationGroupStorage.FetchAll());
+
+            AutoFilerRef filer = storage.AutoFilerStorage.AddItem(new AutoFilerRef { Name = "Sort news" });
+            filer.Name = "Sort all";
+            storage.AutoFilerStorage.UpdateItem(filer);
+            storage.AutoFilerStorage.UpdateData(filer.ID, "rules");
+            Assert.Equal(new[] { "Sort all" }, storage.AutoFilerStorage.FetchAll().Select(f => f.Name));
+            Assert.Equal("rules", storage.AutoFilerStorage.FetchData(filer.ID));
+        }
+
+        [Fact]
+        public void LocationMeta_KeepsALayoutPerLocation()
+        {
+            using VelriTroStorage storage = CreateDocument(NewPath());
+            Guid folderID = Guid.NewGuid();
+
+            storage.LocationMetaStorage.AddItem(new LocationMeta(LocationType.Folder, folderID) { Layout = "list" });
+            LocationMeta meta = storage.LocationMetaStorage.GetItem(LocationType.Folder, folderID);
+            meta.Layout = "grid";
+            storage.LocationMetaStorage.UpdateItem(meta);
+
+            Assert.Equal("grid", storage.LocationMetaStorage.GetItem(LocationType.Folder, folderID).Layout);
+            Assert.Null(storage.LocationMetaStorage.GetItem(LocationType.Tag, folderID));
+            storage.LocationMetaStorage.DeleteByID(LocationType.Folder, folderID);
+            Assert.Empty(storage.LocationMetaStorage.FetchAll());
+        }
+
+        [Fact]
+        public void Images_StoreAnIconAndAPageImageOfALink()
+        {
+            using VelriTroStorage storage = CreateDocument(NewPath());
+            LinkEdit link = storage.LinkEditStorage.OpenCreateLink("https://example.com/page", out _);
+            storage.LinkEditStorage.SaveLink(link);
+
+            storage.OnlineImageStorage.UpdateImage(new OnlineImage("https://example.com/favicon.ico")
+                { ImageType = OnlineImageType.Icon, ImageStatus = ImageOnlineState.Available, Image = new byte[] { 1, 2, 3 } });
+            Assert.Equal(new byte[] { 1, 2, 3 }, storage.OnlineImageStorage.FetchImage("https://example.com/favicon.ico").Image);
+
+            OnlineImage picture = new OnlineImage("https://example.com/picture.jpg") { ImageType = OnlineImageType.PageImage };
+            storage.OnlineImageStorage.UpdateImages(new[] { picture }).ToList();
+            storage.PageImageStorage.UpdateImages(link, new[] { picture }, true);
+            Assert.Equal(new[] { picture.ImageURL.FullPath }, storage.PageImageStorage.FetchImages(link).Select(i => i.ImageURL.FullPath));
+            Assert.Equal(new[] { link.FullPath }, storage.PageImageStorage.FetchImageLinks(picture.ImageURL).Select(l => l.FullPath));
         }
     }
 }
