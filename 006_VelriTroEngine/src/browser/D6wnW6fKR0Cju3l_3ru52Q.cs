@@ -1,7 +1,6 @@
 using System;
 using WelmeLio.Core.Data.Model.Structure;
 using WelmeLio.Core.Text;
-using VelriTro.Storage.Contract.Model.Identity;
 using VelriTro.Storage.Contract.Model.Storage;
 
 namespace VelriTro.Engine.Collections

@@ -6,8 +6,6 @@ using System.Runtime;
 using System.IO;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
-using VelriTro.Storage.Contract.Model.Generic;
-using VelriTro.Storage.Contract.Model.Identity;
 
 namespace VelriTro.Engine.Browser
 {

@@ -59,8 +59,8 @@ namespace VelriTro.Engine.Actions.Shared
 								linkStorage.AddLog(linkEditNew, LinkLogType.Updated, "Link updated from '" + linkEdit.FullPath + "'.");
 							}
 
-							folderLinkStorage.UpdateFolders(linkEditNew.Page.ID, listFoldersSource, preserve: false);
-							tagLinkStorage.UpdateTags(linkEditNew.Page.ID, listTagsSource, preserve: false);
+							folderLinkStorage.UpdateFolders(linkEditNew.Page.ID, listFoldersSource, reset: false);
+							tagLinkStorage.UpdateTags(linkEditNew.Page.ID, listTagsSource, reset: false);
 
 							pageNote = linkStorage.FetchNote(link);
 							if (pageNote != null)

@@ -133,7 +133,7 @@ namespace VelriTro.Engine.Helper
             }
         }
 
-        public static int PasswordComplexity(string password, int minLength)
+        public static int PasswordComplexity(string password, int minLength = 8)
         {
             if (string.IsNullOrEmpty(password))
                 return 0;

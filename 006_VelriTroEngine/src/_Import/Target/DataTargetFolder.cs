@@ -4,7 +4,6 @@ using VelriTro.Storage.Contract.Common;
 using VelriTro.Storage.Contract.Interface.Common;
 using VelriTro.Storage.Contract.Interface.Storage;
 using VelriTro.Storage.Contract.Interface.Storage.ListView;
-using VelriTro.Storage.Contract.Model.Storage.Common;
 using VelriTro.Storage.Contract.Model.Storage;
 
 namespace VelriTro.Engine.Exchange.Import.Target

@@ -16,7 +16,6 @@ using VelriTro.Storage.Contract.Constant;
 using VelriTro.Storage.Contract.Interface.Common;
 using VelriTro.Storage.Contract.Interface.Storage.ListView;
 using VelriTro.Storage.Contract.Model.Storage;
-using VelriTro.Storage.Contract.Model.Storage.QueryParams;
 using VelriTro.Storage.Contract.Structure;
 using VelriTro.Storage.Persistence.Helper;
 

@@ -12,10 +12,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using VelriTro.Engine.AsyncOperation.GUIOperation;
-using VelriTro.Engine.AsyncOperation.OnlineCheck.Common;
-using VelriTro.Engine.AsyncOperation.OnlineCheck.Engines;
 using VelriTro.Engine.AsyncOperation.OnlineCheck.Extras;
 using VelriTro.Engine.Function.LocationActiveStore;
+using VelriTro.Engine.Function.LocationActiveStore.Model;
 using VelriTro.Engine.Interfaces;
 using VelriTro.Engine.Mapper;
 using VelriTro.Storage.Contract.Common;
@@ -25,7 +24,6 @@ using VelriTro.Storage.Contract.Interface.Storage;
 using VelriTro.Storage.Contract.Interface.Storage.ListView;
 using VelriTro.Storage.Contract.Model.Storage;
 using VelriTro.Storage.Persistence.Helper;
-using VelriTro.Storage.Persistence.Storage.SQLite;
 
 namespace VelriTro.Engine.Actions.Update.Automated
 {

@@ -2,7 +2,6 @@ using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Interface;
 using System.Linq;
 using VelriTro.Engine.AsyncOperation.GUIOperation;
-using VelriTro.Engine.AsyncOperation.OnlineCheck.Engines;
 using VelriTro.Engine.AsyncOperation.OnlineCheck.Extras;
 using VelriTro.Engine.Constant;
 using VelriTro.Engine.Interfaces;

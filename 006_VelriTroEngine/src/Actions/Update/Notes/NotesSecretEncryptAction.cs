@@ -36,7 +36,7 @@ namespace VelriTro.Engine.Actions.Update.Notes
 			{
 				using (VelriTroStorage.EnterLargeLinkUpdate())
 				{
-					List<PageNote> listNotes = VelriTroStorage.LinkEditStorage.FetchNotes(secret:true);
+					List<PageNote> listNotes = VelriTroStorage.LinkEditStorage.FetchNotes(secretOnly:true);
 					monitor.Initialise(listNotes.Count);
 					int notesUpdated = 0;
 

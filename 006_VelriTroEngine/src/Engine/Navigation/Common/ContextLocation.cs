@@ -16,7 +16,6 @@ using VelriTro.Storage.Contract.Common;
 using VelriTro.Storage.Contract.Interface.Storage;
 using VelriTro.Storage.Contract.Interface.Storage.Location;
 using VelriTro.Storage.Contract.Interface.Storage.Relation;
-using VelriTro.Storage.Contract.Model.Online;
 using VelriTro.Storage.Contract.Model.Storage;
 
 namespace VelriTro.Engine.Navigation

@@ -66,6 +66,7 @@ namespace VelriTro.Engine.Document
                 }
             }
 
+            if (linkerDocument != null) _linkerDocumentLZ = linkerDocument;
             return linkerDocument;
         }
 
@@ -86,7 +87,7 @@ namespace VelriTro.Engine.Document
                 linkerStorage = new VelriTroStorage(scope);
                 CheckStructure(linkerStorage);
 
-                linkerDocument = new VelriTroDocument(null, linkerStorage);
+                linkerDocument = new VelriTroDocument(strFileName, linkerStorage) { LandingZone = true };
             }
             catch (Exception)
             {
@@ -116,7 +117,7 @@ namespace VelriTro.Engine.Document
             VelriTroStorage linkerStorage = new VelriTroStorage(scope);
             CheckStructure(linkerStorage);
 
-            VelriTroDocument linkerDocument = new VelriTroDocument(null, linkerStorage);
+            VelriTroDocument linkerDocument = new VelriTroDocument(strFileName, linkerStorage) { LandingZone = true };
 
             return linkerDocument;
         }

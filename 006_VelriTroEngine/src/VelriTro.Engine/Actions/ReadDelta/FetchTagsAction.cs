@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VelriTro.Engine.AsyncOperation.GUIOperation;
-using VelriTro.Storage.Contract.Interface.Storage.ListStore;
 using VelriTro.Storage.Contract.Model.Composite;
 using VelriTro.Storage.Persistence.Helper;
 

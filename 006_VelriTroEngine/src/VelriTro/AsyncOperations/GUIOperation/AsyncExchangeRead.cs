@@ -123,7 +123,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
         //===============================================================================================================================
         //
-        public WelmeLio.Core.Architecture.Interface.ITracker<FetchTotalLinkCountResult> StartFetchTotalLinkCount(Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchTotalLinkCountResult>> actComplete)
+        public WelmeLio.Core.Architecture.Interface.ITracker<FetchTotalLinkCountResult> StartFetchTotalLinkCount(Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchTotalLinkCountResult>> actComplete = null)
         {
             FetchTotalLinkCountParams objParams = new FetchTotalLinkCountParams()
                                     {
@@ -135,7 +135,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
         //===============================================================================================================================
         //
-        public WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaFoldersResult> StartFetchDeltaFolders(WelmeLio.Core.Data.Model.Common.DeltaRecord deltaRecord, bool syncItems, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaFoldersResult>> actComplete)
+        public WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaFoldersResult> StartFetchDeltaFolders(WelmeLio.Core.Data.Model.Common.DeltaRecord deltaRecord, bool syncItems, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaFoldersResult>> actComplete = null)
         {
             FetchDeltaFoldersParams objParams = new FetchDeltaFoldersParams()
                                     {
@@ -149,7 +149,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
         //===============================================================================================================================
         //
-        public WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaTagsResult> StartFetchDeltaTags(WelmeLio.Core.Data.Model.Common.DeltaRecord deltaRecord, bool syncItems, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaTagsResult>> actComplete)
+        public WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaTagsResult> StartFetchDeltaTags(WelmeLio.Core.Data.Model.Common.DeltaRecord deltaRecord, bool syncItems, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaTagsResult>> actComplete = null)
         {
             FetchDeltaTagsParams objParams = new FetchDeltaTagsParams()
                                     {
@@ -163,7 +163,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
         //===============================================================================================================================
         //
-        public WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaLinksResult> StartFetchDeltaLinks(SourceSelection sourceSelection, SourceFilter sourceFilter, WelmeLio.Core.Data.Model.Common.DeltaRecord deltaRecord, bool syncItems, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaLinksResult>> actComplete)
+        public WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaLinksResult> StartFetchDeltaLinks(SourceSelection sourceSelection, SourceFilter sourceFilter, WelmeLio.Core.Data.Model.Common.DeltaRecord deltaRecord, bool syncItems, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchDeltaLinksResult>> actComplete = null)
 		{
 			if (sourceSelection == null)
 			{
@@ -185,7 +185,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
         //===============================================================================================================================
         //
-        public WelmeLio.Core.Architecture.Interface.ITracker<FetchBrowseLinksResult> StartFetchBrowseLinks(SourceSelection sourceSelection, int linkCount, string browserID, VelriTro.Storage.Contract.Constant.LinkOpenMode? openMode, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchBrowseLinksResult>> actComplete)
+        public WelmeLio.Core.Architecture.Interface.ITracker<FetchBrowseLinksResult> StartFetchBrowseLinks(SourceSelection sourceSelection, int linkCount, string browserID, VelriTro.Storage.Contract.Constant.LinkOpenMode? openMode, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchBrowseLinksResult>> actComplete = null)
         {
             if (sourceSelection == null)
             {
@@ -207,7 +207,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
 		//===============================================================================================================================
 		//
-		public WelmeLio.Core.Architecture.Interface.ITracker<FetchLinkResult> StartFetchLink(LinkURL linkUrl, bool includeExtras, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchLinkResult>> actComplete)
+		public WelmeLio.Core.Architecture.Interface.ITracker<FetchLinkResult> StartFetchLink(LinkURL linkUrl, bool includeExtras, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchLinkResult>> actComplete = null)
 		{
 			FetchLinkParams objParams = new FetchLinkParams()
 									{
@@ -221,7 +221,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
 		//===============================================================================================================================
 		//
-		public WelmeLio.Core.Architecture.Interface.ITracker<FetchLinkEditResult> StartFetchLinkEdit(LinkURL linkUrl, bool includeExtras, bool includeImage, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchLinkEditResult>> actComplete)
+		public WelmeLio.Core.Architecture.Interface.ITracker<FetchLinkEditResult> StartFetchLinkEdit(LinkURL linkUrl, bool includeExtras, bool includeImage, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchLinkEditResult>> actComplete = null)
 		{
 			FetchLinkEditParams objParams = new FetchLinkEditParams()
 									{
@@ -236,7 +236,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
 		//===============================================================================================================================
 		//
-		public WelmeLio.Core.Architecture.Interface.ITracker<FetchTagsResult> StartFetchTags(System.Collections.Generic.List<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchTagsResult>> actComplete)
+		public WelmeLio.Core.Architecture.Interface.ITracker<FetchTagsResult> StartFetchTags(System.Collections.Generic.List<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchTagsResult>> actComplete = null)
 		{
 			FetchTagsParams objParams = new FetchTagsParams()
 									{
@@ -249,7 +249,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
 		//===============================================================================================================================
 		//
-		public WelmeLio.Core.Architecture.Interface.ITracker<FetchNotesResult> StartFetchNotes(System.Collections.Generic.List<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchNotesResult>> actComplete)
+		public WelmeLio.Core.Architecture.Interface.ITracker<FetchNotesResult> StartFetchNotes(System.Collections.Generic.List<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchNotesResult>> actComplete = null)
 		{
 			FetchNotesParams objParams = new FetchNotesParams()
 									{
@@ -262,7 +262,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
 		//===============================================================================================================================
 		//
-		public WelmeLio.Core.Architecture.Interface.ITracker<FetchContentResult> StartFetchContent(System.Collections.Generic.List<LinkURL> linkUrls, WelmeLio.Core.WPFGUI.Visuals.HTMLStyle.HTMLStyleColors styleColors, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchContentResult>> actComplete)
+		public WelmeLio.Core.Architecture.Interface.ITracker<FetchContentResult> StartFetchContent(System.Collections.Generic.List<LinkURL> linkUrls, WelmeLio.Core.WPFGUI.Visuals.HTMLStyle.HTMLStyleColors styleColors, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchContentResult>> actComplete = null)
 		{
 			FetchContentParams objParams = new FetchContentParams()
 									{
@@ -276,7 +276,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
 		//===============================================================================================================================
 		//
-		public WelmeLio.Core.Architecture.Interface.ITracker<FetchImageResult> StartFetchImage(ILinkID linkID, bool download, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchImageResult>> actComplete)
+		public WelmeLio.Core.Architecture.Interface.ITracker<FetchImageResult> StartFetchImage(ILinkID linkID, bool download, Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchImageResult>> actComplete = null)
 		{
 			FetchImageParams objParams = new FetchImageParams()
 									{
@@ -290,7 +290,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
 		//===============================================================================================================================
 		//
-		public WelmeLio.Core.Architecture.Interface.ITracker<FetchDataSizesResult> StartFetchDataSizes(Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchDataSizesResult>> actComplete)
+		public WelmeLio.Core.Architecture.Interface.ITracker<FetchDataSizesResult> StartFetchDataSizes(Action<WelmeLio.Core.Architecture.Interface.ITracker<FetchDataSizesResult>> actComplete = null)
 		{
 			FetchDataSizesParams objParams = new FetchDataSizesParams()
 									{

@@ -16,6 +16,8 @@ namespace WelmeLio.Core.Architecture.ZoneManager
     public class ServiceRegistry
     {
         private readonly Dictionary<Type, Lazy<object>> _services = new Dictionary<Type, Lazy<object>>();
+        private readonly Dictionary<Type, Type> _implementations = new Dictionary<Type, Type>();
+        private readonly List<Type> _order = new List<Type>();
 
         public void RegisterService<TInterface, TService>(bool lazy)
             where TService : TInterface, new()
@@ -28,7 +30,13 @@ namespace WelmeLio.Core.Architecture.ZoneManager
 
             lock (_services)
             {
+                if (!_services.ContainsKey(typeof(TInterface)))
+                {
+                    _order.Add(typeof(TInterface));
+                }
+
                 _services[typeof(TInterface)] = service;
+                _implementations[typeof(TInterface)] = typeof(TService);
             }
         }
 
@@ -45,6 +53,32 @@ namespace WelmeLio.Core.Architecture.ZoneManager
             }
         }
 
+        /// <summary>
+        /// The service registered as T or, failing that, the first registered (in registration order) whose
+        /// implementation is a T; null when there is none.
+        /// </summary>
+        public T FindFirst<T>()
+            where T : class
+        {
+            Lazy<object> service = null;
+            lock (_services)
+            {
+                if (!_services.TryGetValue(typeof(T), out service))
+                {
+                    foreach (Type typeKey in _order)
+                    {
+                        if (typeof(T).IsAssignableFrom(_implementations[typeKey]))
+                        {
+                            service = _services[typeKey];
+                            break;
+                        }
+                    }
+                }
+            }
+
+            return service?.Value as T;
+        }
+
         public void Remove<T>()
         {
             Lazy<object> service;
@@ -54,6 +88,9 @@ namespace WelmeLio.Core.Architecture.ZoneManager
                 {
                     return;
                 }
+
+                _implementations.Remove(typeof(T));
+                _order.Remove(typeof(T));
             }
 
             if (service.IsValueCreated && service.Value is IDisposable disposable)

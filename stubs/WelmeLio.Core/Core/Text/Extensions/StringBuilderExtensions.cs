@@ -24,5 +24,19 @@ namespace WelmeLio.Core.Text.Extensions
             sb.Length = iLength;
             return sb;
         }
+
+        /// <summary>Removes the white space at both ends.</summary>
+        public static StringBuilder Trim(this StringBuilder sb)
+        {
+            sb.RTrim(char.IsWhiteSpace);
+
+            int iStart = 0;
+            while (iStart < sb.Length && char.IsWhiteSpace(sb[iStart]))
+            {
+                iStart++;
+            }
+
+            return sb.Remove(0, iStart);
+        }
     }
 }

@@ -1,6 +1,8 @@
 // Replacement of the maker's WelmeLio framework (not served): written from the project's callers, on System.Uri.
 using System;
 using System.Text.RegularExpressions;
+using WelmeLio.Core.WEB.Location.Extras;
+using WelmeLio.Core.WEB.WebAddress;
 
 namespace WelmeLio.Core.WEB.Location
 {
@@ -44,6 +46,23 @@ namespace WelmeLio.Core.WEB.Location
         {
             return _uri == null ? _strText : _uri.AbsoluteUri.Substring(SchemaAndDomain().Length);
         }
+
+        /// <summary>True when no text was given.</summary>
+        public bool IsEmpty() => _strText.Length == 0;
+
+        /// <summary>The host name in lower case ("example.com"); empty when there is none.</summary>
+        public string HostName() => WebAddressHelper.HostName(_uri);
+
+        /// <summary>Host and path without scheme, query or trailing slash ("example.com/dir/page.html"); the text given when not an address.</summary>
+        public string HostAndPath() => WebAddressHelper.HostAndPath(_uri, _strText);
+
+        /// <summary>The last path segment ("logo.png"), or the host when the path is empty.</summary>
+        public string PageName() => WebAddressHelper.PageName(_uri, _strText);
+
+        private UrlPartCollection _parts;
+
+        /// <summary>The pieces of the address: scheme, host labels, port, path segments, query, fragment.</summary>
+        public UrlPartCollection Parts => _parts ??= UrlPartCollection.FromUri(_uri);
 
         public override string ToString()
         {

@@ -7,7 +7,6 @@ using VelriTro.Engine.Exchange.Export.Source;
 using VelriTro.Engine.Exchange.Export.Target;
 using VelriTro.Engine.Exchange.Import.Target;
 using VelriTro.Engine.Navigation;
-using VelriTro.Engine.Navigation.Helper;
 using VelriTro.Storage.Contract.Interface.Storage;
 using VelriTro.Storage.Contract.Model.Storage;
 

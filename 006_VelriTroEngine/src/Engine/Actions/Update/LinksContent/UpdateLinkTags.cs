@@ -14,7 +14,7 @@ namespace VelriTro.Engine.Actions.Update.LinksContent
     {
         public AsyncExchangeUpdate Exchange { get; set; }
         public List<LinkURL> Links { get; set; }
-        public List<Tag> Tags { get; set; }
+        public List<Storage.Contract.Model.Storage.Tag> Tags { get; set; }
         public bool Set { get; set; }
     }
 

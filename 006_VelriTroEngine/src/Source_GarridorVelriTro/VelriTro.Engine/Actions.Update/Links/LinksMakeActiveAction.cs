@@ -82,7 +82,7 @@ namespace VelriTro.Engine.Actions.Update.Links
                     foreach (var link in linksActive)
                     {
                         LocationActive locationActive = null;
-                        Folder folder = null;
+                        Storage.Contract.Model.Storage.Folder folder = null;
 
                         foreach (var item in storage.LocationActiveStorage.FetchByUrl(link.FullPath).ToList())
                         {
@@ -102,7 +102,7 @@ namespace VelriTro.Engine.Actions.Update.Links
                             var feedName = MakeFeedName(link.FullPath);
                             var folderName = storage.FolderStorage.FindUniqueName(folderTarget.FolderTarget.ID, feedName);
 
-                            folder = Folder.Create(folderTarget.FolderTarget.ID, folderName);
+                            folder = Storage.Contract.Model.Storage.Folder.Create(folderTarget.FolderTarget.ID, folderName);
                             folder.MoveTo(folderTarget.FolderTarget);
                             folder = storage.FolderStorage.AddItem(folderTarget.FolderTarget.ID, folder);
 

@@ -53,14 +53,14 @@ namespace VelriTro.Engine.Actions.Update.NewDocument
                                         };
 
                     // ################
-                    TreeNavigator<Guid, Folder> treeNavigator = new TreeNavigator<Guid, Folder>(storage.FolderStorage, Folder.CreateHome(), CreateFolder, FolderHelper.CleanFolderPath);
+                    TreeNavigator<Guid, Storage.Contract.Model.Storage.Folder> treeNavigator = new TreeNavigator<Guid, Storage.Contract.Model.Storage.Folder>(storage.FolderStorage, Storage.Contract.Model.Storage.Folder.CreateHome(), CreateFolder, FolderHelper.CleanFolderPath);
 
-                    storage.TagStorage.AddItem(Tag.Create("Reading List", DisplayColor.ColorToInt(Colors.Brown)));
-                    storage.TagStorage.AddItem(Tag.Create("Favorite", DisplayColor.ColorToInt(Colors.DarkGreen)));
-                    storage.TagStorage.AddItem(Tag.Create("Reference", DisplayColor.ColorToInt(Colors.BurlyWood)));
-                    storage.TagStorage.AddItem(Tag.Create("Blog", DisplayColor.ColorToInt(Colors.BlueViolet)));
-                    storage.TagStorage.AddItem(Tag.Create("Personal", DisplayColor.ColorToInt(Colors.PaleVioletRed)));
-                    storage.TagStorage.AddItem(Tag.Create("Professional", DisplayColor.ColorToInt(Colors.Gainsboro)));
+                    storage.TagStorage.AddItem(Storage.Contract.Model.Storage.Tag.Create("Reading List", DisplayColor.ColorToInt(Colors.Brown)));
+                    storage.TagStorage.AddItem(Storage.Contract.Model.Storage.Tag.Create("Favorite", DisplayColor.ColorToInt(Colors.DarkGreen)));
+                    storage.TagStorage.AddItem(Storage.Contract.Model.Storage.Tag.Create("Reference", DisplayColor.ColorToInt(Colors.BurlyWood)));
+                    storage.TagStorage.AddItem(Storage.Contract.Model.Storage.Tag.Create("Blog", DisplayColor.ColorToInt(Colors.BlueViolet)));
+                    storage.TagStorage.AddItem(Storage.Contract.Model.Storage.Tag.Create("Personal", DisplayColor.ColorToInt(Colors.PaleVioletRed)));
+                    storage.TagStorage.AddItem(Storage.Contract.Model.Storage.Tag.Create("Professional", DisplayColor.ColorToInt(Colors.Gainsboro)));
 
                     // ################
                     {
@@ -111,8 +111,8 @@ namespace VelriTro.Engine.Actions.Update.NewDocument
                         }
 
                         // ################
-                        var tag = storage.TagStorage.AddItem(Tag.Create("Applications", DisplayColor.ColorToInt(Colors.Gold)));
-                        linkViewUpdate = storage.CreateLinkViewUpdateTags(new Tag[] { tag });
+                        var tag = storage.TagStorage.AddItem(Storage.Contract.Model.Storage.Tag.Create("Applications", DisplayColor.ColorToInt(Colors.Gold)));
+                        linkViewUpdate = storage.CreateLinkViewUpdateTags(new Storage.Contract.Model.Storage.Tag[] { tag });
                         linkViewCollection = new LinkViewCollection();
                         linkViewCollection.Add(URLayout);
                         foreach (LinkView view in linkViewCollection)
@@ -135,9 +135,9 @@ namespace VelriTro.Engine.Actions.Update.NewDocument
         }
 
         // ####################################################################
-        private static Folder CreateFolder(TreeNavigator<Guid, Folder> treeNavigator, string strName)
+        private static Storage.Contract.Model.Storage.Folder CreateFolder(TreeNavigator<Guid, Storage.Contract.Model.Storage.Folder> treeNavigator, string strName)
         {
-            var folder = Folder.Create(treeNavigator.Location.ID, strName);
+            var folder = Storage.Contract.Model.Storage.Folder.Create(treeNavigator.Location.ID, strName);
             folder.Depth = treeNavigator.Depth;
             return folder;
         }

@@ -17,7 +17,7 @@ namespace VelriTro.Engine.Exchange.Export.Helper
         /// <param name="aTargets">The targets to export to.</param>
         public static void LinkExchangeToTarget(
             IEnumerable<LinkEx> enumLinkEx,
-            ExternalTarget[] aTargets)
+            params ExternalTarget[] aTargets)
         {
             foreach (var ext in aTargets)
             {

@@ -51,7 +51,7 @@ namespace VelriTro.Engine.Exchange.Export.Source
         /// </summary>
         /// <param name="monitor">The monitor.</param>
         /// <param name="aExternalTargets">The external targets.</param>
-        public abstract void Export(IMonitor monitor, InternalTarget[] aExternalTargets);
+        public abstract void Export(IMonitor monitor, params InternalTarget[] aExternalTargets);
 
         /// <summary>
         /// Deletes the source.

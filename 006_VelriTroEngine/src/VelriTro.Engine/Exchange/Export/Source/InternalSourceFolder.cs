@@ -8,7 +8,6 @@ namespace VelriTro.Engine.Exchange.Export.Source
     using VelriTro.Engine.Exchange.Export.Target;
     using VelriTro.Storage.Contract.Interface.Storage;
     using VelriTro.Storage.Contract.Model.Storage;
-    using VelriTro.Storage.Contract.Model.Storage.ListView;
 
     /// <summary>
     /// Represents the internal source link list.

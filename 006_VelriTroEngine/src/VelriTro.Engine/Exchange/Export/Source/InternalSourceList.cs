@@ -6,7 +6,6 @@ namespace VelriTro.Engine.Exchange.Export.Source
     using VelriTro.Engine.Exchange.Export.Target;
     using VelriTro.Storage.Contract.Interface.Storage;
     using VelriTro.Storage.Contract.Interface.Storage.ListView;
-    using VelriTro.Storage.Contract.Model.Storage.ListView;
     using VelriTro.Storage.Contract.Structure;
 
     /// <summary>

@@ -7,7 +7,6 @@ namespace VelriTro.Engine.Exchange.Export.Source
     using VelriTro.Storage.Contract.Interface.Storage;
     using VelriTro.Storage.Contract.Interface.Storage.ListView;
     using VelriTro.Storage.Contract.Model.Storage;
-    using VelriTro.Storage.Contract.Model.Storage.ListView;
 
     /// <summary>
     /// Represents the internal source Tag list.

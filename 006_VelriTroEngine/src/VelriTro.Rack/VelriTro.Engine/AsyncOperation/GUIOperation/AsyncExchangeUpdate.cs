@@ -9,52 +9,27 @@ using WelmeLio.Core.Architecture;
 using WelmeLio.Core.Collections;
 using WelmeLio.Core.WPFGUI.Visuals;
 
-using VelriTro.Engine.Access;
 using VelriTro.Engine.Model;
 using VelriTro.Engine.Document;
-using VelriTro.Engine.Template;
-using VelriTro.Engine.Job.View;
-using VelriTro.Engine.Job.Edit;
-using VelriTro.Engine.Job.Search;
-using VelriTro.Engine.Job.Status;
-using VelriTro.Engine.Job.Macros;
 using VelriTro.Engine.Exchange;
-using VelriTro.Engine.AsyncOperation.Event;
 using VelriTro.Engine.Exchange.Export;
 using VelriTro.Engine.Exchange.Export.Helper;
 using VelriTro.Engine.Function.AutoFile;
-using VelriTro.Engine.Task.Computer.Info;
-using VelriTro.Engine.Task.Presentation;
-using VelriTro.Engine.Renderer.Construct;
-using VelriTro.Engine.Task.Computer.Check;
-using VelriTro.Engine.Task.Computer.Check.Enliven;
 using VelriTro.Engine.AsyncOperation.OnlineCheck.Extras;
 using VelriTro.Engine.Exchange.Import;
 using VelriTro.Engine.Exchange.Import.Source;
-using VelriTro.Engine.Exchange.Import.Macros;
 using VelriTro.Engine.Exchange.Model;
 using VelriTro.Engine.Actions.Update.Construct;
 using VelriTro.Engine.Actions.Update.NewDocument;
 using VelriTro.Engine.Actions.Update.Automated;
 using VelriTro.Engine.Actions.Update.LinksContent;
 using VelriTro.Engine.Actions.Exchange.Export;
-using VelriTro.Engine.Actions.Exchange.Export.Format;
-using VelriTro.Engine.Actions.Exchange.Export.DrillDown;
 using VelriTro.Engine.Actions.Exchange.Import.General;
 using VelriTro.Engine.Actions.Exchange.Import.Interactive;
-using VelriTro.Engine.Actions.Exchange.Import.Interactive.Source;
-using VelriTro.Engine.Actions.Exchange.Import.Locate;
-using VelriTro.Engine.Actions.Exchange.Import.OnlineCheck;
-using VelriTro.Engine.Actions.Update.Browser.Construct.Page;
 using VelriTro.Engine.Actions.Update.Folder;
 using VelriTro.Engine.Actions.Update.Notes;
 using VelriTro.Engine.Actions.Update.Tag;
 using VelriTro.Engine.Actions.Update.Links;
-using VelriTro.Engine.Actions.Update.Computer.AutoCheck.Maintenance;
-using VelriTro.Engine.Actions.Update.Exchange.Extra;
-using VelriTro.Engine.Actions.Update.Computer.AutoCheck;
-using VelriTro.Engine.Actions.Update.Exchange.Normal.Import;
-using VelriTro.Engine.Actions.Update.Exchange.Extra.Import;
 
 using VelriTro.Storage.Contract;
 using VelriTro.Storage.Contract.Model;
@@ -138,7 +113,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return stoInternal;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<NewDocumentVALMEMEXResult> StartNewDocumentVALMEMEX( Action<WelmeLio.Core.Architecture.Interface.ITracker<NewDocumentVALMEMEXResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<NewDocumentVALMEMEXResult> StartNewDocumentVALMEMEX( Action<WelmeLio.Core.Architecture.Interface.ITracker<NewDocumentVALMEMEXResult>> actComplete = null )
       {
       NewDocumentVALMEMEXParams spParams = new NewDocumentVALMEMEXParams
                                           {
@@ -152,7 +127,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkResult> StartUpdateLink( PageInfo pageInfo, bool overWrite, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkResult> StartUpdateLink( PageInfo pageInfo, bool overWrite, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkResult>> actComplete = null )
       {
       UpdateLinkParams spParams = new UpdateLinkParams
                                     {
@@ -168,7 +143,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateFeedResult> StartUpdateFeed( FeedInfo pageInfo, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateFeedResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateFeedResult> StartUpdateFeed( FeedInfo pageInfo, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateFeedResult>> actComplete = null )
       {
       UpdateFeedParams spParams = new UpdateFeedParams
                                     {
@@ -183,7 +158,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateImageResult> StartUpdateImage( ImageInfo onlineImage, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateImageResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateImageResult> StartUpdateImage( ImageInfo onlineImage, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateImageResult>> actComplete = null )
       {
       UpdateImageParams spParams = new UpdateImageParams
                                     {
@@ -198,7 +173,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<RefreshLinkImageResult> StartRefreshLinkImage( IEnumerable<LinkURL> lstlinks, Action<WelmeLio.Core.Architecture.Interface.ITracker<RefreshLinkImageResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<RefreshLinkImageResult> StartRefreshLinkImage( IEnumerable<LinkURL> lstlinks, Action<WelmeLio.Core.Architecture.Interface.ITracker<RefreshLinkImageResult>> actComplete = null )
       {
       RefreshLinkImageParams spParams = new RefreshLinkImageParams
                                           {
@@ -213,7 +188,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkRatingResult> StartUpdateLinkRating( IEnumerable<LinkURL> lstlinks, bool bPage, int? intRating, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkRatingResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkRatingResult> StartUpdateLinkRating( IEnumerable<LinkURL> lstlinks, bool bPage, int? intRating, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkRatingResult>> actComplete = null )
       {
       UpdateLinkRatingParams spParams = new UpdateLinkRatingParams
                                           {
@@ -230,7 +205,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkNoteResult> StartUpdateLinkNote( LinkNote linkUrl, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkNoteResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkNoteResult> StartUpdateLinkNote( LinkNote linkUrl, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkNoteResult>> actComplete = null )
       {
       UpdateLinkNoteParams spParams = new UpdateLinkNoteParams
                                         {
@@ -245,7 +220,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkTagsResult> StartUpdateLinkTags( IEnumerable<LinkURL> lstlinks, IEnumerable<Tag> listTagsSet, bool bSet, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkTagsResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkTagsResult> StartUpdateLinkTags( IEnumerable<LinkURL> lstlinks, IEnumerable<Tag> listTagsSet, bool bSet, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkTagsResult>> actComplete = null )
       {
       UpdateLinkTagsParams spParams = new UpdateLinkTagsParams
                                         {
@@ -262,7 +237,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<AutoFileLinksResult> StartAutoFileLinks( FilerExecutor filerExecutor, IEnumerable<LinkURL> lstlinks, bool manualStart, Action<WelmeLio.Core.Architecture.Interface.ITracker<AutoFileLinksResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<AutoFileLinksResult> StartAutoFileLinks( FilerExecutor filerExecutor, IEnumerable<LinkURL> lstlinks, bool manualStart, Action<WelmeLio.Core.Architecture.Interface.ITracker<AutoFileLinksResult>> actComplete = null )
       {
       AutoFileLinksParams spParams = new AutoFileLinksParams()
                                      {
@@ -279,7 +254,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksTagsResult> StartDeleteLinksTags(IEnumerable<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksTagsResult>> actComplete)
+    public WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksTagsResult> StartDeleteLinksTags(IEnumerable<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksTagsResult>> actComplete = null)
       {
       DeleteLinksTagsParams spParams = new DeleteLinksTagsParams
                                            {
@@ -294,7 +269,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksNotesResult> StartDeleteLinksNotes( IEnumerable<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksNotesResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksNotesResult> StartDeleteLinksNotes( IEnumerable<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksNotesResult>> actComplete = null )
       {
       DeleteLinksNotesParams spParams = new DeleteLinksNotesParams
                                           {
@@ -309,7 +284,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksMetaResult> StartDeleteLinksMeta( IEnumerable<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksMetaResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksMetaResult> StartDeleteLinksMeta( IEnumerable<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksMetaResult>> actComplete = null )
       {
       DeleteLinksMetaParams spParams = new DeleteLinksMetaParams
                                           {
@@ -324,7 +299,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksContentResult> StartDeleteLinksContent( IEnumerable<ILinkIDEquate> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksContentResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksContentResult> StartDeleteLinksContent( IEnumerable<ILinkIDEquate> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksContentResult>> actComplete = null )
       {
       DeleteLinksContentParams spParams = new DeleteLinksContentParams
                                          {
@@ -339,7 +314,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksLogResult> StartDeleteLinksLog( IEnumerable<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksLogResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksLogResult> StartDeleteLinksLog( IEnumerable<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<DeleteLinksLogResult>> actComplete = null )
       {
       DeleteLinksLogParams spParams = new DeleteLinksLogParams
                                           {
@@ -354,7 +329,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<CleanupDataResult> StartCleanupData( bool pageOffline, bool pageMeta, bool pageIcons, bool pageImages, bool history, Action<WelmeLio.Core.Architecture.Interface.ITracker<CleanupDataResult>> actComplete)
+    public WelmeLio.Core.Architecture.Interface.ITracker<CleanupDataResult> StartCleanupData( bool pageOffline, bool pageMeta, bool pageIcons, bool pageImages, bool history, Action<WelmeLio.Core.Architecture.Interface.ITracker<CleanupDataResult>> actComplete = null)
       {
       CleanupDataParams spParams = new CleanupDataParams
                                      {
@@ -373,7 +348,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<NotesSecretDeleteResult> StartNotesSecretDelete( Action<WelmeLio.Core.Architecture.Interface.ITracker<NotesSecretDeleteResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<NotesSecretDeleteResult> StartNotesSecretDelete( Action<WelmeLio.Core.Architecture.Interface.ITracker<NotesSecretDeleteResult>> actComplete = null )
       {
       NotesSecretDeleteParams spParams = new NotesSecretDeleteParams
                                          {
@@ -387,7 +362,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<NotesSecretEncryptResult> StartNotesSecretEncrypt( byte[] oldKey, byte[] newKey, Action<WelmeLio.Core.Architecture.Interface.ITracker<NotesSecretEncryptResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<NotesSecretEncryptResult> StartNotesSecretEncrypt( byte[] oldKey, byte[] newKey, Action<WelmeLio.Core.Architecture.Interface.ITracker<NotesSecretEncryptResult>> actComplete = null )
       {
       NotesSecretEncryptParams spParams = new NotesSecretEncryptParams()
                                          {
@@ -403,7 +378,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<FolderDeleteResult> StartFolderDelete( IEnumerable<Folder> folders, Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderDeleteResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<FolderDeleteResult> StartFolderDelete( IEnumerable<Folder> folders, Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderDeleteResult>> actComplete = null )
       {
       FolderDeleteParams spParams = new FolderDeleteParams
                                    {
@@ -418,7 +393,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<FolderUpdateResult> StartFolderUpdate( Folder folder, Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderUpdateResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<FolderUpdateResult> StartFolderUpdate( Folder folder, Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderUpdateResult>> actComplete = null )
       {
       FolderUpdateParams spParams = new FolderUpdateParams
                                    {
@@ -433,7 +408,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<FolderCopyResult> StartFolderCopy( Folder folderCopy, string folderDest, Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderCopyResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<FolderCopyResult> StartFolderCopy( Folder folderCopy, string folderDest, Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderCopyResult>> actComplete = null )
       {
       FolderCopyParams spParams = new FolderCopyParams
                                     {
@@ -449,7 +424,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<FolderMoveResult> StartFolderMove( Folder folderMove, string folderDest, Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderMoveResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<FolderMoveResult> StartFolderMove( Folder folderMove, string folderDest, Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderMoveResult>> actComplete = null )
       {
       FolderMoveParams spParams = new FolderMoveParams
                                     {
@@ -465,7 +440,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<FolderRemoveEmptyResult> StartFolderRemoveEmpty( Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderRemoveEmptyResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<FolderRemoveEmptyResult> StartFolderRemoveEmpty( Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderRemoveEmptyResult>> actComplete = null )
       {
       FolderRemoveEmptyParams spParams = new FolderRemoveEmptyParams
                                    {
@@ -479,7 +454,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<FolderRemoveDuplicateResult> StartFolderRemoveDuplicate( Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderRemoveDuplicateResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<FolderRemoveDuplicateResult> StartFolderRemoveDuplicate( Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderRemoveDuplicateResult>> actComplete = null )
       {
       FolderRemoveDuplicateParams spParams = new FolderRemoveDuplicateParams
                                    {
@@ -493,7 +468,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<FolderMergeResult> StartFolderMerge( IEnumerable<Folder> foldersMerge, string folderDest, Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderMergeResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<FolderMergeResult> StartFolderMerge( IEnumerable<Folder> foldersMerge, string folderDest, Action<WelmeLio.Core.Architecture.Interface.ITracker<FolderMergeResult>> actComplete = null )
       {
       FolderMergeParams spParams = new FolderMergeParams
                                     {
@@ -509,7 +484,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<TagDeleteResult> StartTagDelete( IEnumerable<Tag> tags, Action<WelmeLio.Core.Architecture.Interface.ITracker<TagDeleteResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<TagDeleteResult> StartTagDelete( IEnumerable<Tag> tags, Action<WelmeLio.Core.Architecture.Interface.ITracker<TagDeleteResult>> actComplete = null )
       {
       TagDeleteParams spParams = new TagDeleteParams
                                    {
@@ -524,7 +499,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<TagUpdateResult> StartTagUpdate( Tag tag, Action<WelmeLio.Core.Architecture.Interface.ITracker<TagUpdateResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<TagUpdateResult> StartTagUpdate( Tag tag, Action<WelmeLio.Core.Architecture.Interface.ITracker<TagUpdateResult>> actComplete = null )
       {
       TagUpdateParams spParams = new TagUpdateParams
                                    {
@@ -539,7 +514,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<TagMergesResult> StartTagMerge( IEnumerable<Tag> tags, string strNewName, Action<WelmeLio.Core.Architecture.Interface.ITracker<TagMergesResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<TagMergesResult> StartTagMerge( IEnumerable<Tag> tags, string strNewName, Action<WelmeLio.Core.Architecture.Interface.ITracker<TagMergesResult>> actComplete = null )
       {
       TagMergesParams spParams = new TagMergesParams
                                    {
@@ -570,7 +545,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<TagRemoveDuplicateResult> StartTagRemoveDuplicate( Action<WelmeLio.Core.Architecture.Interface.ITracker<TagRemoveDuplicateResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<TagRemoveDuplicateResult> StartTagRemoveDuplicate( Action<WelmeLio.Core.Architecture.Interface.ITracker<TagRemoveDuplicateResult>> actComplete = null )
       {
       TagRemoveDuplicateParams spParams = new TagRemoveDuplicateParams
                                    {
@@ -584,7 +559,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<LinksDeleteResult> StartDeleteLinks( SourceSelection sourceSelection, IEnumerable<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<LinksDeleteResult>> actComplete )
+    public WelmeLio.Core.Architecture.Interface.ITracker<LinksDeleteResult> StartDeleteLinks( SourceSelection sourceSelection, IEnumerable<LinkURL> linkUrls, Action<WelmeLio.Core.Architecture.Interface.ITracker<LinksDeleteResult>> actComplete = null )
       {
       LinksDeleteParams spParams = new LinksDeleteParams
                                   {
@@ -604,7 +579,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
     public WelmeLio.Core.Architecture.Interface.ITracker<LinksMoveFolderResult> StartMoveLinks(   string    strSourcePath, string strDestPath, 
                                                                                                     IEnumerable<LinkURL>    linkUrls,
                                                                                                     bool    moveLinks, bool consolidate,
-                                                                                                    Action<WelmeLio.Core.Architecture.Interface.ITracker<LinksMoveFolderResult>> actComplete )
+                                                                                                    Action<WelmeLio.Core.Architecture.Interface.ITracker<LinksMoveFolderResult>> actComplete = null )
       {
       LinksMoveFolderParams spParams = new LinksMoveFolderParams
                                {
@@ -626,7 +601,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
     public WelmeLio.Core.Architecture.Interface.ITracker<LinksMakeDomainResult> StartMakeDomainLinks(   IEnumerable<LinkURL>    linkUrls,
                                                                                                          bool    moveLinks,
-                                                                                                         Action<WelmeLio.Core.Architecture.Interface.ITracker<LinksMakeDomainResult>> actComplete )
+                                                                                                         Action<WelmeLio.Core.Architecture.Interface.ITracker<LinksMakeDomainResult>> actComplete = null )
       {
       LinksMakeDomainParams spParams = new LinksMakeDomainParams
                                {
@@ -645,7 +620,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
     public WelmeLio.Core.Architecture.Interface.ITracker<LinksMakeOnlineResult> StartMakeOnlineLinks(   IEnumerable<LinkURL>    linkUrls,
                                                                                                          bool    moveLinks,
-                                                                                                         Action<WelmeLio.Core.Architecture.Interface.ITracker<LinksMakeOnlineResult>> actComplete )
+                                                                                                         Action<WelmeLio.Core.Architecture.Interface.ITracker<LinksMakeOnlineResult>> actComplete = null )
       {
       LinksMakeOnlineParams spParams = new LinksMakeOnlineParams
                                {
@@ -665,7 +640,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
     public WelmeLio.Core.Architecture.Interface.ITracker<LinksMakeActiveResult> StartMakeActiveLinks(   string    strDestPath, 
                                                                                                           IEnumerable<LinkURL>    linkUrls,
                                                                                                           bool    fromMeta, bool consolidate,
-                                                                                                          Action<WelmeLio.Core.Architecture.Interface.ITracker<LinksMakeActiveResult>> actComplete )
+                                                                                                          Action<WelmeLio.Core.Architecture.Interface.ITracker<LinksMakeActiveResult>> actComplete = null )
       {
       LinksMakeActiveParams spParams = new LinksMakeActiveParams
                                {
@@ -689,7 +664,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
                                                                                                               ImportSource         importSource,
                                                                                                               string               targetPath,
                                                                                                               bool                 useSourcePath,
-                                                                                                              Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportExtractDirectResult>> actComplete )
+                                                                                                              Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportExtractDirectResult>> actComplete = null )
       {
       ImportExtractDirectParams spParams = new ImportExtractDirectParams()
                                           {
@@ -711,7 +686,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
     public WelmeLio.Core.Architecture.Interface.ITracker<ImportUpdateResult> StartImportUpdate(   ReadOnlySet<LinkEx>   linksSelected, 
                                                                                                     string                strDestFolder,
                                                                                                     string                strDestTags,
-                                                                                                    Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportUpdateResult>> actComplete )
+                                                                                                    Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportUpdateResult>> actComplete = null )
       {
       ImportUpdateParams spParams = new ImportUpdateParams
                                {
@@ -730,7 +705,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       }
 
     public WelmeLio.Core.Architecture.Interface.ITracker<ImportTagsResult> StartImportTags( ReadOnlySet<Tag>   linksSelected, 
-                                                                                              Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportTagsResult>> actComplete )
+                                                                                              Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportTagsResult>> actComplete = null )
       {
       ImportTagsParams spParams = new ImportTagsParams
                                {
@@ -754,7 +729,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
                                                                           ExportFormat                       exportFormat,
                                                                           bool                               bIncludeFolderTree, 
                                                                           Exchange.Export.Helper.ExportOptions               exportOptions,
-                                                                          Action<WelmeLio.Core.Architecture.Interface.ITracker<ExportResult>> actComplete )
+                                                                          Action<WelmeLio.Core.Architecture.Interface.ITracker<ExportResult>> actComplete = null )
       {
       ExportParams spParams = new ExportParams
                                 {
@@ -780,7 +755,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
     public WelmeLio.Core.Architecture.Interface.ITracker<ImportDirectResult> StartImportDirect( string                 strTargetPath,
                                                                                                  Exchange.Model.LinkExCollection   linkExCollection,
                                                                                                  bool                   useSourcePath,
-                                                                                                 Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportDirectResult>> actComplete )
+                                                                                                 Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportDirectResult>> actComplete = null )
       {
       ImportDirectParams spParams = new ImportDirectParams
                                {
@@ -800,7 +775,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
     public WelmeLio.Core.Architecture.Interface.ITracker<ImportFileSystemResult> StartImportFileSystem( string                        strTargetPath,
                                                                                                           string                        strSource,
-                                                                                                          Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportFileSystemResult>> actComplete )
+                                                                                                          Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportFileSystemResult>> actComplete = null )
       {
       Navigation.LocationParser lp = new Navigation.LocationParser( strTargetPath );
       string strDestRoot   = lp.MakeFoldersLocation();      
@@ -824,7 +799,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
     public WelmeLio.Core.Architecture.Interface.ITracker<ImportXMLResult> StartImportXML( string                        strTargetPath,
                                                                                              string                        strSource,
-                                                                                             Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportXMLResult>> actComplete )
+                                                                                             Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportXMLResult>> actComplete = null )
       {
       ImportXMLParams spParams = new ImportXMLParams
                                {
@@ -842,7 +817,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
                                                                                               string                        strAnchorLocation,
                                                                                               string                        strSource,
                                                                                               Exchange.Constant.TextDisposition  textDisposition,
-                                                                                              Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportTextResult>> actComplete )
+                                                                                              Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportTextResult>> actComplete = null )
       {
       ImportTextParams spParams = new ImportTextParams
                                {
@@ -860,7 +835,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
     public WelmeLio.Core.Architecture.Interface.ITracker<ConstructBrowserLinksResult> StartConstructBrowserLinks( string                    sourceFolder,
                                                                                                                   string                    destTags,
-                                                                                                                  Action<WelmeLio.Core.Architecture.Interface.ITracker<ConstructBrowserLinksResult>> actComplete )
+                                                                                                                  Action<WelmeLio.Core.Architecture.Interface.ITracker<ConstructBrowserLinksResult>> actComplete = null )
       {
       ConstructBrowserLinksParams spParams = new ConstructBrowserLinksParams
                                           {
@@ -876,7 +851,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
 
     public WelmeLio.Core.Architecture.Interface.ITracker<ConstructLocationPushResult> StartConstructLocationPush( string                          pathConstruct,
                                                                                                                     string                    pathSource, bool move,
-                                                                                                                    Action<WelmeLio.Core.Architecture.Interface.ITracker<ConstructLocationPushResult>> actComplete )
+                                                                                                                    Action<WelmeLio.Core.Architecture.Interface.ITracker<ConstructLocationPushResult>> actComplete = null )
       {
       ConstructLocationPushParams spParams = new ConstructLocationPushParams
                                           {
@@ -895,7 +870,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
     public WelmeLio.Core.Architecture.Interface.ITracker<ConstructLinksPushResult> StartConstructLinksPush( string                          pathConstruct,
                                                                                                               string                          strSourcePath,
                                                                                                               IEnumerable<LinkURL>            linkUrls, bool bMove,
-                                                                                                              Action<WelmeLio.Core.Architecture.Interface.ITracker<ConstructLinksPushResult>> actComplete )
+                                                                                                              Action<WelmeLio.Core.Architecture.Interface.ITracker<ConstructLinksPushResult>> actComplete = null )
       {
       ConstructLinksPushParams spParams = new ConstructLinksPushParams
                                             {
@@ -916,7 +891,7 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
     public WelmeLio.Core.Architecture.Interface.ITracker<ConstructLinksPullResult> StartConstructLinksPull( string                          pathConstruct,
                                                                                                               string                          strDestPath,
                                                                                                               IEnumerable<LinkURL>            linkUrls, bool bMove,
-                                                                                                              Action<WelmeLio.Core.Architecture.Interface.ITracker<ConstructLinksPullResult>> actComplete )
+                                                                                                              Action<WelmeLio.Core.Architecture.Interface.ITracker<ConstructLinksPullResult>> actComplete = null )
       {
       ConstructLinksPullParams spParams = new ConstructLinksPullParams
                                             {

@@ -4,7 +4,6 @@ using WelmeLio.Core.Diagnostics.Logging;
 using VelriTro.Engine.Function.AutoFile.Rules.Constants;
 using VelriTro.Engine.Function.AutoFile.RuleProcessors;
 using VelriTro.Engine.Navigation;
-using VelriTro.Model.Data;
 using WelmeLio.Core.WEB.Markup.HTML.Extraction;
 using VelriTro.Storage.Contract.Model.Storage;
 

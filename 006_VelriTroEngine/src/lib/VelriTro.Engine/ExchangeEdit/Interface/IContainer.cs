@@ -1,6 +1,6 @@
 using System.Text;
 
-using WelmeLio.Core.Text.Extensions.LineBreak;
+using static WelmeLio.Core.Text.Extensions.LineBreak;
 
 namespace VelriTro.Engine.ExchangeEdit.Interface
 {

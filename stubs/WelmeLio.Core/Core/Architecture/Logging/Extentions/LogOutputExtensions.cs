@@ -16,6 +16,11 @@ namespace WelmeLio.Core.Architecture.Logging.Extentions
             output.Write(MessageType.Error, strMessage, strCategory, exception);
         }
 
+        public static void WriteError(this LogOutput output, string strMessage, string strCategory)
+        {
+            output.Write(MessageType.Error, strMessage, strCategory, null);
+        }
+
         public static void WriteWarning(this LogOutput output, string strMessage, string strCategory)
         {
             output.Write(MessageType.Warning, strMessage, strCategory, null);

@@ -2,6 +2,7 @@
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using WelmeLio.Core.Text.Serialisation.JSON.Output;
 
 namespace WelmeLio.Core.Text.Serialisation.JSON
 {
@@ -25,9 +26,35 @@ namespace WelmeLio.Core.Text.Serialisation.JSON
             return JsonSerializer.Deserialize<T>(strJson, _options);
         }
 
+        /// <summary>
+        /// Reads an object of type T (or of the type a "$type" member names, when it is a T). Properties are read the
+        /// way XmlSerializer sees them: get-only collections and objects are filled in place; [XmlIgnore] is left out.
+        /// </summary>
         public static T DecodeFrom<T>(TextReader reader)
         {
-            return Decode<T>(reader.ReadToEnd());
+            object value = JSONObjectCodec.Decode(reader, typeof(T));
+            return value == null ? default(T) : (T)value;
+        }
+
+        /// <summary>
+        /// Reads the object written by EncodeTo with extensions: the type its "$type" member names. Text without one
+        /// gives dictionaries, lists, strings, numbers and booleans.
+        /// </summary>
+        public static object DecodeFrom(TextReader reader)
+        {
+            return JSONObjectCodec.Decode(reader, typeof(object));
+        }
+
+        /// <summary>Writes the object with extensions ("$type"), so that DecodeFrom gives it back.</summary>
+        public static void EncodeTo(object value, TextWriter writer)
+        {
+            EncodeTo(value, writer, new OutputOptions());
+        }
+
+        /// <summary>Writes the object's public properties (see DecodeFrom&lt;T&gt;); options say whether "$type" extensions are written.</summary>
+        public static void EncodeTo(object value, TextWriter writer, OutputOptions options)
+        {
+            JSONObjectCodec.Encode(value, writer, options);
         }
     }
 }

@@ -1,6 +1,5 @@
 using VelriTro.Engine.Document;
 using VelriTro.Engine.Exchange.Model;
-using VelriTro.Engine.Exchange.Target;
 using VelriTro.Engine.Interfaces;
 using VelriTro.Storage.Contract.Common;
 using VelriTro.Storage.Contract.Interface.Storage;

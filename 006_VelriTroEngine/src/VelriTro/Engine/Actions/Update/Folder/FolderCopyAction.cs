@@ -5,7 +5,6 @@ using WelmeLio.Core.Architecture.AsyncWorker;
 using VelriTro.Storage.Contract.Interface.Storage.ListView;
 using WelmeLio.Core.Data.Model.Structure.Extras;
 using VelriTro.Storage.Contract.Model.Storage;
-using VelriTro.Storage.Contract.Persistence.Storage;
 using VelriTro.Storage.Contract.Interface.Storage;
 using VelriTro.Storage.Contract.Common;
 

@@ -10,7 +10,6 @@ using VelriTro.Storage.Contract.Common;
 using VelriTro.Storage.Contract.Interface.Storage;
 using VelriTro.Storage.Contract.Model.Parameter;
 using VelriTro.Storage.Contract.Model.Storage;
-using VelriTro.Storage.Contract.Model.Storage.Params;
 using VelriTro.Storage.Contract.Structure;
 
 namespace VelriTro.Engine.Actions.Update.Folder

@@ -1,6 +1,5 @@
 using System;
 using VelriTro.Engine.Navigation;
-using VelriTro.Model.Data;
 using VelriTro.Engine.Function.AutoFile.Interfaces;
 using VelriTro.Engine.Function.AutoFile.Rules.Shared;
 using VelriTro.Engine.Function.AutoFile.RuleProcessors.Shared;

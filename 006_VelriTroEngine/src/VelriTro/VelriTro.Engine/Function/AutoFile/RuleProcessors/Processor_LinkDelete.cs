@@ -1,4 +1,3 @@
-using VelriTro.Model.Data;
 using VelriTro.Engine.Navigation;
 using VelriTro.Storage.Contract.Interface.Common;
 using VelriTro.Engine.Function.AutoFile.Rules;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VelriTro.Model.Data;
 using VelriTro.Engine.Navigation;
 using VelriTro.Storage.Contract.Constant;
 using VelriTro.Engine.Function.AutoFile.Rules.Constants;

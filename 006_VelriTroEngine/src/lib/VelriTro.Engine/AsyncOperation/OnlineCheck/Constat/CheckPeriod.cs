@@ -3,6 +3,8 @@ namespace VelriTro.Engine.AsyncOperation.OnlineCheck.Constant
   public enum CheckPeriod
   {
     Always,
-    BetweenTimes
+    BetweenTimes,
+    None = Always,
+    Daily = BetweenTimes
   }
 }

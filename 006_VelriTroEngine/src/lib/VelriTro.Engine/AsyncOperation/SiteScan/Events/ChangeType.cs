@@ -3,6 +3,7 @@ namespace VelriTro.Engine.AsyncOperation.SiteScan.Events
   public enum ChangeType
   {
     Added,
-    Updated
+    Updated,
+    Modified = Updated
   }
 }

@@ -31,6 +31,7 @@ namespace VelriTro.Storage.Contract.Interface.Storage
         IAutoFilerStorage AutoFilerStorage { get; }
         ILocationActiveStorage LocationActiveStorage { get; }
         ILocationGroupStorage LocationGroupStorage { get; }
+        ILocationMetaStorage LocationMetaStorage { get; }
         ILinkStorage LinkEditStorage { get; }
         ILinkListTagStorage LinkListTagStorage { get; }
         ILinkListNoteStorage LinkListNoteStorage { get; }

@@ -1,7 +1,6 @@
 using WelmeLio.Core.WEB.Location;
 using System.IO;
 using System.Collections.Generic;
-using VelriTro.Engine.Exchange.Import.FileBroker;
 using VelriTro.Engine.Exchange.Import.Interfaces;
 using VelriTro.Engine.Exchange.Import.Source;
 using VelriTro.Engine.Exchange.Import.Parser;
