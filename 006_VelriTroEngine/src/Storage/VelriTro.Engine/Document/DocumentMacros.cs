@@ -3,6 +3,9 @@ using System.IO;
 
 using WelmeLio.Core.Data.FactorySqLite;
 using WelmeLio.Core.Data.Persistance.CRM.Interface;
+using WelmeLio.Core.Settings;
+
+using VelriTro.Engine.AsyncOperation.OnlineCheck.Constant;
 
 using VelriTro.Storage.Persistence.Macro;
 using VelriTro.Storage.Persistence.Storage;
@@ -76,6 +79,42 @@ namespace VelriTro.Engine.Document
 
                 throw;
             }
+        }
+
+        /// <summary>Gives a new document the user's default settings (link checking).</summary>
+        public static void InitialiseDefaultSettings(VelriTroDocument document, Setting defaults)
+        {
+            ApplySettings(document, defaults);
+        }
+
+        /// <summary>Stores the link-check settings found under the user's settings node in the document, and applies them.</summary>
+        public static void ApplySettings(VelriTroDocument document, Setting settings)
+        {
+            if (document == null || settings == null)
+            {
+                return;
+            }
+
+            void Copy<T>(string strName)
+            {
+                if (settings.GotoPath(strName) != null)
+                {
+                    document.UpdateSetting(strName, settings.GetValue(strName, default(T)));
+                }
+            }
+
+            Copy<bool>("LinkCheck/NewEnabled");
+            Copy<CheckPeriod>("LinkCheck/NewPeriod");
+            Copy<TimeSpan>("LinkCheck/NewStart");
+            Copy<TimeSpan>("LinkCheck/NewEnd");
+            Copy<bool>("LinkCheck/BackgroundEnabled");
+            Copy<int>("LinkCheck/BackgroundLapse");
+            Copy<CheckPeriod>("LinkCheck/BackgroundPeriod");
+            Copy<TimeSpan>("LinkCheck/BackgroundStart");
+            Copy<TimeSpan>("LinkCheck/BackgroundEnd");
+            Copy<bool>("LinkCheck/ImageDownload");
+
+            document.LoadSettings();
         }
     }
 }
