@@ -7,7 +7,15 @@ namespace VelriTro.Engine.Exchange
     XML,
     VelriTro,
     CSV,
-    Content
+    Content,
+    XmlCrossRef,
+    AnchorText,
+    Clipboard,
+    ExportChrome,
+    Xml = XML,
+    Csv = CSV,
+    Exchange = VelriTro,
+    Bookmark = HTMLNetScape
   }
 
   public enum ExportSource
@@ -17,13 +25,18 @@ namespace VelriTro.Engine.Exchange
     View,
     Folder,
     Tags,
-    Construct
+    Construct,
+    LandingZone,
+    Tag = Tags,
+    LinkerCollection = Document
   }
 
   public enum ExportTarget
   {
     Clipboard,
-    File
+    File,
+    // A null target path: the export goes to a text buffer that is put on the clipboard
+    Window = Clipboard
   }
 
   public enum ImportSource
@@ -38,7 +51,12 @@ namespace VelriTro.Engine.Exchange
     Chrome,
     Edge,
     Brave,
-    Vivaldi
+    Vivaldi,
+    ClipboardText,
+    FileText,
+    Favourites = Favorites,
+    Google = Chrome,
+    SingleFile = File
   }
 
   public enum PathType
@@ -47,6 +65,8 @@ namespace VelriTro.Engine.Exchange
     WEBPage,
     Directory,
     File,
-    FileExchange
+    FileExchange,
+    None = Unknown,
+    URL = WEBPage
   }
 }

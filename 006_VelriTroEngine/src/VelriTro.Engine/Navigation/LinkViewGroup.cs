@@ -8,5 +8,9 @@ public enum LinkViewGroup
 	None,
 	Status,
 	Rating,
-	Site
+	Site,
+	ByHost,
+	ByFolder,
+	Rate = Rating,
+	BySite = Site
 }

@@ -13,5 +13,10 @@ public enum LinkViewLayout
 	/// <summary>
 	/// Narrow Column headers with links under
 	/// </summary>
-	List_Expanded = 3
+	List_Expanded = 3,
+
+	/// <summary>
+	/// Plain list: the single-line layout
+	/// </summary>
+	List = List_SingleLine
 }

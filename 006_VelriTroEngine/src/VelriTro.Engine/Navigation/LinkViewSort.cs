@@ -9,5 +9,18 @@ public enum LinkViewSort
 	DateAdded,
 	DatePublished,
 	DateLastChecked,
-	DateLastClicked
+	DateLastClicked,
+	Title = Name,
+	ByRating = Rating,
+	ByUrl = Link,
+	Path = Link,
+	BySite = Site,
+	ByCreated = DateAdded,
+	Create = DateAdded,
+	ByPublished = DatePublished,
+	Publish = DatePublished,
+	ByLastCheck = DateLastChecked,
+	Checked = DateLastChecked,
+	ByLastClick = DateLastClicked,
+	Clicked = DateLastClicked
 }

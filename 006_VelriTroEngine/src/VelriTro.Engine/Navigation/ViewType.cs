@@ -7,5 +7,9 @@ public enum ViewType
 	Tags,
 	Group,
 	Open,
-	Construct
+	Construct,
+	Section,
+	FolderAll,
+	// The views of OpenType (LinkSourceViewModel, SourceToImageConverter)
+	View = Open
 }

@@ -5,6 +5,9 @@ namespace VelriTro.Engine.Exchange.Constant
     Unknown,
     Text,
     TextLine,
-    HTML
+    HTML,
+    InsertCursorEnd,
+    // A list of URLs, one a line
+    UrlList = TextLine
   }
 }

@@ -7,6 +7,17 @@ namespace WelmeLio.Core.Data.Model.Common
         NotSet,
         None,
         All,
-        Delta
+        Delta,
+        Complete,
+        // No view to read: the list is emptied (CenterLinkListModel)
+        Reset = NotSet,
+        NoChange = None,
+        Append = All,
+        Reload = All,
+        New = All,
+        LastMoment = All,
+        Update = Delta,
+        Incremental = Delta,
+        DeltaChange = Delta
     }
 }

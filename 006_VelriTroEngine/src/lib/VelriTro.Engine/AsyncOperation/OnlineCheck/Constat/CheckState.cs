@@ -6,6 +6,7 @@ namespace VelriTro.Engine.AsyncOperation.OnlineCheck.Constant
   public enum CheckState
   {
     Checking,
-    Checked
+    Checked,
+    Started = Checking
   }
 }

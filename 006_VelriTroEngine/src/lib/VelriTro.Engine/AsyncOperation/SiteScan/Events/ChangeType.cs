@@ -4,6 +4,8 @@ namespace VelriTro.Engine.AsyncOperation.SiteScan.Events
   {
     Added,
     Updated,
-    Modified = Updated
+    Modified = Updated,
+    // A page the scan found for the first time
+    ResultFound = Added
   }
 }

@@ -4,6 +4,12 @@ namespace VelriTro.Engine.Function.AutoFile.Constants
   {
     LinkDelete,
     LinkMove,
-    LinkTag
+    LinkTag,
+    Delete = LinkDelete,
+    Move = LinkMove,
+    Tag = LinkTag,
+    Folder = LinkMove,
+    // The link goes to no folder: the delete rule (cancel icon in RuleTypeToImageConverter)
+    None = LinkDelete
   }
 }
