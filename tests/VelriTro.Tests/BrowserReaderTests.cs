@@ -16,7 +16,7 @@ namespace VelriTro.Tests
     [Collection("Environment")]
     public class BrowserReaderTests
     {
-        private const string ChromeBookmarks = @"{
+        internal const string ChromeBookmarks = @"{
   ""checksum"": ""0f1e"", ""version"": 1, ""sync_metadata"": ""CgA="",
   ""roots"": {
     ""bookmark_bar"": { ""children"": [
@@ -102,7 +102,7 @@ namespace VelriTro.Tests
         }
     
         /// <summary>A places.sqlite as Firefox lays it out: roots, a folder, a tags root with a tag, two links and a description.</summary>
-        private static void WritePlaces(string path)
+        internal static void WritePlaces(string path)
         {
             using SqliteConnection connection = new SqliteConnection("Data Source=" + path + ";Pooling=False");
             connection.Open();

@@ -31,6 +31,7 @@ namespace VelriTro.Tests
             VelriTroDocument reopened = DocumentMacros.OpenDocument(path);
             LinkEdit link = reopened.VelriTroStorage.LinkEditStorage.OpenLink("https://example.com/article");
             Assert.NotNull(link);
+            Assert.Equal(new[] { "Reading" }, System.Linq.Enumerable.Select(reopened.VelriTroStorage.LinkFolderStorage.FetchFolders(link.Page.ID), f => f.Name));
             reopened.Close();
         }
 

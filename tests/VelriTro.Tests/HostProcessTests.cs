@@ -10,14 +10,14 @@ namespace VelriTro.Tests
 {
     public class HostProcessTests
     {
-        private static byte[] Frame(string json)
+        internal static byte[] Frame(string json)
         {
             byte[] body = Encoding.UTF8.GetBytes(json);
             return BitConverter.GetBytes(body.Length).Concat(body).ToArray();
         }
 
         /// <summary>Runs a copy of the built host in a folder of its own, feeds it stdin and returns its stdout.</summary>
-        private static (byte[] Output, int ExitCode) RunHost(string folder, byte[] input)
+        internal static (byte[] Output, int ExitCode) RunHost(string folder, byte[] input)
         {
             foreach (string file in Directory.EnumerateFiles(AppContext.BaseDirectory, "*.*")
                          .Where(f => Path.GetFileName(f).StartsWith("VelriTro.HostProcess.") || Path.GetFileName(f) == "WelmeLio.Core.dll"))

@@ -27,7 +27,7 @@ namespace VelriTro.Engine.Helper
                     else
                     {
                         System.ComponentModel.TypeConverter converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(T));
-                        result = converter.CanConvertFrom(typeof(string)) ? (T)converter.ConvertFrom(value) : objDefault;
+                        result = converter.CanConvertFrom(typeof(string)) ? (T)converter.ConvertFrom(null, CultureInfo.InvariantCulture, value) : objDefault;
                     }
                 }
                 catch

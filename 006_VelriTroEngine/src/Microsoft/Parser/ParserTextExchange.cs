@@ -73,7 +73,10 @@ namespace VelriTro.Engine.Exchange.Import.Parser
                                     case "Link":
                                         string strURL = xmlReader.GetAttribute("URL");
                                         linkEx = Target.AddLink(new Url(strURL, "http"));
-                                        linkEx.Name = xmlReader.GetAttribute("Name");
+                                        if (linkEx != null)
+                                        {
+                                            linkEx.Name = xmlReader.GetAttribute("Name");
+                                        }
                                         break;
 
                                     default:

@@ -30,8 +30,10 @@ namespace VelriTro.Engine.Exchange.Import.Parser
 
         public override void ParseText(IMonitor monitor, ISourceText srcSupplier, TextReader textReader)
         {
-            ParserText parserText = GetProcessor(srcSupplier.Name, textReader);
-            parserText?.ParseText(monitor, srcSupplier, textReader);
+            // The Netscape check reads the first line: parse the whole text, not what it left.
+            string text = textReader.ReadToEnd();
+            ParserText parserText = GetProcessor(srcSupplier.Name, new StringReader(text));
+            parserText?.ParseText(monitor, srcSupplier, new StringReader(text));
         }
 
         #endregion

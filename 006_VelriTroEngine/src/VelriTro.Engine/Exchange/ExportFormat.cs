@@ -8,14 +8,15 @@ namespace VelriTro.Engine.Exchange
     VelriTro,
     CSV,
     Content,
-    XmlCrossRef,
-    AnchorText,
     Clipboard,
     ExportChrome,
     Xml = XML,
     Csv = CSV,
     Exchange = VelriTro,
-    Bookmark = HTMLNetScape
+    Bookmark = HTMLNetScape,
+    // The export window's two other HTML-file formats: with the folder tree and tags (HTML), and bare (page content)
+    XmlCrossRef = HTML,
+    AnchorText = Content
   }
 
   public enum ExportSource

@@ -12,12 +12,14 @@ namespace VelriTro.Engine.Exchange.Import.Target
    {
       private readonly TreeNavigator<Guid, Folder> _treeNavigator;
       private Folder _folderTarget;
+      private readonly string _strRootPath;
 
       public DataTargetFolder(IVelriTroStorage docCurrent, string strRootPath)
          : base(docCurrent)
       {
          _treeNavigator = new TreeNavigator<Guid, Folder>(VelriTroStorage.FolderStorage, Folder.CreateHome(), CreateFolder, FolderHelper.CleanFolderPath);
          _treeNavigator.MoveTo(strRootPath);
+         _strRootPath = strRootPath;
 
          _folderTarget = _treeNavigator.Location;
       }
@@ -26,6 +28,7 @@ namespace VelriTro.Engine.Exchange.Import.Target
          : base(docCurrent)
       {
          _treeNavigator = treeNavigator.Clone();
+         _strRootPath = _treeNavigator.MakePath();
 
          _folderTarget = _treeNavigator.Location;
       }
@@ -37,7 +40,9 @@ namespace VelriTro.Engine.Exchange.Import.Target
 
       public override bool MoveTo(string strFolderPath)
       {
-         Folder folder = _treeNavigator.MoveTo(strFolderPath);
+         // From the target's root folder (the navigator's paths start at Home).
+         _treeNavigator.MoveTo(_strRootPath);
+         Folder folder = _treeNavigator.Enter(strFolderPath);
          
          if (!Equals(_folderTarget, folder))
          {

@@ -27,9 +27,18 @@ namespace WelmeLio.Core.ActionUndoStructure
 
         public int RedoCount => _undone.Count;
 
-        public bool CanUndo => _done.Count > 0;
+        public bool CanUndo() => _done.Count > 0;
 
-        public bool CanRedo => _undone.Count > 0;
+        public bool CanRedo() => _undone.Count > 0;
+
+        /// <summary>The change the next undo takes back (the last one done); null when there is none.</summary>
+        public IActionUndo Marker => Top;
+
+        /// <summary>Takes back the last change, through the broker so that what the undo changes is not recorded again.</summary>
+        public bool Undo() => _broker.Undo();
+
+        /// <summary>Makes the last undone change again, through the broker (see Undo).</summary>
+        public bool Redo() => _broker.Redo();
 
         public void Push(IActionUndo actionUndo)
         {
@@ -65,7 +74,7 @@ namespace WelmeLio.Core.ActionUndoStructure
             _broker.OnChanged();
         }
 
-        internal bool Undo()
+        internal bool UndoStep()
         {
             if (_done.Count == 0)
             {
@@ -79,7 +88,7 @@ namespace WelmeLio.Core.ActionUndoStructure
             return true;
         }
 
-        internal bool Redo()
+        internal bool RedoStep()
         {
             if (_undone.Count == 0)
             {
@@ -111,18 +120,18 @@ namespace WelmeLio.Core.ActionUndoStructure
         /// <summary>True while an undo or redo is being carried out.</summary>
         public bool UndoRedo { get; private set; }
 
-        public bool CanUndo => UndoStack.CanUndo;
+        public bool CanUndo => UndoStack.CanUndo();
 
-        public bool CanRedo => UndoStack.CanRedo;
+        public bool CanRedo => UndoStack.CanRedo();
 
         public bool Undo()
         {
-            return Run(UndoStack.Undo);
+            return Run(UndoStack.UndoStep);
         }
 
         public bool Redo()
         {
-            return Run(UndoStack.Redo);
+            return Run(UndoStack.RedoStep);
         }
 
         internal void OnChanged()

@@ -87,12 +87,12 @@ namespace VelriTro.Engine.Actions.Update.Automated
 
                 if (locationContext.UsedFolderCount > 0)
                 {
-                    linkerStorage.FolderStorage.UpdateFoldersModified(locationContext.FoldersUsed);
+                    linkerStorage.FolderStorage.UpdateFoldersModified(locationContext.FoldersUsed.Where(folder => folder != null));
                     elements |= DisplayElements.Folders;
                 }
                 if (locationContext.UsedTagCount > 0)
                 {
-                    linkerStorage.TagStorage.UpdateTagsModified(locationContext.TagsUsed);
+                    linkerStorage.TagStorage.UpdateTagsModified(locationContext.TagsUsed.Where(tag => tag != null));
                     elements |= DisplayElements.Tags;
                 }
 

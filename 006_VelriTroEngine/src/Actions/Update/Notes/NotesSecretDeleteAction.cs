@@ -27,11 +27,11 @@ namespace VelriTro.Engine.Actions.Update.Notes
 
 		public void Execute(Monitor<NotesSecretDeleteParams, NotesSecretDeleteResult> monitor)
 		{
+			monitor.Parameter.Exchange.Document.Secrets.Reset();
 			using (IVelriTroStorage VelriTroStorage = monitor.Parameter.Exchange.LinkStorageOpen())
 			{
 				using (VelriTroStorage.EnterLargeLinkUpdate())
 				{
-					monitor.Parameter.Exchange.Document.Secrets.Reset();
 					VelriTroStorage.LinkEditStorage.DeleteAllNotesSecret();
 
 					monitor.Result = new NotesSecretDeleteResult { Message = "Secret notes cleared" };

@@ -36,6 +36,10 @@ namespace VelriTro.Engine.Exchange.Common
                             AddItem(treeLinkEx.EnsurePath(strFolder), linkClone);
                         }
                     }
+                    else
+                    {
+                        AddItem(treeLinkEx, linkEx);
+                    }
                 }
                 else
                 {

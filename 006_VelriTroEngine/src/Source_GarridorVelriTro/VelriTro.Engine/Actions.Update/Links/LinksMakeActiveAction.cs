@@ -167,7 +167,7 @@ namespace VelriTro.Engine.Actions.Update.Links
             {
                 UrlPart part = fullPath.Parts[i];
                 string partNew = null;
-                if (!string.Equals(part.Value, "wwww", StringComparison.OrdinalIgnoreCase)
+                if (!string.Equals(part.Value, "www", StringComparison.OrdinalIgnoreCase)
                      && !string.Equals(part.Value, "-", StringComparison.OrdinalIgnoreCase))
                 {
                     switch (part.Type)

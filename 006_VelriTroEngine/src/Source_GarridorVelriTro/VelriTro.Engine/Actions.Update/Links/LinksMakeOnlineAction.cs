@@ -47,7 +47,7 @@ namespace VelriTro.Engine.Actions.Update.Links
             {
                 using (storage.EnterLargeLinkUpdate())
                 {
-                    var output = MoveLinkHelper.MoveLinks(monitor.Parameter.Links, (edit) => edit.SiteOnline.URL + edit.PageOnline.Path, monitor.Parameter.Move, storage.LinkEditStorage
+                    var output = MoveLinkHelper.MoveLinks(monitor.Parameter.Links, (edit) => string.IsNullOrEmpty(edit.SiteOnline?.URL) ? edit.FullPath : edit.SiteOnline.URL + edit.PageOnline.Path, monitor.Parameter.Move, storage.LinkEditStorage
                                                                                                                                                                 , storage.LinkFolderStorage, storage.LinkTagStorage).ToList();
                     storage.LinkEditStorage.AddLog(monitor.Parameter.Links, LinkLogType.IsUpdated, "Changed to online location.");
                     monitor.Result = new LinksMakeOnlineResult()

@@ -181,6 +181,9 @@ namespace VelriTro.Engine.Actions.Exchange.Export
                 case ExportSource.Construct:
                     public_ = ExchangeProcessor.ResolveDataSource(linkerStorage, "{CON}");
                     break;
+                case ExportSource.LandingZone:
+                    public_ = ExchangeProcessor.ResolveDataSource(exportParams.Exchange.LandingZoneStorageOpen(), "{CON}");
+                    break;
                 case ExportSource.Folder:
                 case ExportSource.Tags:
                     public_ = ExchangeProcessor.ResolveDataSource(linkerStorage, exportParams.SourcePath);

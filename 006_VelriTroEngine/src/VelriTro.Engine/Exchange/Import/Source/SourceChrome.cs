@@ -62,6 +62,11 @@ namespace VelriTro.Engine.Exchange.Import.Source
 
 		protected internal virtual void IterateHolder(IMonitor monitor, string strPath, BookmarkHolder bookmarkHolder)
 		{
+			if (bookmarkHolder == null)
+			{
+				return;
+			}
+
 			foreach (Bookmark bookmark in bookmarkHolder.children)
 			{
 				if (!string.IsNullOrEmpty(bookmark.url) && bookmark.type != "folder" && URLHelper.IsValidURL(bookmark.url))

@@ -20,20 +20,12 @@ namespace VelriTro.Engine.Function.AutoFile.Rules.UndoAction
 
         public void Undo()
             {
-            int intIndexFromOld = _intIndexFrom;
-
-            _ruleContainer.MoveItem(_intIndexFrom, _intOffset);
-            _intOffset = _intIndexFrom - intIndexFromOld;              // Adjust the offset for a reverse move
-            _intIndexFrom = intIndexFromOld;                           // and redefine for original start position
+            _ruleContainer.MoveItem(_intIndexFrom + _intOffset, -_intOffset);    // Reverse move: from where the item went back to its start
             }
 
         public void Redo()
             {
-            int intIndexFromOld = _intIndexFrom;
-
             _ruleContainer.MoveItem(_intIndexFrom, _intOffset);
-            _intOffset = _intIndexFrom - intIndexFromOld;              // Adjust the offset for a reverse move
-            _intIndexFrom = intIndexFromOld;                           // and redefine for start position
             }
         }
     }
