@@ -3,7 +3,6 @@ using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Text.Cleaner;
 using WelmeLio.Core.Text.Extensions;
 using WelmeLio.Core.WEB.Markup.HTML.Extraction;
-using WelmeLio.Core.WEB.Markup.HTML.Model;
 using WelmeLio.Core.WEB.Markup.HTML.Parsing;
 using WelmeLio.Core.WEB.RSS.Model;
 using System;

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using WelmeLio.Core.Collections.IDCollection;
-using WelmeLio.Core.WEB.HTTP.Engine.XMLEngine;
 using WelmeLio.Core.WEB.Markup.HTML.Elements;
 using WelmeLio.Core.WEB.Markup.HTML.Formatting;
 using WelmeLio.Core.WEB.Markup.HTML.Interface;

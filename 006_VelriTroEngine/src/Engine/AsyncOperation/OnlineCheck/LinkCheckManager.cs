@@ -8,7 +8,6 @@ using WelmeLio.Core.WEB.Interface;
 using WelmeLio.Core.WEBEngine.Helper;
 using WelmeLio.Core.WEBEngine.Interfaces;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch;
-using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Extensions;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Interface;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Detect;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Fetch;

@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using WelmeLio.Core.Collections.Interfaces;
-using WelmeLio.Core.Data.Model.Interfaces;
-using WelmeLio.Core.Data.Model.Rationale;
 using WelmeLio.Core.Data.Model.Interfaces.StorageList;
 
 namespace WelmeLio.Core.Data.Model.StoreCache
@@ -12,7 +10,7 @@ namespace WelmeLio.Core.Data.Model.StoreCache
     /// A stored named list read through a cache: items found by key or by name are kept, so repeated look-ups go to
     /// storage once. Changes go to storage and to the cache.
     /// </summary>
-    public class ListStorageNamedCache<TKey, T> : IListStorageNamed<TKey, T>, IStorageCache
+    public class ListStorageNamedCache<TKey, T> : IListStorageNamed<TKey, T>
         where T : class, IListItem<TKey>, INamedItem
     {
         private readonly IListStorageNamed<TKey, T> _storage;
@@ -23,20 +21,6 @@ namespace WelmeLio.Core.Data.Model.StoreCache
         public ListStorageNamedCache(IListStorageNamed<TKey, T> storage)
         {
             _storage = storage ?? throw new ArgumentNullException(nameof(storage));
-        }
-
-        public IListStorageNamed<TKey, T> Storage => _storage;
-
-        public CacheCounters Counters { get; } = new CacheCounters();
-
-        /// <summary>Forgets every cached item.</summary>
-        public void ClearCache()
-        {
-            lock (_lock)
-            {
-                _byID.Clear();
-                _byName.Clear();
-            }
         }
 
         public IDisposable EnterLargeUpdate()
@@ -61,12 +45,10 @@ namespace WelmeLio.Core.Data.Model.StoreCache
             {
                 if (id != null && _byID.TryGetValue(id, out T cached))
                 {
-                    Counters.Hit();
                     return cached;
                 }
             }
 
-            Counters.Miss();
             return Remember(_storage.GetItem(id));
         }
 
@@ -76,12 +58,10 @@ namespace WelmeLio.Core.Data.Model.StoreCache
             {
                 if (strName != null && _byName.TryGetValue(strName, out T cached))
                 {
-                    Counters.Hit();
                     return cached;
                 }
             }
 
-            Counters.Miss();
             return Remember(_storage.FindItem(strName));
         }
 

@@ -2,8 +2,6 @@
 using System;
 using System.Collections.Generic;
 using WelmeLio.Core.Collections.Interfaces;
-using WelmeLio.Core.Data.Model.Interfaces;
-using WelmeLio.Core.Data.Model.Rationale;
 using WelmeLio.Core.Data.Model.Interfaces.StorageTree;
 
 namespace WelmeLio.Core.Data.Model.StoreCache
@@ -12,7 +10,7 @@ namespace WelmeLio.Core.Data.Model.StoreCache
     /// A stored tree read through a cache: items found by key or by (parent, name) are kept, so that repeated
     /// look-ups (a bulk import walking the same folders) go to storage once. Changes go to storage and to the cache.
     /// </summary>
-    public class TreeStorageCache<TKey, T> : ITreeStorage<TKey, T>, IStorageCache
+    public class TreeStorageCache<TKey, T> : ITreeStorage<TKey, T>
         where T : class, ITreeItem<TKey>, INamedItem
     {
         private readonly ITreeStorage<TKey, T> _storage;
@@ -25,19 +23,6 @@ namespace WelmeLio.Core.Data.Model.StoreCache
             _storage = storage ?? throw new ArgumentNullException(nameof(storage));
         }
 
-        public ITreeStorage<TKey, T> Storage => _storage;
-
-        public CacheCounters Counters { get; } = new CacheCounters();
-
-        /// <summary>Forgets every cached item.</summary>
-        public void ClearCache()
-        {
-            lock (_lock)
-            {
-                _byID.Clear();
-                _byName.Clear();
-            }
-        }
 
         public IDisposable EnterLargeUpdate()
         {
@@ -61,12 +46,10 @@ namespace WelmeLio.Core.Data.Model.StoreCache
             {
                 if (itemID != null && _byID.TryGetValue(itemID, out T cached))
                 {
-                    Counters.Hit();
                     return cached;
                 }
             }
 
-            Counters.Miss();
             return Remember(_storage.GetItem(itemID));
         }
 
@@ -82,12 +65,10 @@ namespace WelmeLio.Core.Data.Model.StoreCache
             {
                 if (strChildName != null && _byName.TryGetValue((parentID, strChildName), out T cached))
                 {
-                    Counters.Hit();
                     return cached;
                 }
             }
 
-            Counters.Miss();
             return Remember(_storage.GetChild(parentID, strChildName));
         }
 

@@ -6,7 +6,6 @@ using System.Text;
 using WelmeLio.Core.IO.Helper;
 using WelmeLio.Core.Text.TextFile;
 using WelmeLio.Core.WEB.Common.MIMETypes;
-using WelmeLio.Core.WEB.Shared;
 
 using VelriTro.Engine.ExchangeEdit.Adapter;
 using VelriTro.Engine.ExchangeEdit.Interface;

@@ -7,7 +7,6 @@ using WelmeLio.Core.IO.Helper;
 using WelmeLio.Core.Text.TextFile;
 using WelmeLio.Core.WEB;
 using WelmeLio.Core.WEB.Common.MIMETypes;
-using WelmeLio.Core.WEB.Shared;
 using VelriTro.Engine.ExchangeEdit.Interface;
 using VelriTro.Engine.ExchangeEdit.Helper;
 
