@@ -10,65 +10,30 @@ namespace WelmeLio.Core.Data.Model.StoreCache
     /// A stored named list read through a cache: items found by key or by name are kept, so repeated look-ups go to
     /// storage once. Changes go to storage and to the cache.
     /// </summary>
-    public class ListStorageNamedCache<TKey, T> : IListStorageNamed<TKey, T>
+    public class ListStorageNamedCache<TKey, T> : ItemCache<TKey, T, string>, IListStorageNamed<TKey, T>
         where T : class, IListItem<TKey>, INamedItem
     {
         private readonly IListStorageNamed<TKey, T> _storage;
-        private readonly object _lock = new object();
-        private readonly Dictionary<TKey, T> _byID = new Dictionary<TKey, T>();
-        private readonly Dictionary<string, T> _byName = new Dictionary<string, T>(StringComparer.Ordinal);
 
         public ListStorageNamedCache(IListStorageNamed<TKey, T> storage)
+            : base(StringComparer.Ordinal)
         {
             _storage = storage ?? throw new ArgumentNullException(nameof(storage));
         }
 
-        public IDisposable EnterLargeUpdate()
-        {
-            return _storage.EnterLargeUpdate();
-        }
+        protected override TKey KeyOf(T item) => item.ID;
 
-        public IEnumerable<T> FetchAll()
-        {
-            List<T> items = new List<T>(_storage.FetchAll());
-            foreach (T item in items)
-            {
-                Remember(item);
-            }
+        protected override string NameOf(T item) => item.Name;
 
-            return items;
-        }
+        public IDisposable EnterLargeUpdate() => _storage.EnterLargeUpdate();
 
-        public T GetItem(TKey id)
-        {
-            lock (_lock)
-            {
-                if (id != null && _byID.TryGetValue(id, out T cached))
-                {
-                    return cached;
-                }
-            }
+        public IEnumerable<T> FetchAll() => RememberAll(_storage.FetchAll());
 
-            return Remember(_storage.GetItem(id));
-        }
+        public T GetItem(TKey id) => Cached(id, () => _storage.GetItem(id));
 
-        public T FindItem(string strName)
-        {
-            lock (_lock)
-            {
-                if (strName != null && _byName.TryGetValue(strName, out T cached))
-                {
-                    return cached;
-                }
-            }
+        public T FindItem(string strName) => CachedByName(strName, () => _storage.FindItem(strName));
 
-            return Remember(_storage.FindItem(strName));
-        }
-
-        public T AddItem(T item)
-        {
-            return Remember(_storage.AddItem(item));
-        }
+        public T AddItem(T item) => Remember(_storage.AddItem(item));
 
         public T UpdateItem(T item)
         {
@@ -80,58 +45,6 @@ namespace WelmeLio.Core.Data.Model.StoreCache
         {
             _storage.DeleteItem(item);
             Forget(item);
-        }
-
-        private T Remember(T item)
-        {
-            if (item == null)
-            {
-                return null;
-            }
-
-            lock (_lock)
-            {
-                if (_byID.TryGetValue(item.ID, out T previous) && previous.Name != null)
-                {
-                    _byName.Remove(previous.Name);
-                }
-
-                _byID[item.ID] = item;
-                if (item.Name != null)
-                {
-                    _byName[item.Name] = item;
-                }
-            }
-
-            return item;
-        }
-
-        private void Forget(T item)
-        {
-            if (item == null)
-            {
-                return;
-            }
-
-            lock (_lock)
-            {
-                _byID.Remove(item.ID);
-
-                // The cached instance may have been renamed by the caller: drop every name that leads to this key.
-                List<string> names = new List<string>();
-                foreach (KeyValuePair<string, T> entry in _byName)
-                {
-                    if (EqualityComparer<TKey>.Default.Equals(entry.Value.ID, item.ID))
-                    {
-                        names.Add(entry.Key);
-                    }
-                }
-
-                foreach (string name in names)
-                {
-                    _byName.Remove(name);
-                }
-            }
         }
     }
 }
