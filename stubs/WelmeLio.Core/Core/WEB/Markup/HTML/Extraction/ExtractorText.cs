@@ -42,7 +42,12 @@ namespace WelmeLio.Core.WEB.Markup.HTML.Extraction
         /// <summary>Decoded text with whitespace runs made one space (not trimmed).</summary>
         public static string Collapse(HTMLTextDecoder textDecoder, string strContent)
         {
-            string strText = textDecoder.Decode(strContent) ?? string.Empty;
+            return CollapseSpaces(textDecoder.Decode(strContent) ?? string.Empty);
+        }
+
+        /// <summary>Whitespace runs made one space (not trimmed).</summary>
+        public static string CollapseSpaces(string strText)
+        {
             StringBuilder sbOut = new StringBuilder(strText.Length);
             bool bSpace = false;
             foreach (char chValue in strText)

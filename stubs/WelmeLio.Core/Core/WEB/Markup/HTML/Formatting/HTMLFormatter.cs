@@ -82,7 +82,7 @@ namespace WelmeLio.Core.WEB.Markup.HTML.Formatting
                 return;
             }
 
-            string strCollapsed = Collapse(strText);
+            string strCollapsed = Extraction.ExtractorRules.CollapseSpaces(strText);
             if (strCollapsed.Trim().Length == 0)
             {
                 if (!_bLineStart && strCollapsed.Length > 0) Writer.Write(' ');
@@ -181,24 +181,6 @@ namespace WelmeLio.Core.WEB.Markup.HTML.Formatting
         {
             for (int ii = 0; ii < _listOpen.Count; ii++) Writer.Write(Indent);
             _bLineStart = false;
-        }
-
-        private static string Collapse(string strText)
-        {
-            System.Text.StringBuilder sbOut = new System.Text.StringBuilder(strText.Length);
-            bool bSpace = false;
-            foreach (char chValue in strText)
-            {
-                if (char.IsWhiteSpace(chValue))
-                {
-                    if (!bSpace) sbOut.Append(' ');
-                    bSpace = true;
-                    continue;
-                }
-                bSpace = false;
-                sbOut.Append(chValue);
-            }
-            return sbOut.ToString();
         }
 
         private sealed class OpenBlock
