@@ -285,6 +285,8 @@ namespace VelriTro.Tests
                 return link;
             }
             LinkEdit alpha = Add("https://a.example.com/", "Alpha", reading);
+            alpha.Page.Description = "About alpha";
+            storage.LinkEditStorage.SaveLink(alpha);
             storage.LinkTagStorage.UpdateTags(alpha.Page.ID, new[] { storage.TagStorage.FindItem("news").ID }, true);
             LinkEdit beta = Add("https://b.example.com/", "Beta", deep);
             Add("https://c.example.com/", "Gamma", Folder.CreateHome());
@@ -322,6 +324,7 @@ namespace VelriTro.Tests
             Assert.Equal(new[] { "Reading/Deep" }, FolderPaths(copy, "https://b.example.com/"));
             Assert.Empty(FolderPaths(copy, "https://c.example.com/"));
             Assert.Equal(new[] { "Alpha", "Beta", "Gamma" }, preview.Select(l => l.Name).OrderBy(n => n));
+            Assert.Equal("About alpha", preview.Single(l => l.Name == "Alpha").MetaData.GetValue<string>(MetaID.PageDescription, string.Empty));
             copy.Close();
             document.Close();
         }

@@ -112,6 +112,29 @@ namespace VelriTro.Tests
             document.Close();
         }
 
+        [Fact]
+        public void LinkCheck_AnUnreachableHostDoesNotStopTheChecksThatFollow()
+        {
+            VelriTroDocument document = NewDocument(_site.Url("page.html"));
+            LinkURL page = CheckLinks(document, _site.Url("page.html")).Single();
+            var storage = document.VelriTroStorage.LinkEditStorage;
+            DateTime? lastCheck = storage.OpenLink(page).PageOnline.DateLastCheck;
+
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string refused = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/page.html";
+            probe.Stop();
+            var manager = new VelriTro.Engine.AsyncOperation.OnlineAquisition.AquisitionManager();
+            ITracker tracker = manager.FetchAnalysis(refused, null);
+            Assert.True(tracker.Wait(15000));
+            Assert.False(tracker.IsSucessful());
+            manager.Dispose();
+
+            document.LinkCheckManager.CheckPages(new List<LinkURL> { page }, true, true);
+            WaitFor(() => storage.OpenLink(page) is var l && l.PageOnline.DateLastCheck != lastCheck ? l : null);
+            document.Close();
+        }
+
         // ==================== Job 28: feed folders ==================== //
 
         [Fact]

@@ -106,7 +106,7 @@ namespace VelriTro.Engine.Exchange.Import.Common
             switch (_lastOpenTagId)
             {
                 case TagID.DD:
-                    string strContent = _textDecoder.Decode(elementText.Content);
+                    string strContent = LinkExHelper.CleanName(_textDecoder.Decode(elementText.Content), 1024);
                     if (!string.IsNullOrEmpty(strContent))
                     {
                         _linkExCurrent?.MetaData.SetValue(MetaID.PageDescription, strContent);

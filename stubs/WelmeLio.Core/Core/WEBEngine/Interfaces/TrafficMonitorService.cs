@@ -6,8 +6,8 @@ using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Shared;
 namespace WelmeLio.Core.WEB.Interface
 {
     /// <summary>
-    /// The program's traffic monitor: a fetch that reached a server means online; one that could not connect
-    /// means offline. Registered as a service by the program that starts.
+    /// The program's traffic monitor: a fetch that got an answer means online; one that could not connect
+    /// means offline only when the network itself is down. Registered as a service by the program that starts.
     /// </summary>
     public class TrafficMonitorService : ITrafficMonitorService
     {
@@ -22,9 +22,7 @@ namespace WelmeLio.Core.WEB.Interface
             switch (responseStatus)
             {
                 case ResponseStatus.ConnectionFailure:
-                    return SetStatus(InternetStatus.Offline);
-                case ResponseStatus.None:
-                case ResponseStatus.Incomplete:
+                    return SetStatus(NetworkInterface.GetIsNetworkAvailable() ? InternetStatus.Online : InternetStatus.Offline);
                 case ResponseStatus.ClientTimedOut:
                     return false;
                 default:
