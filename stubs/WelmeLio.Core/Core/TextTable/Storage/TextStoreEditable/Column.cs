@@ -1,5 +1,6 @@
 // Replacement of the maker's WelmeLio framework (not served): written from the project's callers.
 using WelmeLio.Core.TextTable.Storage.Shared.Interface;
+using WelmeLio.Core.TextTable.Storage.TextStoreEditable.Constant;
 
 namespace WelmeLio.Core.TextTable.Storage.TextStoreEditable
 {
@@ -15,6 +16,11 @@ namespace WelmeLio.Core.TextTable.Storage.TextStoreEditable
         public string Name { get; }
 
         public int Ordinal { get; }
+
+        /// <summary>The column's number, counting from 1.</summary>
+        public int ID => Ordinal + 1;
+
+        public TextType ColumnType { get; set; }
 
         public override string ToString() => Name;
     }

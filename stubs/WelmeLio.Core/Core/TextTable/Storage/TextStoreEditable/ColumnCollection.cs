@@ -23,6 +23,14 @@ namespace WelmeLio.Core.TextTable.Storage.TextStoreEditable
             return column;
         }
 
+        public void AddRange(IEnumerable<string> names)
+        {
+            foreach (string strName in names)
+            {
+                Add(strName);
+            }
+        }
+
         public IEnumerator<Column> GetEnumerator() => _listColumns.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -14,6 +14,9 @@ namespace WelmeLio.Core.TextTable.Storage.TextStoreEditable
             _listCells = new List<string>(iCapacity);
         }
 
+        /// <summary>The row's number in its table, counting from 1.</summary>
+        public int ID { get; internal set; }
+
         public string this[IColumnEx column]
         {
             get => column.Ordinal >= 0 && column.Ordinal < _listCells.Count ? _listCells[column.Ordinal] : null;

@@ -6,6 +6,8 @@ namespace WelmeLio.Core.TextTable.Storage.TextStoreEditable
     /// <summary>Rows of text cells under a set of columns, held in memory.</summary>
     public class Table
     {
+        private int _iLastRowID;
+
         public Table(ColumnCollection columns)
         {
             Columns = columns ?? new ColumnCollection();
@@ -19,7 +21,7 @@ namespace WelmeLio.Core.TextTable.Storage.TextStoreEditable
         /// <summary>A new empty row for the table's columns (not yet added to Rows).</summary>
         public Row CreateRow()
         {
-            return new Row(Columns.Count);
+            return new Row(Columns.Count) { ID = ++_iLastRowID };
         }
     }
 }

@@ -4,10 +4,7 @@ using System.Collections.Generic;
 namespace WelmeLio.Core.TextTable.Storage.TextStoreEditable.Interfaces
 {
     /// <summary>The columns of a table, by position.</summary>
-    public interface IColumnCollection : IEnumerable<Column>
+    public interface IColumnCollection : IReadOnlyList<Column>
     {
-        int Count { get; }
-
-        Column this[int iIndex] { get; }
     }
 }
