@@ -4,7 +4,9 @@ using System.Collections.Generic;
 using System.Threading;
 using WelmeLio.Core.Architecture.AsyncWorker;
 using WelmeLio.Core.Architecture.Components.Interfaces;
+using WelmeLio.Core.Architecture.Events;
 using WelmeLio.Core.Architecture.Interface;
+using WelmeLio.Core.Architecture.Logging;
 using WelmeLio.Core.Architecture.Queue;
 using WelmeLio.Core.Architecture.Task;
 using WelmeLio.Core.Architecture.Threading.Executor.Proxy;
@@ -33,6 +35,12 @@ namespace WelmeLio.Core.Architecture
         {
             _threads = new WorkerThreads(intThreads, priority, strName, WorkLoop);
         }
+
+        /// <summary>A worker thread takes up a task (raised on that thread).</summary>
+        public event Action<Background, TaskEventEventArgs> TaskStarting;
+
+        /// <summary>A task has completed, run or not, after its completion callback (raised on the thread that completed it).</summary>
+        public event Action<Background, TaskEventEventArgs> TaskComplete;
 
         /// <summary>The shared processor for short tasks that belong to no document.</summary>
         public static Background Messenger => s_messenger.Value;
@@ -67,6 +75,7 @@ namespace WelmeLio.Core.Architecture
                 }
 
                 onComplete?.Invoke(t);
+                TaskComplete?.Invoke(this, new TaskEventEventArgs(t));
             });
 
             lock (_lock)
@@ -113,6 +122,18 @@ namespace WelmeLio.Core.Architecture
         {
             while (_queue.TryDequeue(out ITaskWork item))
             {
+                if (item is ITracker tracker && !tracker.IsCompleted())
+                {
+                    try
+                    {
+                        TaskStarting?.Invoke(this, new TaskEventEventArgs(tracker));
+                    }
+                    catch (Exception ex)
+                    {
+                        AppLog.Output.WriteError("Task start handler failed: " + ex.Message, ex);
+                    }
+                }
+
                 item.Run();
             }
         }

@@ -12,6 +12,9 @@ namespace WelmeLio.Core.Settings
 
         public object Value { get; set; }
 
+        /// <summary>The named children, in no set order.</summary>
+        public IReadOnlyDictionary<string, Setting> Children => _children;
+
         /// <summary>The node at the path, created with the nodes before it where missing.</summary>
         public Setting AddPath(string strPath)
         {

@@ -35,12 +35,11 @@ namespace WelmeLio.Core.Architecture.AsyncWorker
             get { lock (_lock) { return _status; } }
         }
 
-        public bool IsCompleted
+        public bool IsCompleted()
         {
-            get
+            lock (_lock)
             {
-                Status status = Status;
-                return status == Status.Completed || status == Status.Cancelled || status == Status.Error;
+                return IsCompletedLocked();
             }
         }
 

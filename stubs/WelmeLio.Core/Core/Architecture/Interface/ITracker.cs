@@ -10,7 +10,7 @@ namespace WelmeLio.Core.Architecture.Interface
         Status Status { get; }
 
         /// <summary>True once the task has finished, whether it succeeded, failed or was cancelled.</summary>
-        bool IsCompleted { get; }
+        bool IsCompleted();
 
         /// <summary>What the task produced (null until it has succeeded).</summary>
         object Result { get; }

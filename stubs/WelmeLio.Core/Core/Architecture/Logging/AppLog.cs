@@ -28,6 +28,11 @@ namespace WelmeLio.Core.Architecture.Logging
                 sink.Write(messageType, strMessage, strCategory, exception);
             }
         }
+
+        public void WriteError(string strMessage, Exception exception)
+        {
+            Write(MessageType.Error, strMessage, null, exception);
+        }
     }
 
     public class LogSinkCollection

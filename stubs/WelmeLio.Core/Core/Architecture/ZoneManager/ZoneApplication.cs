@@ -4,9 +4,13 @@ using System.Collections.Generic;
 
 namespace WelmeLio.Core.Architecture.ZoneManager
 {
-    /// <summary>The running application: its service registry, usable without a boot call.</summary>
-    public class ZoneApplication
+    /// <summary>The running application: the outermost zone, holding the service registry; usable without a boot call.</summary>
+    public class ZoneApplication : ZoneBase
     {
+        private ZoneApplication() : base(null)
+        {
+        }
+
         public static ZoneApplication Current { get; } = new ZoneApplication();
 
         public ServiceRegistry Services { get; } = new ServiceRegistry();
@@ -47,6 +51,20 @@ namespace WelmeLio.Core.Architecture.ZoneManager
                 if (!_services.TryGetValue(typeof(T), out Lazy<object> service))
                 {
                     throw new InvalidOperationException("Service '" + typeof(T).Name + "' is not registered.");
+                }
+
+                return (T)service.Value;
+            }
+        }
+
+        /// <summary>The service registered as T, or default when there is none.</summary>
+        public T TryLocate<T>()
+        {
+            lock (_services)
+            {
+                if (!_services.TryGetValue(typeof(T), out Lazy<object> service))
+                {
+                    return default;
                 }
 
                 return (T)service.Value;

@@ -6,11 +6,6 @@ namespace WelmeLio.Core.Architecture.Logging.Extentions
 {
     public static class LogOutputExtensions
     {
-        public static void WriteError(this LogOutput output, string strMessage, Exception exception)
-        {
-            output.Write(MessageType.Error, strMessage, null, exception);
-        }
-
         public static void WriteError(this LogOutput output, string strMessage, string strCategory, Exception exception)
         {
             output.Write(MessageType.Error, strMessage, strCategory, exception);

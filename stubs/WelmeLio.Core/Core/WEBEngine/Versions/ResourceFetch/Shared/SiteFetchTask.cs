@@ -55,13 +55,10 @@ namespace WelmeLio.Core.WEBEngine.Versions.ResourceFetch.Shared
             get { lock (_lock) { return _status; } }
         }
 
-        public bool IsCompleted
+        public bool IsCompleted()
         {
-            get
-            {
-                Status status = Status;
-                return status == Status.Completed || status == Status.Cancelled || status == Status.Error;
-            }
+            Status status = Status;
+            return status == Status.Completed || status == Status.Cancelled || status == Status.Error;
         }
 
         /// <summary>The fetch error (of a <see cref="ResultError"/>) or the exception that broke the task.</summary>
@@ -75,7 +72,7 @@ namespace WelmeLio.Core.WEBEngine.Versions.ResourceFetch.Shared
             get { lock (_lock) { return _dtLastChange; } }
         }
 
-        public int TaskPosition => IsCompleted ? 1 : 0;
+        public int TaskPosition => IsCompleted() ? 1 : 0;
 
         public int TaskSize => 1;
 
