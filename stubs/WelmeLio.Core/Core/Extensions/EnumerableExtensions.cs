@@ -1,12 +1,18 @@
 // Replacement of the maker's WelmeLio framework (not served): written from the project's callers.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace WelmeLio.Core.Extensions
 {
     /// <summary>Helpers over sequences.</summary>
     public static class EnumerableExtensions
     {
+        public static bool IsNullOrEmpty<T>(this IEnumerable<T> items)
+        {
+            return items == null || !items.Any();
+        }
+
         /// <summary>
         /// A dictionary of the items by key; when a key comes again, merge(later item, kept item) folds the later
         /// item into the one kept (the first seen).

@@ -12,6 +12,12 @@ namespace WelmeLio.Core.Settings
 
         public object Value { get; set; }
 
+        /// <summary>Sets the value at the path, creating the path.</summary>
+        public object this[string strPath]
+        {
+            set => AddPath(strPath).Value = value;
+        }
+
         /// <summary>The node at the path, created with the nodes before it where missing.</summary>
         public Setting AddPath(string strPath)
         {
@@ -42,10 +48,26 @@ namespace WelmeLio.Core.Settings
             return node;
         }
 
+        /// <summary>The value at the path as T, or default(T) where there is none.</summary>
+        public T GetValue<T>(string strPath)
+        {
+            return GetValue(strPath, default(T));
+        }
+
         /// <summary>The value at the path as T (text is converted), or the default where there is none.</summary>
         public T GetValue<T>(string strPath, T tDefault)
         {
-            object value = GotoPath(strPath)?.Value;
+            return ConvertValue(GotoPath(strPath)?.Value, tDefault);
+        }
+
+        /// <summary>This node's own value as T, or the default where it has none.</summary>
+        public T GetValue<T>(T tDefault)
+        {
+            return ConvertValue(Value, tDefault);
+        }
+
+        private static T ConvertValue<T>(object value, T tDefault)
+        {
             if (value is T typed)
             {
                 return typed;

@@ -35,6 +35,18 @@ namespace WelmeLio.Core.IO.Extentions
             return sbClean.ToString().TrimEnd('.', ' ');
         }
 
+        /// <summary>The path of the file name in the folder; when taken, "name (2).ext", "name (3).ext" ... the first free one.</summary>
+        public static string GetNextAvailableFileName(this string strDirectory, string strFileName)
+        {
+            string strPath = Path.Combine(strDirectory, strFileName);
+            for (int i = 2; File.Exists(strPath) || Directory.Exists(strPath); i++)
+            {
+                strPath = Path.Combine(strDirectory, $"{Path.GetFileNameWithoutExtension(strFileName)} ({i}){Path.GetExtension(strFileName)}");
+            }
+
+            return strPath;
+        }
+
         private static char[] BuildInvalidChars()
         {
             StringBuilder sbChars = new StringBuilder("\\/:*?\"<>|");

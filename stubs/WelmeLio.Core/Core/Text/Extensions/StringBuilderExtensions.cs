@@ -12,6 +12,17 @@ namespace WelmeLio.Core.Text.Extensions
             return sb.Length > 0 && funcMatch(sb[sb.Length - 1]);
         }
 
+        /// <summary>Appends the value on a line of its own: a line break goes first when the builder holds text already.</summary>
+        public static StringBuilder AppendNewLine<T>(this StringBuilder sb, T value)
+        {
+            if (sb.Length > 0)
+            {
+                sb.AppendLine();
+            }
+
+            return sb.Append(value);
+        }
+
         /// <summary>Removes the trailing characters that match.</summary>
         public static StringBuilder RTrim(this StringBuilder sb, Func<char, bool> funcMatch)
         {

@@ -43,6 +43,40 @@ namespace WelmeLio.Core.TextTable.Shared
 
         public string FieldSeparateString => FieldSeparate == '\0' ? string.Empty : FieldSeparate.ToString();
 
+        public string EscapeCharacterString => EscapeCharacter == '\0' ? string.Empty : EscapeCharacter.ToString();
+
+        /// <summary>A delimiter as the settings show it: "" for none, "Tab", "Spc" for a space, else the character.</summary>
+        public static string EncodeChar(char chValue)
+        {
+            switch (chValue)
+            {
+                case '\0':
+                    return string.Empty;
+                case '\t':
+                    return "Tab";
+                case ' ':
+                    return "Spc";
+                default:
+                    return chValue.ToString();
+            }
+        }
+
+        /// <summary>The delimiter of a text written by EncodeChar (its first character otherwise; '\0' for none).</summary>
+        public static char DecodeChar(string strValue)
+        {
+            if (string.IsNullOrEmpty(strValue))
+            {
+                return '\0';
+            }
+
+            if (string.Equals(strValue, "Tab", System.StringComparison.OrdinalIgnoreCase))
+            {
+                return '\t';
+            }
+
+            return string.Equals(strValue, "Spc", System.StringComparison.OrdinalIgnoreCase) ? ' ' : strValue[0];
+        }
+
         /// <summary>Comma separated, cells surrounded by double quotes, a quote inside written twice.</summary>
         public static DelimeterSet CreateCSV()
         {

@@ -1,6 +1,7 @@
 // Replacement of the maker's WelmeLio framework (not served): written from the project's callers, on System.Uri.
 using System;
 using System.Text;
+using WelmeLio.Core.WEB.Location;
 
 namespace WelmeLio.Core.WEB.Common
 {
@@ -27,6 +28,16 @@ namespace WelmeLio.Core.WEB.Common
                     return !string.IsNullOrEmpty(uri.Host);
             }
             return true;
+        }
+
+        /// <summary>An address as typed or pasted: white space and enclosing quotes or angle brackets taken off; text without a scheme gets "http://".</summary>
+        public static string CleanURL(string strURL)
+        {
+            string strClean = (strURL ?? string.Empty).Trim().Trim('"', '\'', '<', '>').Trim();
+            if (strClean.Length == 0) return strClean;
+
+            Url url = new Url(strClean, "http");
+            return url.IsAbsolute(false) ? url.ToString() : strClean;
         }
 
         /// <summary>

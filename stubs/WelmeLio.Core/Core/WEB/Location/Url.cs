@@ -1,5 +1,6 @@
 // Replacement of the maker's WelmeLio framework (not served): written from the project's callers, on System.Uri.
 using System;
+using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using WelmeLio.Core.WEB.Location.Extras;
 using WelmeLio.Core.WEB.WebAddress;
@@ -13,6 +14,7 @@ namespace WelmeLio.Core.WEB.Location
 
         private readonly string _strText;
         private readonly Uri _uri;
+        private bool _bLastPathIsPage;
 
         public Url(string strUrl, string strDefaultScheme = null)
         {
@@ -58,6 +60,31 @@ namespace WelmeLio.Core.WEB.Location
 
         /// <summary>The last path segment ("logo.png"), or the host when the path is empty.</summary>
         public string PageName() => WebAddressHelper.PageName(_uri, _strText);
+
+        /// <summary>From now on the last part of the path is the page even when the address ends with '/' ("/a/b/": folder "a", page "b").</summary>
+        public void LastPathToPage()
+        {
+            _bLastPathIsPage = true;
+        }
+
+        /// <summary>Host and the folders of the path, without the page, unescaped ("example.com/dir"); empty when not an address.</summary>
+        public string PagePath()
+        {
+            if (_uri == null) return string.Empty;
+
+            List<string> listParts = new List<string>(_uri.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries));
+            if (listParts.Count > 0 && (_bLastPathIsPage || !_uri.AbsolutePath.EndsWith('/')))
+            {
+                listParts.RemoveAt(listParts.Count - 1);
+            }
+
+            if (!string.IsNullOrEmpty(_uri.Host))
+            {
+                listParts.Insert(0, _uri.Host);
+            }
+
+            return Uri.UnescapeDataString(string.Join("/", listParts));
+        }
 
         private UrlPartCollection _parts;
 

@@ -69,6 +69,12 @@ namespace WelmeLio.Windows.COMWrapper.Outlook
         {
         }
 
+        /// <summary>Outlook's folder picker: the folder chosen, or null when cancelled.</summary>
+        public MAPIFolder PickFolder()
+        {
+            throw new OutlookNotAvailableException();
+        }
+
         void IDisposable.Dispose()
         {
         }
@@ -82,6 +88,12 @@ namespace WelmeLio.Windows.COMWrapper.Outlook
         }
 
         public string Name
+        {
+            get { throw new OutlookNotAvailableException(); }
+        }
+
+        /// <summary>The folder's path ("\\Mailbox\Inbox"), as FolderFromPath takes it.</summary>
+        public string FolderPath
         {
             get { throw new OutlookNotAvailableException(); }
         }

@@ -30,6 +30,9 @@ namespace WelmeLio.Core.Data.Model.Structure
 
         public string Name => Item.Name;
 
+        /// <summary>The names from below the root down to this node, '\' separated ("" for the root).</summary>
+        public string LeafPath => Parent == null ? string.Empty : Parent.Parent == null ? Name : Parent.LeafPath + "\\" + Name;
+
         public IReadOnlyList<TreeLeaf<TKey, T>> Children => _children;
 
         /// <summary>The child whose item has that name (ignoring case), or null.</summary>

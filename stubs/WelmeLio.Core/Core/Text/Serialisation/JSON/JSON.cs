@@ -30,7 +30,7 @@ namespace WelmeLio.Core.Text.Serialisation.JSON
         /// Reads an object of type T (or of the type a "$type" member names, when it is a T). Properties are read the
         /// way XmlSerializer sees them: get-only collections and objects are filled in place; [XmlIgnore] is left out.
         /// </summary>
-        public static T DecodeFrom<T>(TextReader reader)
+        public static T DecodeFrom<T>(this TextReader reader)
         {
             object value = JSONObjectCodec.Decode(reader, typeof(T));
             return value == null ? default(T) : (T)value;
@@ -49,6 +49,12 @@ namespace WelmeLio.Core.Text.Serialisation.JSON
         public static void EncodeTo(object value, TextWriter writer)
         {
             EncodeTo(value, writer, new OutputOptions());
+        }
+
+        /// <summary>Writes the value with extensions ("$type"), so that DecodeFrom gives it back.</summary>
+        public static void EncodeTo<T>(this TextWriter writer, T value)
+        {
+            EncodeTo(value, writer);
         }
 
         /// <summary>Writes the object's public properties (see DecodeFrom&lt;T&gt;); options say whether "$type" extensions are written.</summary>

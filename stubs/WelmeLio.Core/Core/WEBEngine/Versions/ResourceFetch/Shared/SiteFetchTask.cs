@@ -5,6 +5,7 @@ using WelmeLio.Core.Architecture.AsyncWorker.ActionState;
 using WelmeLio.Core.Architecture.Logging;
 using WelmeLio.Core.Architecture.Logging.Extentions;
 using WelmeLio.Core.Architecture.Interface;
+using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Error;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Shared;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Verb;
 
@@ -48,7 +49,8 @@ namespace WelmeLio.Core.WEBEngine.Versions.ResourceFetch.Shared
             get { lock (_lock) { return _result; } }
         }
 
-        object ITracker.Result => Result;
+        /// <summary>What the fetch produced; reading it after a failed fetch throws InternetFetchException with the failed result.</summary>
+        object ITracker.Result => Result is ResultError resultError ? throw new InternetFetchException(resultError) : Result;
 
         public Status Status
         {

@@ -1,4 +1,5 @@
 // Replacement of the maker's WelmeLio framework (not served): written from the project's callers.
+using System;
 using System.IO;
 using System.Text;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Interface;
@@ -6,7 +7,7 @@ using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Interface;
 namespace WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Fetch
 {
     /// <summary>Keeps the content as decoded text.</summary>
-    public class ResultFetchTextBuffer : ResultFetch
+    public class ResultFetchTextBuffer : ResultFetch, IDisposable
     {
         private readonly StringBuilder _textBuffer = new StringBuilder();
 
@@ -16,6 +17,12 @@ namespace WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Fetch
 
         /// <summary>The content, decoded.</summary>
         public StringBuilder TextBuffer => _textBuffer;
+
+        /// <summary>Lets go of the text once the caller has used it.</summary>
+        public void Dispose()
+        {
+            _textBuffer.Clear();
+        }
 
         private protected override void ProcessContent(Stream content)
         {

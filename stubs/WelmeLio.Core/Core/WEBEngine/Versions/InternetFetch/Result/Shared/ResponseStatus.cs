@@ -31,6 +31,11 @@ namespace WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Shared
         /// <summary>The connection was reset or closed while in use.</summary>
         ConnectionClosed,
         /// <summary>The host name did not resolve or the host could not be reached.</summary>
-        ConnectionFailure
+        ConnectionFailure,
+
+        // Synonyms used by callers (same value): a 404 is a ClientError, a 5xx a ProtocolError.
+        NotFound = ClientError,
+        Unavailable = ProtocolError,
+        RespondRedirect = Redirect
     }
 }
