@@ -11,7 +11,7 @@ namespace WelmeLio.Core.Collections
         private readonly HashSet<T> _lookup;
 
         /// <summary>Wraps the items; with bCopy they are copied first, so later changes to the source do not show.</summary>
-        public ReadOnlySet(IEnumerable<T> items, bool bCopy)
+        public ReadOnlySet(IEnumerable<T> items, bool bCopy = false)
         {
             items ??= new T[0];
             if (!bCopy && items is ICollection<T> collection)

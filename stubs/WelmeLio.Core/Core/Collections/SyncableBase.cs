@@ -2,17 +2,20 @@
 using System.Collections;
 using System.Collections.Generic;
 using WelmeLio.Core.Collections.Events;
+using WelmeLio.Core.Collections.Interfaces;
 
 namespace WelmeLio.Core.Collections
 {
     /// <summary>
     /// A list guarded by a lock that tells subclasses of every change (OnCollectionChanged) and counts the changes
-    /// since the last ChangeCountReset.
+    /// since the last ChangeCountReset; CollectionChanged tells other code.
     /// </summary>
-    public abstract class SyncableBase<T> : IReadOnlyList<T>
+    public abstract class SyncableBase<T> : IObservableCollectionIndexed<T>
     {
         private readonly List<T> _items = new List<T>();
         private int _intChangeCount;
+
+        public event TypedEventHandler<IObservableCollectionIndexed<T>, CollectionChangeEventIndexedEventArgs<T>> CollectionChanged;
 
         public object SyncRoot { get; } = new object();
 
@@ -108,11 +111,14 @@ namespace WelmeLio.Core.Collections
         /// <summary>Called on every change; see CollectionChangeAction for when each kind is raised.</summary>
         protected virtual void OnCollectionChanged(CollectionChangeAction changeAction, int intIndex)
         {
+            bool bHasItem = changeAction == CollectionChangeAction.Add || changeAction == CollectionChangeAction.Remove;
+            CollectionChanged?.Invoke(this, new CollectionChangeEventIndexedEventArgs<T>(changeAction, intIndex, intIndex, bHasItem ? _items[intIndex] : default));
         }
 
         /// <summary>Called after an item moved from intIndex to intOtherIndex.</summary>
         protected virtual void OnCollectionChanged(CollectionChangeAction changeAction, int intIndex, int intOtherIndex)
         {
+            CollectionChanged?.Invoke(this, new CollectionChangeEventIndexedEventArgs<T>(changeAction, intIndex, intOtherIndex, _items[intOtherIndex]));
         }
 
         /// <summary>Returns the number of changes since the last reset and starts counting again.</summary>

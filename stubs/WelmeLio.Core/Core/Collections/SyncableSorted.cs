@@ -8,6 +8,11 @@ namespace WelmeLio.Core.Collections
     {
         private readonly IComparer<T> _comparer;
 
+        public SyncableSorted()
+            : this(null)
+        {
+        }
+
         public SyncableSorted(IComparer<T> comparer)
         {
             _comparer = comparer ?? Comparer<T>.Default;
@@ -47,11 +52,38 @@ namespace WelmeLio.Core.Collections
             }
         }
 
-        public void AddRange(IEnumerable<T> items)
+        public void Add(IEnumerable<T> items)
         {
             foreach (T item in items)
             {
                 Add(item);
+            }
+        }
+
+        /// <summary>Adds the item, or puts it in the place of an equal one; returns its index.</summary>
+        public int AddReplace(T item)
+        {
+            lock (SyncRoot)
+            {
+                int index = IndexOf(item);
+                if (index < 0)
+                {
+                    return Add(item);
+                }
+
+                RemoveAt(index);
+                InsertItem(index, item);
+                return index;
+            }
+        }
+
+        /// <summary>True when both hold the same items (as this comparer sees them).</summary>
+        public bool SetEquals(IEnumerable<T> other)
+        {
+            SortedSet<T> setOther = new SortedSet<T>(other, _comparer);
+            lock (SyncRoot)
+            {
+                return setOther.Count == Count && Items.TrueForAll(setOther.Contains);
             }
         }
 
