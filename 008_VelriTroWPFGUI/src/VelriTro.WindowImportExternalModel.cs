@@ -34,7 +34,6 @@ namespace VelriTro.WPFGUI.WindowView.Import
     using WelmeLio.Core.Architecture.Interface;
     using WelmeLio.Core.Architecture.Logging;
     using WelmeLio.Core.Architecture.Logging.Extentions;
-    using WelmeLio.Core.Architecture.Logging.Interface;
     using WelmeLio.Core.Architecture.ZoneManager;
 
 	// WelmeLio : Core

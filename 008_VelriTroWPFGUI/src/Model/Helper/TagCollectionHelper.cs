@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using WelmeLio.Core.WPFGUI.Visuals.Presentation.Common;
 using VelriTro.Engine.Shared;
 using VelriTro.Storage.Contract.Model.Composite;
 using VelriTro.Storage.Contract.Model.Storage;

@@ -11,7 +11,6 @@ using WelmeLio.Core.MVVM.ViewModel.BoundTypes;
 using WelmeLio.Core.MVVM.ViewModelList.Embellisher;
 using WelmeLio.Core.Collections;
 using WelmeLio.Core.Common;
-using WelmeLio.Core.Extension;
 using VelriTro.Storage.Contract.Common;
 using VelriTro.Storage.Contract.Model.Storage;
 

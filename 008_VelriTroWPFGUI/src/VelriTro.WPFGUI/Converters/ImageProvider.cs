@@ -7,7 +7,6 @@ namespace VelriTro.WPFGUI.Converters {
     using VelriTro.Storage.Contract.Constant;
     using WelmeLio.Core.WEB.Common.MIMETypes;
     using WelmeLio.Core.Text.Serialisation.Shared;
-    using VelriTro.Storage.Utility;
     using VelriTro.Engine.Function.AutoFile.Constants;
 
     #region Converters

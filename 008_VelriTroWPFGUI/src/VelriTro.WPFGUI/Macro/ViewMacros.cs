@@ -12,7 +12,6 @@ namespace VelriTro.WPFGUI.Macro {
     using System.Linq;
     using System.Windows;
     using VelriTro.Engine.Document;
-    using VelriTro.Engine.Document.Custom;
     using VelriTro.Engine.Document.FileCache;
     using VelriTro.Storage.Chrome.Persistence;
     using VelriTro.Storage.FireFox.Persistence;
@@ -26,43 +25,20 @@ namespace VelriTro.WPFGUI.Macro {
     using VelriTro.WPFGUI.WindowView.Options;
     using VelriTro.WPFGUI.WindowView.Options.Params;
     using ps = VelriTro.Engine.Exchange.ImportSource;
-    using VelriTro.Engine.Exchange.ImportHandler.Interface;
     using VelriTro.Storage.Chrome.Contract.Constants;
     using VelriTro.WPFGUI.Constant;
     using Interface.Import;
     using WelmeLio.Core.MVVM.ViewModel;
-    using VelriTro.Engine.Document.UrlRef;
-    using VelriTro.Engine.Document.DataMemoryTd;
-    using VelriTro.Engine.Document.FileCache.FileExchange;
-    using WelmeLio.Internal.Descriptor;
-    using WelmeLio.Internal.Descriptor.FaultyProcess;
     using WelmeLio.Core.MVVM;
-    using WelmeLio.Core.MVVM.Messages;
     using System.IO;
-    using WelmeLio.Windows.HandleManager;
-    using VelriTro.Engine.Document.DocUpdate;
     using VelriTro.Engine.Actions.Update.NewDocument;
-    using VelriTro.WPFGUI.Interface.Main;
-    using WelmeLio.Core.WPFGUI.Dialog.Help;
-    using WelmeLio.Core.Types.Enum;
-    using WelmeLio.Core.WPFGUI.Enum;
-    using WelmeLio.Core.IO.DialogFile;
     using WelmeLio.Core.IO.Extentions;
-    using VelriTro.Engine.Constant.AppConst;
     using VelriTro.Engine.Exchange.Constant;
     using VelriTro.Storage.Contract.Constant;
-    using VelriTro.Storage.Contract.Enum;
-    using VelriTro.WPFGUI.WindowView.Browser;
-    using VelriTro.WPFGUI.WindowView.Browser.Params;
-    using WelmeLio.ApplicationCore.WPF.Window.Dialog;
     using VelriTro.Engine.Constant;
-    using WelmeLio.Core.WEB.Utility;
     using WelmeLio.Core.MVVM.ViewModel.BoundTypes;
-    using VelriTro.Storage.Contract.Interface.Persistence;
-    using VelriTro.Engine.Function.AutoFile.Manager;
     using VelriTro.Engine.Function.AutoFile;
     using VelriTro.Engine.Function.AutoFile.Constants;
-    using VelriTro.Storage.Utility;
 
     public static class ViewMacros {
         public static bool ActionShowOptions(object sender, IViewManagerService viewManager, IAppFacilitiesService facilitiesService, OptionsParams optionsParams) {

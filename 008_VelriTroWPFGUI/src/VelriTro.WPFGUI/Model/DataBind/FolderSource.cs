@@ -1,8 +1,6 @@
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Collections.Events;
 using WelmeLio.Core.Data.Model.Common;
-using WelmeLio.Core.IO.File;
-using WelmeLio.Core.IO.File.Folder;
 using WelmeLio.Core.MVVM.ViewModelTreeSync.Events;
 using WelmeLio.Core.WEB;
 using System;

@@ -1,6 +1,4 @@
-using VelriTro.Engine.Interface.ResourceName;
 using VelriTro.Engine.Shared;
-using VelriTro.WPFGUI.Common.Helper;
 using WelmeLio.Core.WPFGUI.Visuals.Interop;
 using System.Windows;
 using System.Windows.Input;

@@ -4,7 +4,6 @@ using VelriTro.Storage.Contract.Model.Composite;
 using VelriTro.WPFGUI.Model.Collection;
 using VelriTro.WPFGUI.Model.Helper;
 using VelriTro.WPFGUI.WindowView.ImportOther.Params;
-using WelmeLio.ApplicationCore.WPF.Common;
 using WelmeLio.Core.Collections;
 using WelmeLio.Core.MVVM.Extensions;
 using WelmeLio.Core.MVVM.Helper;

@@ -25,7 +25,6 @@ using WelmeLio.Core.MVVM.Helper;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.Text.Extensions;
 using WelmeLio.Core.WPFGUI.Messages;
-using Format = WelmeLio.Core.Text.Extensions.Format;
 
 namespace VelriTro.WPFGUI.WindowView.Export
 {

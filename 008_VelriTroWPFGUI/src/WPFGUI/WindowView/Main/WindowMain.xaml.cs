@@ -1,4 +1,3 @@
-using Microsoft.AnyContainer;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -8,29 +7,19 @@ using System.Windows.Input;
 using VelriTro.WPFGUI.Messages;
 using VelriTro.WPFGUI.WindowView.Main.Control;
 using WelmeLio.ApplicationCore.WPF.Banner.Interfaces;
-using WelmeLio.ApplicationCore.WPF.Constant;
 using WelmeLio.Core.WPFGUI.AttachedProperties.Interfaces;
 using WelmeLio.Core.WPFGUI.AttachedProperties;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.ApplicationCore.WPF.Commands;
-using WelmeLio.ApplicationCore.Boot.ZoneServices.VersionInformation;
-using WelmeLio.ApplicationCore.WPF.Version.Model;
 using WelmeLio.Core.Architecture.ZoneManager;
-using WelmeLio.ApplicationCore.WPF.Banner.Model;
 using WelmeLio.ApplicationCore.WPF.SettingsSpecialised;
-using WelmeLio.ApplicationCore.WPF.Visuals.Service.Interface;
 using VelriTro.WPFGUI.Commands;
 using VelriTro.WPFGUI.Constant;
-using WelmeLio.ApplicationCore.Localisation.Model;
 using Microsoft.Win32;
-using VelriTro.WPFGUI.Service.Interface;
 using WelmeLio.ApplicationCore.WPF.Helper;
-using WelmeLio.ApplicationCore.WPF.View;
 using Fluent;
 using VelriTro.WPFGUI.WindowView.Main.Model;
 using System.Windows.Controls.Primitives;
-using WelmeLio.ApplicationCore.WPF.Storages.Model;
-using VelriTro.WPFGUI.Service;
 
 namespace VelriTro.WPFGUI.WindowView.Main
 {

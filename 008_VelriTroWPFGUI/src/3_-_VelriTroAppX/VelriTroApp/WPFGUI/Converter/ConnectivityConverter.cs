@@ -1,4 +1,3 @@
-using VelriTro.Storage.Contract.Engine;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Input;
 using WelmeLio.Core.MVVM.Interface;
-using VelriTro.Engine.Common;
 using VelriTro.Storage.Contract.Interface.Common;
 using VelriTro.Storage.Contract.Model.Composite;
 using VelriTro.Storage.Contract.Model.Storage;

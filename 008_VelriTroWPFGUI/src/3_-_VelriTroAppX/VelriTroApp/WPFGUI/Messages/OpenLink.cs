@@ -1,4 +1,3 @@
-using WelmeLio.Core.MVVM.Messages;
 using VelriTro.Storage.Contract.Constant;
 
 namespace VelriTro.WPFGUI.Messages

@@ -14,7 +14,6 @@ using WelmeLio.Core.MVVM.ViewModelList.Embellisher;
 using WelmeLio.Core.MVVM.ViewModelList.Events;
 using WelmeLio.Core.Text.Common;
 using WelmeLio.Core.WPFGUI.Areas.Confirmation.Messages;
-using WelmeLio.Core.WPFGUI.Bindings.Behavior;
 
 using VelriTro.Engine.Function.LocationActiveStore;
 using VelriTro.Engine.Function.LocationActiveStore.Interface;

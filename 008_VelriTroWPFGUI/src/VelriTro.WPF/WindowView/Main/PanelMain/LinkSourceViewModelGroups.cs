@@ -9,8 +9,6 @@ using System.Collections.Specialized;
 using System.Windows.Input;
 using VelriTro.Engine.Constant;
 using VelriTro.Engine.Document;
-using VelriTro.Engine.Function.BookmarkStore.Model;
-using VelriTro.Engine.Function.HistoryStore.Model;
 using VelriTro.Engine.Function.LocationGroupStore;
 using VelriTro.Engine.Function.LocationGroupStore.Interface;
 using VelriTro.Engine.Function.LocationGroupStore.Model;

@@ -5,7 +5,6 @@ using VelriTro.Engine.Document;
 using VelriTro.Engine.Exchange;
 using VelriTro.Engine.Exchange.Model;
 using VelriTro.Engine.Navigation;
-using VelriTro.WPFGUI.WindowView.MessageWindows;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Collections;
 using VelriTro.Engine.Actions.Exchange.Import.General;

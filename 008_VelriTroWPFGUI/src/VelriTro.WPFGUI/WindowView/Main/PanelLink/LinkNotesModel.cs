@@ -1,11 +1,8 @@
-using WelmeLio.ApplicationCore.WPF.Interface.Service;
 using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.ZoneManager;
-using WelmeLio.Core.MVVM.DefinitionMessage;
 using WelmeLio.Core.MVVM.Helper;
 using WelmeLio.Core.MVVM.ViewModel;
-using WelmeLio.Core.WPFGUI.WindowDialog.Helper;
 using System.Collections.Generic;
 using System.Windows;
 using VelriTro.Engine.Actions.Read;

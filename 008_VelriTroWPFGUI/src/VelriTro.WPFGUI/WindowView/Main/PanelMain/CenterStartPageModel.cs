@@ -6,7 +6,6 @@ using WelmeLio.Core.WPFGUI.Messages;
 using System;
 using System.Collections.Generic;
 using VelriTro.Engine.Constant;
-using VelriTro.Engine.Function.LinkCheck.Queue;
 using VelriTro.Storage.Contract.Constant;
 using VelriTro.WPFGUI.Constant;
 using VelriTro.WPFGUI.Contract;

@@ -5,10 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.WPFGUI.AttachedProperties.Interfaces;
-using WelmeLio.Core.WPFGUI.Helper;
-using VelriTro.WPFGUI.Helper.Resources;
 using VelriTro.WPFGUI.Messages;
-using VelriTro.WPFGUI.VM;
 
 #endregion
 

@@ -3,16 +3,12 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using WelmeLio.ApplicationCore.Serialisation.Commands.Windows_Input;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.WPFGUI.AttachedProperties.Interfaces;
-using WelmeLio.Core.WPFGUI.Helper;
 using VelriTro.WPFGUI.Commands;
 using VelriTro.WPFGUI.Contract;
-using VelriTro.WPFGUI.Helper;
 using VelriTro.WPFGUI.Messages;
-using VelriTro.WPFGUI.VM;
 using VelriTro.WPFGUI.WindowView.Main.Helper;
 
 #endregion

@@ -3,7 +3,6 @@ using System.Linq;
 using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.Events;
-using WelmeLio.Core.WPFGUI.Extension;
 using VelriTro.Engine.Function.LocationMetaStore;
 using VelriTro.Engine.Function.LocationMetaStore.Helper;
 using VelriTro.Engine.Function.LocationMetaStore.Model;

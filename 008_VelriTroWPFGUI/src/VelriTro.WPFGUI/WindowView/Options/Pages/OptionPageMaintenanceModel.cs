@@ -2,7 +2,6 @@ using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.IO.Extentions;
 using WelmeLio.Core.MVVM.Helper;
 using WelmeLio.Core.MVVM.ViewModel;
-using WelmeLio.Core.WPFGUI.ViewModel;
 using System;
 using System.Linq;
 using System.Windows.Input;

@@ -1,7 +1,6 @@
 using System.Windows.Interop;
 using System.Windows.Media;
 using WelmeLio.Windows.API.Helper;
-using VelriTro.Engine.FTP;
 using VelriTro.Engine.Helper;
 
 namespace VelriTro.WPFGUI.Model.DataBind;

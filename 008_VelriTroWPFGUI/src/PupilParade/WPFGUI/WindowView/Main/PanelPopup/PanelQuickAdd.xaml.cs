@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.WPFGUI.AttachedProperties.Interfaces;
-using WelmeLio.Core.WPFGUI.AttachedProperties.Model.Model;
 using VelriTro.WPFGUI.WindowView.Main.PanelMain;
 using VelriTro.WPFGUI.WindowView.Shared;
 

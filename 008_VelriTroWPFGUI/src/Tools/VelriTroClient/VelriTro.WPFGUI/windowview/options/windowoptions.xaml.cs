@@ -1,5 +1,4 @@
 using WelmeLio.ApplicationCore.WPF.SettingsSpecialised;
-using WelmeLio.Core.WPFGUI.Interaction;
 using WelmeLio.Core.WPFGUI.Visuals.Interop;
 using System;
 using System.Collections.Generic;

@@ -13,7 +13,6 @@ using VelriTro.Storage.Contract.Model.Storage;
 using VelriTro.WPFGUI.WindowView.Shared;
 using VelriTro.Engine.Constant;
 using VelriTro.Engine.Exchange;
-using VelriTro.Engine.Action.Browse;
 using VelriTro.Engine.Document;
 using VelriTro.Engine.Model;
 using VelriTro.WPFGUI.Model.Collection;
@@ -34,7 +33,6 @@ using WelmeLio.Core.Architecture.Interface;
 using VelriTro.Engine.Actions.Update.Construct;
 using WelmeLio.Core.MVVM.ViewModelTreeSync;
 using WelmeLio.Core.MVVM.Interface.DragDrop;
-using WelmeLio.Core.WPFGUI.ViewModel;
 
 namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
 {

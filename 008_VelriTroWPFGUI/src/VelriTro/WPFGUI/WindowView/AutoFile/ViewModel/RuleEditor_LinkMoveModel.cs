@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using WelmeLio.Core.Text.Common;
-using WelmeLio.Core.Text.Common.Attribute;
 using VelriTro.Engine.Function.AutoFile.Rules;
 using VelriTro.Engine.Function.AutoFile.Rules.Constants;
 using VelriTro.WPFGUI.ComponentView;

@@ -1,9 +1,7 @@
 using System.Windows;
 
 using WelmeLio.ApplicationCore.Boot.Interfaces;
-using WelmeLio.Core.Architecture.Persistence;
 using WelmeLio.Core.Architecture.ZoneManager;
-using WelmeLio.Core.MVVM.Command;
 using WelmeLio.Core.MVVM.ViewModel;
 
 using VelriTro.WPFGUI.WindowView.Main.Notification.Interface;

@@ -2,8 +2,6 @@ using VelriTro.WPFGUI.WindowView.Main.Notification.Interface;
 
 using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.MVVM.ViewModel;
-using WelmeLio.Core.MVVM.Command;
-using WelmeLio.ApplicationCore.WPF.Command;
 
 namespace VelriTro.WPFGUI.WindowView.Main.Notification.MessageBar
   {

@@ -1,5 +1,4 @@
 using WelmeLio.ApplicationCore.Boot.Interfaces;
-using WelmeLio.Core.MVVM.Command;
 
 using VelriTro.WPFGUI.WindowView.Main.Notification.Interface;
 using VelriTro.WPFGUI.WindowView.Main.Notification.MessageBar;

@@ -1,15 +1,7 @@
-using WelmeLio.Core.Architecture.Persistence;
 using WelmeLio.Core.Common;
-using WelmeLio.Core.Data.Contract.Option;
-using WelmeLio.Core.Data.Contract.Option.Query;
 using WelmeLio.Core.MVVM.ViewModel.BoundTypesSync;
 using WelmeLio.Core.MVVM.ViewModelListSync.Embellisher;
-using WelmeLio.Core.Text.Selection;
-using WelmeLio.Core.Text.Selection.Descriptor;
-using WelmeLio.Core.Text.Selection.Descriptor.Variable;
 
-using VelriTro.Storage.Contract.Engine.Request.Tag;
-using VelriTro.Storage.Contract.Messages.DBOps;
 using VelriTro.Storage.Contract.Model.Composite;
 using VelriTro.WPFGUI.Model.Comparer;
 using VelriTro.WPFGUI.Model.Interface;

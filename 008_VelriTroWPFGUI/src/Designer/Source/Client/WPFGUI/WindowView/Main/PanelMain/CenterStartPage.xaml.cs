@@ -4,25 +4,14 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using WelmeLio.ApplicationCore.Boot;
-using WelmeLio.ApplicationCore.WPF.Commands.Edit;
-using WelmeLio.ApplicationCore.WPF.Commands.Item;
 using WelmeLio.ApplicationCore.WPF.Commands;
-using WelmeLio.Core.Architecture.ZoneManager.Interfaces;
 using WelmeLio.Core.Architecture.ZoneManager;
-using WelmeLio.Core.Internals.ApplicationInfo;
-using WelmeLio.Core.Text.Libraries;
 using WelmeLio.Core.Text.Serialisation;
 using WelmeLio.Core.Text;
 using WelmeLio.Core.WPFGUI.Behavior.DragDrop.Specialized;
-using WelmeLio.Core.WPFGUI.Commands.Layout;
-using WelmeLio.Core.WPFGUI.Messages.Layout;
-using WelmeLio.Core.WPFGUI.Messages.Who.Model;
 using WelmeLio.Core.WPFGUI.Visuals;
 using VelriTro.WPFGUI.Commands;
-using VelriTro.WPFGUI.Dialogs;
 using VelriTro.WPFGUI.Messages;
-using VelriTro.WPFGUI.OperationModel.Schedule.Model;
-using VelriTro.WPFGUI.Properties;
 using VelriTro.WPFGUI.WindowView.Main.Helper;
 
 namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
