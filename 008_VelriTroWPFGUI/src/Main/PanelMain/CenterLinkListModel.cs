@@ -973,7 +973,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
 					bool bWithin = false;
 					switch (SourceSelector.SourceType)
 					{
-						case SourceType.Location:
+						case SourceType.Folder:
 							break;
 						case SourceType.View:
 							bWithin = true;
@@ -998,7 +998,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
 
 			switch (SourceSelector.SourceType)
 			{
-				case SourceType.Location:
+				case SourceType.Folder:
 					break;
 				case SourceType.View:
 					OpenType otBase = SourceSelector.Selection.OpenType.GetValueOrDefault();

@@ -27,7 +27,6 @@ namespace VelriTro.WPFGUI.Macro {
     using ps = VelriTro.Engine.Exchange.ImportSource;
     using VelriTro.Storage.Chrome.Contract.Constants;
     using VelriTro.WPFGUI.Constant;
-    using Interface.Import;
     using WelmeLio.Core.MVVM.ViewModel;
     using WelmeLio.Core.MVVM;
     using System.IO;

@@ -74,7 +74,7 @@ namespace WelmeLio.Core.WEB.Extensions
         }
 
         /// <summary>True for feed types; with bAllowXML also for plain XML and XML application types, which a feed is often served as.</summary>
-        public static bool CouldBeFeed(this MIMEType mimeType, bool bAllowXML)
+        public static bool CouldBeFeed(this MIMEType mimeType, bool bAllowXML = true)
         {
             if (mimeType.IsFeed()) return true;
             return bAllowXML && (mimeType.IsXML() || mimeType.IsXMLApplication());

@@ -33,6 +33,7 @@ using WelmeLio.Core.MVVM.Interface;
 using WelmeLio.Core.MVVM.Interface.DragDrop;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.TextTable.Storage;
+using TextStoreEditable = WelmeLio.Core.TextTable.Storage.TextStoreEditable;
 using WelmeLio.Core.WEB.Interface;
 using WelmeLio.Core.WPFGUI.Areas.Confirmation.Messages;
 using WelmeLio.Core.WPFGUI.Common;
@@ -76,6 +77,7 @@ using VelriTro.WPFGUI.WindowView.Main.PanelLink;
 using VelriTro.WPFGUI.WindowView.Main.PanelMain;
 using VelriTro.WPFGUI.WindowView.Main.PanelPopup;
 using VelriTro.WPFGUI.WindowView.Options;
+using VelriTro.WPFGUI.WindowView.Options.Component;
 using VelriTro.WPFGUI.WindowView.Options.Params;
 using VelriTro.WPFGUI.WindowView.Shared;
 
@@ -2412,7 +2414,7 @@ namespace VelriTro.WPFGUI.WindowView.Main
 		private void ActionShowImportExchange(object objParam)
 		{
 			//currently open documents
-			string[] files = DocumentFileMacros.Document_ListOpen(ViewManager);
+			List<VelriTroDocument> files = DocumentFileMacros.Document_ListOpen(ViewManager);
 
 			//show dialog
 			ImportParamsExchange externalParams = new ImportParamsExchange(null, files);
