@@ -1,6 +1,6 @@
 using WelmeLio.ApplicationCore.WPF.Helper;
 using WelmeLio.ApplicationCore.WPF.ViewModel;
-using WelmeLio.Core.Architecture.Background;
+using static WelmeLio.Core.Architecture.Background;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.Logging;
 using WelmeLio.Core.Architecture.Logging.Extentions;
@@ -1031,7 +1031,7 @@ namespace VelriTro.WPFGUI.WindowView.ImportText
 
     private void UpdateReturnParams()
     {
-      this._importParams.LinksChecked = new ReadOnlySet<LinkEx>(this._linksAnchorModel.LinksChecked, true);
+      this._importParams.LinksChecked = new WelmeLio.Core.Collections.ReadOnlySet<LinkEx>(this._linksAnchorModel.LinksChecked, true);
       this._importParams.FolderSelected = this._folderSelectSingle?.Parameters?.FolderSelected;
       this._importParams.TagsSelected = this._tagSelect?.Parameters?.MakeTagPath();
     }

@@ -495,7 +495,7 @@ namespace VelriTro.WPFGUI.WindowView.Export
                         FileName = FilePath,
                     };
 
-                if (ZoneManager.ZoneApplication.Current.Mediator.SendOne(this, msgSaveAs) && msgSaveAs.Proceed)
+                if (WelmeLio.Core.Architecture.ZoneManager.ZoneApplication.Current.Mediator.SendOne(this, msgSaveAs) && msgSaveAs.Proceed)
                 {
                     FilePath = msgSaveAs.FileName;
                 }
@@ -905,7 +905,7 @@ namespace VelriTro.WPFGUI.WindowView.Export
                 }
                 else
                 {
-                    ZoneManager.ZoneApplication.Current.Mediator.SendOne(this, () => new MsgShowOptions(OptionPage.Doc_Maintenance));
+                    WelmeLio.Core.Architecture.ZoneManager.ZoneApplication.Current.Mediator.SendOne(this, () => new MsgShowOptions(OptionPage.Doc_Maintenance));
                 }
             }
 

@@ -35,6 +35,12 @@ namespace WelmeLio.Core.MVVM.ViewModel
             RaisePropertyChanged(((MemberExpression)property.Body).Member.Name);
         }
 
+        /// <summary>As SetAndNotify, for the property the expression reads (() => Property).</summary>
+        protected bool SetAndNotify<T>(ref T field, T value, Expression<Func<T>> property)
+        {
+            return SetAndNotify(ref field, value, ((MemberExpression)property.Body).Member.Name);
+        }
+
         /// <summary>As SetAndNotify; with bAlways, PropertyChanged is raised even when the value is the same.</summary>
         protected bool SetAndNotify<T>(ref T field, T value, string propertyName, bool bAlways)
         {

@@ -32,7 +32,7 @@ namespace VelriTro.WPFGUI.WindowView.Export.Params {
 		public ExportParams(VelriTroDocument linkerDocument, Interfaces.ILinkContainer linkSelector, string strLocation) {
 			_linkerDocument = linkerDocument;
 			_linkSelector = linkSelector;
-			_locationEdit = new Location(_linkerDocument.VelriTroStorage, strLocation, noFileCheck: false);
+			_locationEdit = new Location(_linkerDocument.VelriTroStorage, strLocation, bCreate: false);
 		}
 
 		public VelriTroDocument Document { get { return _linkerDocument; } }
