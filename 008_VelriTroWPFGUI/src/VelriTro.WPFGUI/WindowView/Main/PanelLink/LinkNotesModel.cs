@@ -390,7 +390,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
       if (tracker != this._trackerLoad)
         return;
       this._trackerLoad = null;
-      this._listNotes = tracker.Result.Notes;
+      this._listNotes = tracker.Result?.Notes;
       if (this._bReprocess)
       {
         this.StartFetchNotes();

@@ -9,6 +9,6 @@ namespace mshtml
 	{
 
 		[DispId(1001)]
-		IHTMLElement srcElement { [return: MarshalAs(UnmanagedType.Interface), DispId(1001), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
+		IHTMLElement srcElement { [return: MarshalAs(UnmanagedType.Interface)] [DispId(1001), MethodImpl(MethodImplOptions.InternalCall, MethodCodeType = MethodCodeType.Runtime)] get; }
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using WelmeLio.Core.MVVM.ViewModelListSync.Embellisher;
@@ -34,6 +35,30 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain.LinkListView
 						_localImageCache.ImageStateChanged += _localImageCache_ImageStateChanged;
 					}
 				}
+			}
+		}
+
+		/// <summary>
+		/// Brings the items' selection in step with a virtualised list's selection change.
+		/// </summary>
+		public void UpdateVirtualisedViewItems(IEnumerable<LinkViewIcon> added, IEnumerable<LinkViewIcon> removed)
+		{
+			foreach (LinkViewIcon linkViewIcon in added)
+				linkViewIcon.IsSelected = true;
+			foreach (LinkViewIcon linkViewIcon in removed)
+				linkViewIcon.IsSelected = false;
+		}
+
+		/// <summary>
+		/// Sets the selection of every item not in items.
+		/// </summary>
+		public void UpdateViewItemsNotIn(IEnumerable<LinkViewIcon> items, bool bSelected)
+		{
+			HashSet<LinkViewIcon> setItems = new HashSet<LinkViewIcon>(items);
+			foreach (LinkViewIcon linkViewIcon in this)
+			{
+				if (!setItems.Contains(linkViewIcon))
+					linkViewIcon.IsSelected = bSelected;
 			}
 		}
 

@@ -689,7 +689,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink.Shared {
 
             LinkViewIcon linkViewIcon = ResolveContextLink(objParams);
             if (linkViewIcon != null) {
-                editSource = new EditLinkParams(VelriTroDocumentLZ, _sourceSelection.SelectionPath, true, linkViewIcon.Link.FullPath, LinkUpdatedCallback);
+                editSource = new EditLinkParams(VelriTroDocumentLZ, _sourceSelectionLZ.SelectionPath, true, linkViewIcon.Link.FullPath, LinkUpdatedCallback);
             }
             ViewManager.ShowViewInline<WindowEditLinkModel>(windowMain, (re) => re.EditSource = editSource);
         }
