@@ -30,7 +30,7 @@ public static class TagCollectionHelper
 
 		if (foundTag == null)
 		{
-			ColorItem foundColor = DisplayColorCollection.Instance.GetRandomColor();
+			int foundColor = DisplayColorCollection.Instance.GetRandomColor();
 			foundTag = TagView.Create(strName, foundColor);
 
 			collection.Add(foundTag);

@@ -1,6 +1,7 @@
 using System;
 using WelmeLio.Core.MVVM.Helper;
-using VelriTro.Engine.Helper;
+using VelriTro.Engine.Browser;
+using VelriTro.WPFGUI.Model.Browser;
 
 namespace VelriTro.WPFGUI.Model.DataBind;
 

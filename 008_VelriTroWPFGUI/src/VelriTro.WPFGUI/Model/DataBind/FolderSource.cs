@@ -118,7 +118,7 @@ namespace VelriTro.WPFGUI.Model.DataBind
         private void _folderTree_TreeChanged(WelmeLio.Core.MVVM.ViewModelTreeSync.BoundTreeRootSync<Guid, FolderView> sender, WelmeLio.Core.MVVM.ViewModelTreeSync.Events.BoundTreeSyncChangeEventArgs<Guid, FolderView> args)
         {
             // (1) - On remove from tree
-            if (args.ChangeAction == CollectionChangeAction.Remove)
+            if (args.ChangeAction == WelmeLio.Core.Collections.Events.CollectionChangeAction.Remove)
             {
                 // (1) - Add to Delete List
                 if (_listDelete != null)

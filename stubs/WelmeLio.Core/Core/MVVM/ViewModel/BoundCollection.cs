@@ -1,6 +1,7 @@
 // Replacement of the maker's WelmeLio framework (not served): written from the project's callers.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using WelmeLio.Core.MVVM.ViewModel.Events;
 
 namespace WelmeLio.Core.MVVM.ViewModel
@@ -9,6 +10,9 @@ namespace WelmeLio.Core.MVVM.ViewModel
     public class BoundCollection<T> : ObservableCollection<T>
     {
         public event ModelPropertyChangedDelegate<T> ModelPropertyChanged;
+
+        /// <summary>Grows with each change of the list (added, removed, moved, replaced or cleared items).</summary>
+        public int ChangeCount { get; private set; }
 
         public void Load(IEnumerable<T> items)
         {
@@ -66,6 +70,12 @@ namespace WelmeLio.Core.MVVM.ViewModel
         {
             OnListClearing();
             base.ClearItems();
+        }
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            ChangeCount++;
+            base.OnCollectionChanged(e);
         }
     }
 }

@@ -14,18 +14,16 @@ namespace VelriTro.WPFGUI.Converters
 
             switch ((SitePage.Status)value)
             {
-                case SitePage.Status.None:
+                case SitePage.Status.Unknown:
                     break;
-                case SitePage.Status.Success:
+                case SitePage.Status.Good:
                     retValue = @"internet-network-ok-filled-small";
                     break;
-                case SitePage.Status.NotModified:
-                    retValue = @"internet-network-help-filled-small";
-                    break;
-                case SitePage.Status.Error:
+                case SitePage.Status.Missing:
+                case SitePage.Status.ServerError:
                     retValue = @"internet-network-cancel-filled-small";
                     break;
-                case SitePage.Status.Cancelled:
+                case SitePage.Status.TransportError:
                     retValue = @"cloud-server-filled-cancel-filled-small";
                     break;
                 default:

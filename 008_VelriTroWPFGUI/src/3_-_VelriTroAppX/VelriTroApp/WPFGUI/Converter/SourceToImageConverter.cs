@@ -8,6 +8,7 @@ using VelriTro.Engine.Model;
 using VelriTro.Engine.Navigation;
 using VelriTro.Storage.Contract.Constant;
 using VelriTro.Storage.Contract.Interface.Storage;
+using VelriTro.Storage.Contract.Model.Composite;
 using VelriTro.Storage.Contract.Model.Storage;
 using VelriTro.WPFGUI.Constant;
 
@@ -34,10 +35,10 @@ namespace VelriTro.WPFGUI.Converters
                                 resName = @"folder-recent-filled-small";
                                 break;
                             case LinkAreaType.NotAssigned:
-                                resName = ss.Section.GetResourceIcon();
+                                resName = @"link-new-small";
                                 break;
                             case LinkAreaType.AllLinks:
-                                resName = ss.Section.GetResourceIcon();
+                                resName = @"link-table-small";
                                 break;
                         }
 
@@ -51,7 +52,7 @@ namespace VelriTro.WPFGUI.Converters
                         {
                             resName = @"home-small";
                         }
-                        else if (ss.Folder.IsActive == true)
+                        else if ((ss.Folder as FolderView)?.IsActive == true)
                         {
                             resName = @"folder-filled-media-play-filled-small";
                         }

@@ -49,7 +49,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
 
         private OnlineState? _onlineState;
         private int _intRatingMin;
-        private int _intRatingMax;
+        private int _intRatingMax = 5;
 
 
         private readonly CheckTagViewCollection _viewTagsInclude;
@@ -59,7 +59,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
 
         #region Private Fields
 
-        private readonly HoldState _holdUpdate;
+        private readonly HoldState _holdUpdate = new HoldState();
 
         #endregion
 

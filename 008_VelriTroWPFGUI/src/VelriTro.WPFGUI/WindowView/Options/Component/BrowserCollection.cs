@@ -2,8 +2,8 @@ using WelmeLio.Core.MVVM.ViewModel.BoundTypes;
 using WelmeLio.Core.MVVM.ViewModelList.Embellisher;
 using System.Collections.Generic;
 using System.Linq;
-using VelriTro.Engine.Helper;
-using VelriTro.WPFGUI.Model.DataBind;
+using VelriTro.Engine.Browser;
+using VelriTro.WPFGUI.Model.Browser;
 
 namespace VelriTro.WPFGUI.WindowView.Options.Component;
 

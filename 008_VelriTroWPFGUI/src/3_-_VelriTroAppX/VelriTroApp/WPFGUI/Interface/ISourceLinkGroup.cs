@@ -1,0 +1,6 @@
+namespace VelriTro.WPFGUI.Interfaces
+{
+    public interface ISourceLinkGroup : ISourceLink
+    {
+    }
+}
