@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 using System.Xml.Serialization;
+using WelmeLio.Core.Collections;
 using WelmeLio.Core.Common;
 using VelriTro.Storage.Contract.Constant;
 
@@ -30,6 +31,7 @@ namespace VelriTro.Engine.Function.LocationActiveStore.Model
         private int _version;
         private int _changeCount;
         private DateTime? _nextRefresh;
+        private readonly SyncableSorted<string> _tags = new SyncableSorted<string>();
 
         protected ActiveConfigBase()
         {
@@ -47,6 +49,7 @@ namespace VelriTro.Engine.Function.LocationActiveStore.Model
             _linkExpireDays = configCopy._linkExpireDays;
             _version = configCopy._version;
             _nextRefresh = configCopy._nextRefresh;
+            _tags.Add(configCopy._tags);
         }
 
         [XmlIgnore]
@@ -94,6 +97,12 @@ namespace VelriTro.Engine.Function.LocationActiveStore.Model
         {
             get { return _linkExpireDays; }
             set { SetAndNotifyChanging(ref _linkExpireDays, Math.Max(1, value), NotifyChange); }
+        }
+
+        /// <summary>Tags chosen for the location (edited with the folder).</summary>
+        public SyncableSorted<string> Tags
+        {
+            get { return _tags; }
         }
 
         /// <summary>Expiry date of a link taken from the source now.</summary>

@@ -28,6 +28,9 @@ namespace WelmeLio.Core.Data.Model.Structure
         public T this[TKey id] => id != null && _byID.TryGetValue(id, out T item) ? item : null;
 
         /// <summary>The item with that name (ignoring case), or null.</summary>
+        public T this[string strName] => Find(strName);
+
+        /// <summary>The item with that name (ignoring case), or null.</summary>
         public T Find(string strName)
         {
             int index = FindIndex(strName);
