@@ -18,6 +18,7 @@ using WelmeLio.Core.WEB;
 using WelmeLio.Core.WEB.Extensions;
 using WelmeLio.Core.WEB.Markup.HTML.Common;
 using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Error;
+using WelmeLio.Core.WEBEngine.Versions.InternetFetch.Result.Shared;
 using WelmeLio.Core.WPFGUI.Areas.Confirmation.Messages;
 using VelriTro.Engine.Actions.Read;
 using VelriTro.Engine.AsyncOperation.GUIOperation;

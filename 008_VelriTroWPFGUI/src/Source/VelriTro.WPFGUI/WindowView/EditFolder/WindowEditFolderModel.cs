@@ -337,7 +337,7 @@ public class WindowEditFolderModel : VelriTroWindowViewModel
 
         //Should prompt for confirmation that things are lost
 
-        if (_activeLocation?.Config != _activeConfig || (_activeConfig != null && _activeConfig.HasChanged()))
+        if (_activeLocation?.Config != _activeConfig || (_activeConfig != null && _activeConfig.ChangeCount > 0))
         {
             var objMsgConfirm = new MsgActionConfirmSingle()
             {

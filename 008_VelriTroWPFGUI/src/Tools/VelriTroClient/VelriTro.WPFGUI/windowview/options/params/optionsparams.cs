@@ -29,7 +29,7 @@ namespace VelriTro.WPFGUI.WindowView.Options.Params
 
             if (_linkerDocument != null)
             {
-                _documentSettings = new OptionCacheDB(_linkerDocument.VelriTroStorage.SettingsStorage, Constant.SettingType.General);
+                _documentSettings = new OptionCacheDB(_linkerDocument.VelriTroStorage.SettingsStorage, VelriTro.Storage.Contract.Constant.SettingType.General);
             }
 
             _applicationSettings = new OptionCacheSetting(applicationSettings);

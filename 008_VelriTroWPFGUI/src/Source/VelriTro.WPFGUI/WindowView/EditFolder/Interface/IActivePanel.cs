@@ -1,0 +1,5 @@
+namespace VelriTro.WPFGUI.WindowView.EditFolder.Interface;
+
+public interface IActivePanel
+{
+}
