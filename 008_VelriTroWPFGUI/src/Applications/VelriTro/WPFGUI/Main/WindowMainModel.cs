@@ -1927,7 +1927,7 @@ namespace VelriTro.WPFGUI.WindowView.Main
 					ImportParamsExternal externalParams = new ImportParamsExternal
 					{
 						NewDocumentPath = strFile.EnsureExtension(".linker"),
-						InitialMode = ImportSource.Directory,
+						InitialMode = ImportSource.File,
 						InitialPath = strFile
 					};
 					
@@ -2037,7 +2037,7 @@ namespace VelriTro.WPFGUI.WindowView.Main
 			}
 
 			//enable for normal links listing
-			return _bHaveInternet && LinkContainer.SelectionCount > 0;
+			return _bHaveInternet && (objParam.GetParameter("select").StartsWith("all") ? LinkContainer.LinkCount : LinkContainer.SelectionCount) > 0;
 		}
 
 		/// <summary>
@@ -2074,7 +2074,7 @@ namespace VelriTro.WPFGUI.WindowView.Main
 			}
 
 			//enable
-			return _bHaveInternet && LinkContainer.SelectionCount > 0;
+			return _bHaveInternet && (objParam.GetParameter("select") == "all" ? LinkContainer.LinkCount : LinkContainer.SelectionCount) > 0;
 		}
 
 		/// <summary>
@@ -2109,7 +2109,7 @@ namespace VelriTro.WPFGUI.WindowView.Main
 			}
 
 			//enable
-			return LinkContainer.SelectionCount > 0;
+			return (objParam.GetParameter("all") == "all" ? LinkContainer.LinkCount : LinkContainer.SelectionCount) > 0;
 		}
 
 		/// <summary>
