@@ -37,7 +37,7 @@ public partial class LinkSourcePanelFolders : UserControl, IViewModelContainer
 
     public LinkSourceViewModelFolders ViewModel => (LinkSourceViewModelFolders)DataContext;
 
-    public BaseViewModel LocalViewModel => DataContext as LinkSourceViewModel;
+    public BaseViewModel LocalViewModel => DataContext as LinkSourceViewModelFolders;
 
     public CommandBindingCollection RoutedCommandBindings =>
         _routedCommandBindings ??= new CommandBindingCollection

@@ -225,9 +225,10 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
         }
 
         /// <summary>
-        /// Enum list for the comboboox.
+        /// Enum list for the comboboox; its first entry, "All", is null: no online-state filter.
         /// </summary>
-        public IEnumerable<WelmeLio.Core.Text.Common.ListEntry<OnlineState>> OnlineStateList => WelmeLio.Core.Text.Common.Enum<OnlineState>.GetDisplayList("All");
+        public IEnumerable<WelmeLio.Core.Text.Common.ListEntry<OnlineState?>> OnlineStateList => WelmeLio.Core.Text.Common.Enum<OnlineState>.GetDisplayList()
+            .Select(entry => new WelmeLio.Core.Text.Common.ListEntry<OnlineState?>(entry.Name, entry.Value)).Prepend(new WelmeLio.Core.Text.Common.ListEntry<OnlineState?>("All", null));
 
         public int RatingMin
         {

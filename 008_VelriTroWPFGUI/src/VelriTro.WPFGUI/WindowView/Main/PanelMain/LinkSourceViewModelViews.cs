@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Input;
+using WelmeLio.Core.Text.Common;
 using VelriTro.Storage.Contract.Interface.Storage;
 using VelriTro.WPFGUI.Interfaces;
 using VelriTro.WPFGUI.WindowView.Shared;
@@ -18,6 +21,11 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
         {
             _linkSourceViewModel = linkSourceViewModel;
         }
+
+        /// <summary>
+        /// The views to choose from (the folder views that follow them need a folder).
+        /// </summary>
+        public IEnumerable<ListEntry<OpenType>> ViewList => Enum<OpenType>.GetDisplayList().Where(entry => entry.Value < OpenType.Folder);
 
         public OpenType? ViewSelected
         {

@@ -45,7 +45,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
 
         public BaseViewModel LocalViewModel
         {
-            get { return DataContext as LinkSourceViewModel; }
+            get { return DataContext as LinkSourceViewModelFilter; }
         }
 
         public CommandBindingCollection RoutedCommandBindings

@@ -54,7 +54,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
 
         public BaseViewModel LocalViewModel
         {
-            get { return DataContext as LinkSourceViewModel; }
+            get { return DataContext as LinkSourceViewModelTags; }
         }
 
         public CommandBindingCollection RoutedCommandBindings
