@@ -151,7 +151,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
     public AutoFilerScope                         FilerScope              { get { return _autoFilerScope; } set { this.SetAndNotify( ref this._autoFilerScope, value ); } }
     private AutoFilerScope                        _autoFilerScope         = AutoFilerScope.All_Links_In_View;
 
-    public AutoFilerEntry       AutoFilerRenameing                        { get => this._autoFilerEditing;  set { this.SetAndNotify( ref this._autoFilerEditing, value ); this._autoFilerEditingName = this._autoFilerEditing?.Name; } }
+    public AutoFilerEntry       AutoFilerRenameing                        { get => this._autoFilerEditing;  set { this.SetAndNotify( ref this._autoFilerEditing, value ); this._autoFilerEditingName = this._autoFilerEditing?.Name; this.RaisePropertyChanged( nameof( this.AutoFileNameEditing ) ); } }
     private AutoFilerEntry      _autoFilerEditing;
     public string               AutoFileNameEditing                       { get { return this._autoFilerEditingName; } set { value = AutoFileHelper.CleanAutoFilerNameEdit( value ); this._autoFilerEditing.Name = value; this.SetAndNotify( ref this._autoFilerEditingName, value ); } }
     private string              _autoFilerEditingName;

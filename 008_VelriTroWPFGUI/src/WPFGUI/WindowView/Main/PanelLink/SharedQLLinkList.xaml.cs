@@ -26,14 +26,14 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
 	/// </summary>
 	public partial class SharedQLLinkList : UserControl, IViewModelContainer
 	{
-		public SharedQLLinkListModel ViewModel
+		public SharedLinkListModel ViewModel
 		{
-			get { return ((SharedQLLinkListModel)DataContext); }
+			get { return ((SharedLinkListModel)DataContext); }
 		}
 
 		public BaseViewModel LocalViewModel
 		{
-			get { return (DataContext as SharedQLLinkListModel); }
+			get { return (DataContext as SharedLinkListModel); }
 		}
 
 		private CommandBindingCollection _routedCommandBindings;
