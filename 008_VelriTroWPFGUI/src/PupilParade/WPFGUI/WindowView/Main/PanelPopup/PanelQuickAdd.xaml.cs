@@ -41,7 +41,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelPopup
 		{
 			get
 			{
-				return DataContext as LinkSourceViewModel;
+				return DataContext as PanelQuickAddModel;
 			}
 		}
 
