@@ -21,7 +21,7 @@ namespace VelriTro.WPFGUI.WindowView.EditFolder.ActivePanel
 
 		public PanelActiveFeedModel ViewModel { get { return (PanelActiveFeedModel)DataContext; } }
 
-		public BaseViewModel LocalViewModel { get { return DataContext as VelriTro.WPFGUI.WindowView.Main.PanelMain.LinkSourceViewModel; } }
+		public BaseViewModel LocalViewModel { get { return DataContext as BaseViewModel; } }
 
 		public CommandBindingCollection RoutedCommandBindings
 		{

@@ -21,7 +21,7 @@ namespace VelriTro.WPFGUI.WindowView.EditFolder.ActivePanel
 
         public PanelActiveNoneModel ViewModel { get { return (PanelActiveNoneModel)this.DataContext; } }
 
-        public BaseViewModel LocalViewModel { get { return this.DataContext as VelriTro.WPFGUI.WindowView.Main.PanelMain.LinkSourceViewModel; } }
+        public BaseViewModel LocalViewModel { get { return this.DataContext as BaseViewModel; } }
 
         public CommandBindingCollection RoutedCommandBindings
         {

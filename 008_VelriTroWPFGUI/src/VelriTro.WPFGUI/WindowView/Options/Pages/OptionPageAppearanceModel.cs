@@ -17,6 +17,7 @@ public class OptionPageAppearanceModel : OptionPageBase
     public OptionPageAppearanceModel(WindowOptionsModel settingsContainer) : base(settingsContainer)
     {
         _listColorModes = new ListEntryCollection<ColorMode>();
+        _listColorModes.AddRange(Enum<ColorMode>.GetDisplayList());
     }
 
     public override string Title 

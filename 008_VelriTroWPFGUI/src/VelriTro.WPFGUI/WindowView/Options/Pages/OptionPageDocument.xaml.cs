@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using VelriTro.WPFGUI.WindowView.Main.PanelLink;
 
 namespace VelriTro.WPFGUI.WindowView.Options.Pages
 {
@@ -14,6 +13,6 @@ namespace VelriTro.WPFGUI.WindowView.Options.Pages
         }
 
 
-        public LinkViewModel ViewModel => (LinkViewModel)DataContext;
+        public OptionPageDocumentModel ViewModel => (OptionPageDocumentModel)DataContext;
     }
 }

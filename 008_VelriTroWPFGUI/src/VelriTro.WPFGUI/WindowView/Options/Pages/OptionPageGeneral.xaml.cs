@@ -12,6 +12,6 @@ namespace VelriTro.WPFGUI.WindowView.Options.Pages
             InitializeComponent();
         }
 
-        public OptionPageDocumentModel ViewModel => (OptionPageDocumentModel)DataContext;
+        public OptionPageGeneralModel ViewModel => (OptionPageGeneralModel)DataContext;
     }
 }

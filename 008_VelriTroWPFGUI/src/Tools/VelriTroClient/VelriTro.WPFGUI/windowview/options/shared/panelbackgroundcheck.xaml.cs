@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using VelriTro.WPFGUI.WindowView.Main.PanelLink;
+using VelriTro.WPFGUI.WindowView.Options.ViewModelShared;
 
 namespace VelriTro.WPFGUI.WindowView.Options.Shared
 {
@@ -14,9 +14,9 @@ namespace VelriTro.WPFGUI.WindowView.Options.Shared
             InitializeComponent();
         }
 
-        public LinkViewModel ViewModel
+        public PanelBackgroundChecksModel ViewModel
         {
-            get { return (LinkViewModel)DataContext; }
+            get { return (PanelBackgroundChecksModel)DataContext; }
         }
     }
 }
