@@ -1,39 +1,22 @@
-using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
 namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
 {
+	/// <summary>The page panel and the content panel: the HTML page their model holds, in a browser.</summary>
 	public partial class LinkBrowse : UserControl
 	{
+		// The HTML goes to the browser whenever it changes (NavigateToString takes no empty text)
+		public static readonly DependencyProperty HtmlProperty = DependencyProperty.RegisterAttached("Html", typeof(string), typeof(LinkBrowse),
+			new PropertyMetadata(null, (browser, e) => ((WebBrowser)browser).NavigateToString(string.IsNullOrEmpty((string)e.NewValue) ? "<html></html>" : (string)e.NewValue)));
+
 		public LinkBrowse()
 		{
 			InitializeComponent();
-			DataContextChanged += View_DataContextChanged;
 		}
 
-		public LinkBrowseModel ViewModel => DataContext as LinkBrowseModel;
+		public static string GetHtml(WebBrowser browser) => (string)browser.GetValue(HtmlProperty);
 
-		private void View_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
-		{
-			if (e.OldValue is LinkBrowseModel oldModel)
-				oldModel.PropertyChanged -= ViewModel_PropertyChanged;
-			if (e.NewValue is LinkBrowseModel newModel)
-				newModel.PropertyChanged += ViewModel_PropertyChanged;
-			ShowDocument();
-		}
-
-		private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
-		{
-			if (e.PropertyName == nameof(LinkBrowseModel.PageDocument))
-				ShowDocument();
-		}
-
-		// The HTML the model holds goes to the browser (NavigateToString takes no empty text)
-		private void ShowDocument()
-		{
-			string strHtml = ViewModel?.PageDocument;
-			webBrowser.NavigateToString(string.IsNullOrEmpty(strHtml) ? "<html></html>" : strHtml);
-		}
+		public static void SetHtml(WebBrowser browser, string value) => browser.SetValue(HtmlProperty, value);
 	}
 }

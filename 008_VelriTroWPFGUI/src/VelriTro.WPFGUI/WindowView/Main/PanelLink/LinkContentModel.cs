@@ -14,7 +14,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
     /// </summary>
     public class LinkContentModel : LinkBaseModel
     {
-        private string _contentDocument;
+        private string _pageDocument;
         private ITracker _trackerLoad;
         private bool _bReprocess;
 
@@ -26,10 +26,10 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
             }
         }
 
-        public string ContentDocument
+        public string PageDocument
         {
-            get => _contentDocument;
-            private set => SetAndNotify(ref _contentDocument, value);
+            get => _pageDocument;
+            private set => SetAndNotify(ref _pageDocument, value);
         }
 
         public string LoadingMessage
@@ -67,7 +67,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
 
         protected override void OnDocumentChanged()
         {
-            ContentDocument = null;
+            PageDocument = null;
             base.OnDocumentChanged();
         }
 
@@ -114,7 +114,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
                 StartFetchContent();
                 return;
             }
-            ContentDocument = tracker.IsSucessful() ? tracker.Result.ContentDocument : null;
+            PageDocument = tracker.IsSucessful() ? tracker.Result.ContentDocument : null;
             RaisePropertyChanged(nameof(LoadingMessage));
             RaisePropertyChanged(nameof(IsLoading));
         }
