@@ -9,6 +9,7 @@ using VelriTro.WPFGUI.Contract;
 using VelriTro.WPFGUI.Macro;
 using VelriTro.WPFGUI.Services;
 using VelriTro.WPFGUI.TrayIconOptions;
+using VelriTro.WPFGUI.WindowView.Main;
 using WelmeLio.ApplicationCore.Boot.Interfaces;
 using WelmeLio.ApplicationCore.Boot.Services;
 using WelmeLio.ApplicationCore.WPF.Interfaces;
@@ -56,8 +57,17 @@ namespace VelriTro.WPFGUI
             OpenStartFiles(viewManager, e.Args);
 
             NotifyIconViewModel trayModel = new NotifyIconViewModel();
-            _trayIcon = new TaskbarIcon { ToolTipText = "VelriTro", TrayPopup = new NotifyIconPopup { DataContext = trayModel } };
+            NotifyIconPopup trayPopup = new NotifyIconPopup { DataContext = trayModel };
+            _trayIcon = new TaskbarIcon { ToolTipText = "VelriTro", TrayPopup = trayPopup };
             _trayIcon.TrayPopupOpen += (sender, args) => trayModel.IsVisible = true;
+            // dismissed by a click elsewhere: the next opening reloads the lists
+            trayPopup.IsVisibleChanged += (sender, args) =>
+            {
+                if (!(bool)args.NewValue)
+                {
+                    trayModel.IsVisible = false;
+                }
+            };
             trayModel.PropertyChanged += (sender, args) =>
             {
                 if (args.PropertyName == nameof(NotifyIconViewModel.IsVisible) && !trayModel.IsVisible)
@@ -96,10 +106,10 @@ namespace VelriTro.WPFGUI
                 switch (settings.GetValue("Application/StartupFileMode", StartupFileMode.None))
                 {
                     case StartupFileMode.LastFileOpened:
-                        DocumentFileMacros.Document_OpenFile(viewManager, settings.GetValue("Application/LastFileOpened", string.Empty), true, false);
+                        DocumentFileMacros.Document_OpenFile(viewManager, settings.GetValue("Application/LastFileOpened", string.Empty), true, true);
                         break;
                     case StartupFileMode.FileList:
-                        DocumentFileMacros.Document_OpenFiles(viewManager, settings.GetValue("Application/StartupFiles", string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries), false);
+                        DocumentFileMacros.Document_OpenFiles(viewManager, settings.GetValue("Application/StartupFiles", string.Empty).Split('|', StringSplitOptions.RemoveEmptyEntries), true);
                         break;
                 }
             }
@@ -107,6 +117,11 @@ namespace VelriTro.WPFGUI
             if (!DocumentFileMacros.Document_HasWindowOpen(viewManager))
             {
                 DocumentFileMacros.Document_StartPage(viewManager);
+            }
+            else
+            {
+                // A start document that did not open (its error is shown) leaves its window blank: it shows the start page.
+                viewManager.FindView<WindowMainModel>(m => string.IsNullOrEmpty(m.CurrentDocumentFile))?.StartMode(true);
             }
         }
     }

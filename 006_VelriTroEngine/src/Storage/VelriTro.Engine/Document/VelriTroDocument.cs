@@ -210,13 +210,14 @@ namespace VelriTro.Engine.Document
             return SettingStoreHelper.SetValue<T>(_linkerStorage.SettingsStorage, SettingType.General, strName, tValue);
         }
 
-        /// <summary>Applies the document's stored settings (link checking) to the running document.</summary>
+        /// <summary>Applies the document's stored settings (link checking) to the running document, and wakes the checker to them.</summary>
         public void LoadSettings()
         {
             LinkCheckManager linkCheckManager = this.LinkCheckManager;
             if (linkCheckManager != null)
             {
                 LoadLinkCheckSettings(linkCheckManager);
+                linkCheckManager.WakeService();
             }
         }
 

@@ -19,6 +19,8 @@ using Microsoft.Win32;
 using WelmeLio.ApplicationCore.WPF.Helper;
 using Fluent;
 using VelriTro.WPFGUI.WindowView.Main.Model;
+using VelriTro.WPFGUI.WindowView.Main.Behaviours;
+using WelmeLio.Core.MVVM.Interface.DragDrop;
 using System.Windows.Controls.Primitives;
 
 namespace VelriTro.WPFGUI.WindowView.Main
@@ -474,6 +476,24 @@ namespace VelriTro.WPFGUI.WindowView.Main
         private void WindowMain_Loaded(object sender, RoutedEventArgs e)
         {
 			new WindowPosition(ViewModel.ViewSettings.AddPath("Position")).SettingsToWindow(this, 1600, 1000);
+			// the ribbon's tab follows the model's: attached once the window has its model, which the behaviour reads
+			RibbonCurrentTabProperty.SetSyncCurrentTabIndex(mainRibbon, true);
+		}
+
+		// documents dropped on the window (not taken by a panel) are opened by the model
+		private void WindowMain_DragOver(object sender, DragEventArgs e)
+		{
+			e.Effects = ((IDropable)ViewModel).CanDropData(e.Data, null) ? DragDropEffects.Copy : DragDropEffects.None;
+			e.Handled = true;
+		}
+
+		private void WindowMain_Drop(object sender, DragEventArgs e)
+		{
+			if (((IDropable)ViewModel).CanDropData(e.Data, null))
+			{
+				((IDropable)ViewModel).DropData(e.Data, null);
+			}
+			e.Handled = true;
 		}
 
 		private void WindowMain_PreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)

@@ -6,11 +6,12 @@ using System.Linq;
 using WelmeLio.Core.Collections.Interfaces;
 using WelmeLio.Core.Common;
 using WelmeLio.Core.Data.Model.Interfaces.StorageTree;
+using WelmeLio.Core.MVVM.Interface.DragDrop;
 
 namespace WelmeLio.Core.MVVM.ViewModelTreeSync
 {
-    /// <summary>A node of a bound tree of stored items: the item, its children in name order, and its view states.</summary>
-    public class BoundTreeLeafSync<TKey, TModel> : NotificationObject
+    /// <summary>A node of a bound tree of stored items: the item, its children in name order, and its view states; data can be dropped on it.</summary>
+    public class BoundTreeLeafSync<TKey, TModel> : NotificationObject, IDropableElement
         where TModel : class, ITreeItem<TKey>, INamedItem
     {
         private bool _bExpanded;

@@ -115,11 +115,16 @@ namespace VelriTro.Storage.Contract.Model.Composite {
 
         /// <summary>
         /// The effective rating (page rating, else site rating); null when not rated.
-        /// Setting it notifies Rating only: see RatingView.
+        /// Setting it notifies Rating, then every property (so that a row bound to RatingView shows the new value),
+        /// but never RatingView by name: see RatingView.
         /// </summary>
         public int? Rating {
             get { return this._intRating; }
-            set { this.SetAndNotify(ref this._intRating, value); }
+            set {
+                if (this.SetAndNotify(ref this._intRating, value)) {
+                    this.RaisePropertyChanged(string.Empty);
+                }
+            }
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.Model
     /// <summary>
     /// Collects what has changed (display elements, and the links they concern) and refreshes each registered view
     /// that shows such an element, no more often than its Frequency (milliseconds), when pumped.
+    /// Changes are marked from worker threads while the UI timer pumps, so the views are kept under one lock.
     /// </summary>
     public class RefreshManager
     {
@@ -25,39 +26,54 @@ namespace VelriTro.WPFGUI.WindowView.Main.Model
 
         public void Add(IRefreshable view)
         {
-            if (view != null && !_views.ContainsKey(view))
+            lock (_views)
             {
-                _views.Add(view, new Entry { Pending = view.Elements, AllLinks = true });
+                if (view != null && !_views.ContainsKey(view))
+                {
+                    _views.Add(view, new Entry { Pending = view.Elements, AllLinks = true });
+                }
             }
         }
 
         public void Remove(IRefreshable view)
         {
-            if (view != null)
+            lock (_views)
             {
-                _views.Remove(view);
+                if (view != null)
+                {
+                    _views.Remove(view);
+                }
             }
         }
 
         /// <summary>Marks the elements changed for every view but the sender; with links, only views showing one of them.</summary>
         public void MarkForRefresh(IRefreshable sender, DisplayElements elements, IEnumerable<ILinkID> linkUrls = null)
         {
-            foreach (KeyValuePair<IRefreshable, Entry> view in _views)
+            // Links built into the Landing Zone or Quick Links (browser inbox, pushes) change the link lists that show them.
+            if ((elements & DisplayElements.ConstructLinks) != 0)
             {
-                DisplayElements wanted = elements & view.Key.Elements;
-                if (view.Key == sender || wanted == DisplayElements.None)
-                {
-                    continue;
-                }
+                elements |= DisplayElements.LinkList;
+            }
 
-                view.Value.Pending |= wanted;
-                if (linkUrls == null || !(view.Key is IRefreshableLinks))
+            lock (_views)
+            {
+                foreach (KeyValuePair<IRefreshable, Entry> view in _views)
                 {
-                    view.Value.AllLinks = true;
-                }
-                else
-                {
-                    (view.Value.PendingLinks ??= new HashSet<long>()).UnionWith(linkUrls.Select(l => l.PageID));
+                    DisplayElements wanted = elements & view.Key.Elements;
+                    if (view.Key == sender || wanted == DisplayElements.None)
+                    {
+                        continue;
+                    }
+
+                    view.Value.Pending |= wanted;
+                    if (linkUrls == null || !(view.Key is IRefreshableLinks))
+                    {
+                        view.Value.AllLinks = true;
+                    }
+                    else
+                    {
+                        (view.Value.PendingLinks ??= new HashSet<long>()).UnionWith(linkUrls.Select(l => l.PageID));
+                    }
                 }
             }
         }
@@ -66,25 +82,35 @@ namespace VelriTro.WPFGUI.WindowView.Main.Model
         public void Pump()
         {
             DateTime now = DateTime.Now;
-            foreach (KeyValuePair<IRefreshable, Entry> view in _views.ToList())
+            List<KeyValuePair<IRefreshable, DisplayElements>> due = new List<KeyValuePair<IRefreshable, DisplayElements>>();
+            lock (_views)
             {
-                Entry entry = view.Value;
-                if (entry.Pending == DisplayElements.None || (now - entry.LastRefresh).TotalMilliseconds < view.Key.Frequency)
+                foreach (KeyValuePair<IRefreshable, Entry> view in _views)
                 {
-                    continue;
-                }
+                    Entry entry = view.Value;
+                    if (entry.Pending == DisplayElements.None || (now - entry.LastRefresh).TotalMilliseconds < view.Key.Frequency)
+                    {
+                        continue;
+                    }
 
-                bool shown = entry.AllLinks || !(view.Key is IRefreshableLinks links)
-                    || (links.GetLinkIDs()?.Any(entry.PendingLinks.Contains) ?? false);
-                DisplayElements elements = entry.Pending;
-                entry.Pending = DisplayElements.None;
-                entry.PendingLinks = null;
-                entry.AllLinks = false;
-                if (shown)
-                {
-                    entry.LastRefresh = now;
-                    view.Key.StartRefresh(elements);
+                    bool shown = entry.AllLinks || !(view.Key is IRefreshableLinks links)
+                        || (links.GetLinkIDs()?.Any(entry.PendingLinks.Contains) ?? false);
+                    DisplayElements elements = entry.Pending;
+                    entry.Pending = DisplayElements.None;
+                    entry.PendingLinks = null;
+                    entry.AllLinks = false;
+                    if (shown)
+                    {
+                        entry.LastRefresh = now;
+                        due.Add(new KeyValuePair<IRefreshable, DisplayElements>(view.Key, elements));
+                    }
                 }
+            }
+
+            // Started outside the lock: a refresh starts background work whose completion marks again.
+            foreach (KeyValuePair<IRefreshable, DisplayElements> view in due)
+            {
+                view.Key.StartRefresh(view.Value);
             }
         }
     }

@@ -89,6 +89,19 @@ public partial class WindowEditRuleSet : ThemeWindow
         Closed -= WindowView_Closed;
     }
 
+    /// <summary>The text selected in the scratch pad seeds the match of a rule added.</summary>
+    private void ScratchPad_SelectionChanged(object sender, RoutedEventArgs e)
+    {
+        var textBox = (System.Windows.Controls.TextBox)sender;
+        if (ViewModel == null)
+        {
+            return;
+        }
+
+        ViewModel.ScratchSelStart = textBox.SelectionStart;
+        ViewModel.ScratchSelLength = textBox.SelectionLength;
+    }
+
     private void Window_PreviewKeyDown(object sender, KeyEventArgs e)
     {
         if ((Keyboard.Modifiers & ModifierKeys.Control) != ModifierKeys.Control)
