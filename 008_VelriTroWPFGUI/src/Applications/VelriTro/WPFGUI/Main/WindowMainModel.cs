@@ -585,6 +585,7 @@ namespace VelriTro.WPFGUI.WindowView.Main
 						if (_trafficMonitorService != null)
 						{
 							_trafficMonitorService.StatusChanged -= _trafficMonitorService_StatusChanged;
+							_trafficMonitorService = null;
 						}
 
 						//close panels
@@ -1728,6 +1729,7 @@ namespace VelriTro.WPFGUI.WindowView.Main
 		/// </summary>
 		private void SettingsFileSave()
 		{
+			_linkerDocument?.SaveSettings();
 		}
 		#endregion
 
