@@ -9,8 +9,6 @@ public enum LinkViewGroup
 	Status,
 	Rating,
 	Site,
-	ByHost,
-	ByFolder,
 	Rate = Rating,
 	BySite = Site
 }

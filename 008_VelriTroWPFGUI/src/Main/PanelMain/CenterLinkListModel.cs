@@ -1666,8 +1666,8 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
 				case LinkViewGroup.None:
 					break;
 				case LinkViewGroup.BySite:
-				case LinkViewGroup.ByHost:
-				case LinkViewGroup.ByFolder:
+				case LinkViewGroup.Status:
+				case LinkViewGroup.Rating:
 					_linkCollectionView.GroupDescriptions.Add(new LinkGroupDescription(viewGroup));
 					break;
 			}
