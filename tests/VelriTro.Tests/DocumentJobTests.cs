@@ -14,6 +14,8 @@ using VelriTro.Storage.Contract.Interface.Storage;
 using VelriTro.Storage.Contract.Interface.Storage.Relation;
 using VelriTro.Storage.Contract.Model.Storage;
 using VelriTro.Storage.Contract.Structure;
+using VelriTro.WPFGUI.Messages;
+using VelriTro.WPFGUI.WindowView.Main.PanelPopup;
 using WelmeLio.ApplicationCore.Boot.Product.Licensing.Constants;
 using WelmeLio.Core.Architecture.Interface;
 using WelmeLio.Core.Architecture.ZoneManager;
@@ -269,6 +271,26 @@ namespace VelriTro.Tests
             Assert.Equal("remember", result.PageNote.Note);
             Assert.Equal(new[] { Path.Combine("Reading", "Later") }, result.ListFolders);
             Assert.Equal(new[] { "news" }, result.ListTags);
+            document.Close();
+        }
+
+        // Job 6: the Quick Add Text panel sends the typed text to the link list once there is text and an updatable document.
+        [Fact]
+        public void QuickAddText_SendsTheTypedTextWhenTheDocumentMayBeUpdated()
+        {
+            ZoneArea zone = new ZoneArea(ZoneApplication.Current);
+            List<string> sent = new List<string>();
+            zone.Mediator.Register<MsgAddLinksText>(sent, (sender, message) => { sent.Add(message.SourceText); return true; });
+            PanelQuickAddTextModel panel = new PanelQuickAddTextModel(zone);
+
+            panel.Text = "https://example.com/";
+            Assert.False(panel.CommandAddText.CanExecute(null));
+            VelriTroDocument document = zone.Registery.Set(DocumentMacros.CreateDocument(NewPath()));
+            Assert.True(panel.CommandAddText.CanExecute(null));
+            panel.CommandAddText.Execute(null);
+
+            Assert.Equal(new[] { "https://example.com/" }, sent);
+            Assert.False(panel.CommandAddText.CanExecute(null));
             document.Close();
         }
 

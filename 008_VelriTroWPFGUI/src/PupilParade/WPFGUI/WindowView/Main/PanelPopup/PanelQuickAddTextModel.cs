@@ -2,6 +2,7 @@ using System.Security.AccessControl;
 using WelmeLio.ApplicationCore.WPF.ViewModel;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.MVVM.Helper;
+using VelriTro.Engine.Document;
 using VelriTro.WPFGUI.Messages;
 using VelriTro.WPFGUI.WindowView.Main.Interface;
 
@@ -22,6 +23,18 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelPopup
 			base.DisposeObject();
 		}
 
+		#region Properties
+
+		private string _strText;
+
+		public string Text
+		{
+			get { return _strText; }
+			set { SetAndNotify(ref _strText, value, () => Text); }
+		}
+
+		#endregion
+
 		#region Commands
 
 		private RelayCommand _cmdAddText;
@@ -36,11 +49,14 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelPopup
 
 		private void ActionAddText(object objParams)
 		{
+			Zone.Mediator.SendAll(this, new MsgAddLinksText { SourceText = _strText });
+
+			Text = string.Empty;
 		}
 
 		private bool ActionCanAddText(object objParams)
 		{
-			return false;
+			return DocumentCapabilities.CanUpdate(Zone.Registery.Locate<VelriTroDocument>()) && !string.IsNullOrEmpty(_strText);
 		}
 
 		#endregion
