@@ -1041,6 +1041,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
             {
                 BoundTreeLeafSync<Guid, FolderView> folderItem = ResolveContextFolder(objParams);
                 VelriTroDocument.VelriTroStorage.LocationActiveStorage.DeleteByID(folderItem.Model.ID);
+                folderItem.Model.IsActive = false;
                 _folderSource.StartRefresh(false);
                 VelriTroDocument?.LinkCheckManager.WakeService();
             }
