@@ -189,6 +189,7 @@ public class OptionPageMaintenanceModel : OptionPageBase
         {
             re.Parameters = importParams;
         });
+        UpdateDisclaimer();
     }
 
     private bool CanPasswordSet(object objParam)
@@ -211,6 +212,7 @@ public class OptionPageMaintenanceModel : OptionPageBase
         {
             re.Parameters = importParams;
         });
+        UpdateDisclaimer();
 
         if (importParams.OldKey != null && _secretManager.Key != null && !importParams.OldKey.SequenceEqual(_secretManager.Key))
         {
