@@ -571,6 +571,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
       {
       this.CloseEdit( false );
       base.OnSelectionChanged( );
+      this.RaisePropertyChanged( nameof( this.LoadingMessage ) );
       }
 
     private void AutoFiles_CollectionChanged( object sender, NotifyCollectionChangedEventArgs args )
