@@ -3082,6 +3082,12 @@ namespace VelriTro.WPFGUI.WindowView.Main
 		/// </summary>
 		private void SyncTrafficMonitorStatusChanged()
 		{
+			//document closed since (the monitor is dropped with it)
+			if (_trafficMonitorService == null)
+			{
+				return;
+			}
+
 			//internet state
 			HaveInternet = _trafficMonitorService.Status == InternetStatus.Online;
 
