@@ -14,9 +14,10 @@ namespace WelmeLio.Core.MVVM.ViewModel
         /// <summary>Grows with each change of the list (added, removed, moved, replaced or cleared items).</summary>
         public int ChangeCount { get; private set; }
 
+        /// <summary>Adds the items; null adds nothing.</summary>
         public void Load(IEnumerable<T> items)
         {
-            foreach (T item in items)
+            foreach (T item in items ?? [])
             {
                 Add(item);
             }

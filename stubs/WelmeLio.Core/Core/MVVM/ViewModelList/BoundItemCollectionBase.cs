@@ -111,9 +111,10 @@ namespace WelmeLio.Core.MVVM.ViewModelList
             return true;
         }
 
+        /// <summary>Adds an item for each model; null adds nothing.</summary>
         public void Load(IEnumerable<TModel> models)
         {
-            foreach (TModel tModel in models)
+            foreach (TModel tModel in models ?? [])
             {
                 Add(tModel);
             }
