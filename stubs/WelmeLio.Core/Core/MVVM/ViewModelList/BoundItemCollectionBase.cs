@@ -277,7 +277,7 @@ namespace WelmeLio.Core.MVVM.ViewModelList
             }
             else if (strPropertyName == nameof(item.IsSelected))
             {
-                OnSelectionChanged(tItem);
+                OnSelectionChanged(tItem.IsSelected ? tItem : FirstSelectedEntry());
             }
             else if (strPropertyName == nameof(ICheckItem.IsChecked))
             {

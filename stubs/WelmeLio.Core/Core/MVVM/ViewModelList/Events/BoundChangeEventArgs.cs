@@ -4,7 +4,7 @@ using WelmeLio.Core.MVVM.ViewModel.BoundTypes;
 
 namespace WelmeLio.Core.MVVM.ViewModelList.Events
 {
-    /// <summary>An item of a bound list was selected or unselected.</summary>
+    /// <summary>An item of a bound list was selected or unselected: Item is the item selected (the first still selected after an unselect), or null when none is.</summary>
     public class BoundSelectChangeEventArgs<TModel> : EventArgs
     {
         public BoundSelectChangeEventArgs(ItemSelect<TModel> item)

@@ -5,7 +5,7 @@ using WelmeLio.Core.MVVM.ViewModel.BoundTypesSync;
 
 namespace WelmeLio.Core.MVVM.ViewModelListSync.Events
 {
-    /// <summary>An item of a synced list was selected or unselected.</summary>
+    /// <summary>An item of a synced list was selected or unselected: Item is the item selected (the first still selected after an unselect), or null when none is.</summary>
     public class BoundSelectChangeSyncEventArgs<TKey, TModel> : EventArgs
         where TModel : IListItem<TKey>
     {
