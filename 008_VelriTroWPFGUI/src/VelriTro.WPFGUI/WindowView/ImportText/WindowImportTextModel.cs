@@ -941,7 +941,7 @@ namespace VelriTro.WPFGUI.WindowView.ImportText
 
     private void StartImportCSV(string strSourcePath, string strSourceText)
     {
-      ConfigurationCSV importConfig = this._currentConfig as ConfigurationCSV;
+      ConfigurationCSV importConfig = this.CurrentConfigurationPanel.ToConfiguration() as ConfigurationCSV;
       Dictionary<string, int[]> mappings = this.MakeSourceMap();
       this.TaskTrack = AsyncExchangeShared.StartImportCSV(new string[1]
       {
