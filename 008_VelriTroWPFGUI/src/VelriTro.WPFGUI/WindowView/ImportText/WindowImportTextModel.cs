@@ -858,7 +858,7 @@ namespace VelriTro.WPFGUI.WindowView.ImportText
       switch (this._importSource)
       {
         case ImportSource.ClipboardText:
-          string clipboardText = InteractiveExchange.GetClipboardText();
+          string clipboardText = ClipboardHelper.GetClipboardText();
           if (string.IsNullOrEmpty(clipboardText))
             break;
           this.StartImportCSV((string) null, clipboardText);
