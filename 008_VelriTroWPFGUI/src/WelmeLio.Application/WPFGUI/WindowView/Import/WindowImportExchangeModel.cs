@@ -1294,7 +1294,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
                     var enterPasswordParams = new EnterPasswordParams
                     {
                         Mode = PasswordMode.Enter,
-                        Document = _importParams.TargetDocument
+                        Document = _linkerDocument
                     };
 
                     ViewManager.ShowViewInline<WindowEnterPasswordModel>( this, re => re.Parameters = enterPasswordParams );
