@@ -525,7 +525,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
                 {
                     // Update
                     if (_listLinks != null)
-                        _linksAnchorModel.Links = LinkExToTreeMapper.Transform( _listLinks, _bIncludeFolders, true );
+                        _linksAnchorModel.Links = LinkExToTreeMapper.Transform( _listLinks, _bIncludeFolders, false );
                 }
             }
         }
