@@ -935,6 +935,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
             if (args.Item == null)
                 return;
 
+            Target_Close( );
             _openDocuments.SetSelectedItems( item => Equals( item, args.Item.Model ) );
         }
 
