@@ -429,6 +429,7 @@ namespace VelriTro.WPFGUI.WindowView.ImportText
         int? defaultTarget = !this.HaveTargetColumns ? new int?(-1) : new int?();
         this._viewGridModel.DataSource = this._bufferTable;
         this._viewGridModel.AutoSizeColumns(true);
+        this._columnMappings.Clear();
         this._columnMappings.Load((IEnumerable<ColumnMapping>) ((IEnumerable<Column>) this._bufferTable?.Columns)?.Select<Column, ColumnMapping>((Func<Column, ColumnMapping>) (col => new ColumnMapping(col.Name, col.Ordinal)
         {
           TargetIndex = defaultTarget
@@ -857,7 +858,7 @@ namespace VelriTro.WPFGUI.WindowView.ImportText
       switch (this._importSource)
       {
         case ImportSource.ClipboardText:
-          string clipboardText = InteractiveExchange.GetClipboardText();
+          string clipboardText = ClipboardHelper.GetClipboardText();
           if (string.IsNullOrEmpty(clipboardText))
             break;
           this.StartImportCSV((string) null, clipboardText);
@@ -940,7 +941,7 @@ namespace VelriTro.WPFGUI.WindowView.ImportText
 
     private void StartImportCSV(string strSourcePath, string strSourceText)
     {
-      ConfigurationCSV importConfig = this._currentConfig as ConfigurationCSV;
+      ConfigurationCSV importConfig = this.CurrentConfigurationPanel.ToConfiguration() as ConfigurationCSV;
       Dictionary<string, int[]> mappings = this.MakeSourceMap();
       this.TaskTrack = AsyncExchangeShared.StartImportCSV(new string[1]
       {

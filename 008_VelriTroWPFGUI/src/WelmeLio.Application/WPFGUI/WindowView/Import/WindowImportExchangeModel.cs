@@ -525,7 +525,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
                 {
                     // Update
                     if (_listLinks != null)
-                        _linksAnchorModel.Links = LinkExToTreeMapper.Transform( _listLinks, _bIncludeFolders, true );
+                        _linksAnchorModel.Links = LinkExToTreeMapper.Transform( _listLinks, _bIncludeFolders, false );
                 }
             }
         }
@@ -935,6 +935,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
             if (args.Item == null)
                 return;
 
+            Target_Close( );
             _openDocuments.SetSelectedItems( item => Equals( item, args.Item.Model ) );
         }
 
@@ -1294,7 +1295,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
                     var enterPasswordParams = new EnterPasswordParams
                     {
                         Mode = PasswordMode.Enter,
-                        Document = _importParams.TargetDocument
+                        Document = _linkerDocument
                     };
 
                     ViewManager.ShowViewInline<WindowEnterPasswordModel>( this, re => re.Parameters = enterPasswordParams );
