@@ -21,6 +21,7 @@ using Fluent;
 using VelriTro.WPFGUI.WindowView.Main.Model;
 using VelriTro.WPFGUI.WindowView.Main.Behaviours;
 using WelmeLio.Core.MVVM.Interface.DragDrop;
+using WelmeLio.Core.WPFGUI.Behavior.DragDrop.Specialized;
 using System.Windows.Controls.Primitives;
 
 namespace VelriTro.WPFGUI.WindowView.Main
@@ -483,13 +484,13 @@ namespace VelriTro.WPFGUI.WindowView.Main
 		// documents dropped on the window (not taken by a panel) are opened by the model
 		private void WindowMain_DragOver(object sender, DragEventArgs e)
 		{
-			e.Effects = ((IDropable)ViewModel).CanDropData(e.Data, null) ? DragDropEffects.Copy : DragDropEffects.None;
+			e.Effects = DragListBox.DropEffects(ViewModel, null, e);
 			e.Handled = true;
 		}
 
 		private void WindowMain_Drop(object sender, DragEventArgs e)
 		{
-			if (((IDropable)ViewModel).CanDropData(e.Data, null))
+			if (DragListBox.DropEffects(ViewModel, null, e) != DragDropEffects.None)
 			{
 				((IDropable)ViewModel).DropData(e.Data, null);
 			}

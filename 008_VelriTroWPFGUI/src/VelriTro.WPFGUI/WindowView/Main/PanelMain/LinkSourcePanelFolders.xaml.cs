@@ -6,6 +6,7 @@ using System.Windows.Input;
 using WelmeLio.Core.Architecture.ZoneManager;
 using WelmeLio.Core.MVVM.ViewModel;
 using WelmeLio.Core.MVVM.Interface.DragDrop;
+using WelmeLio.Core.WPFGUI.Behavior.DragDrop.Specialized;
 using WelmeLio.Core.WPFGUI.AttachedProperties.Interfaces;
 using VelriTro.WPFGUI.Commands;
 using VelriTro.WPFGUI.Contract;
@@ -429,28 +430,21 @@ public partial class LinkSourcePanelFolders : UserControl, IViewModelContainer
     /// <summary>Links, URLs and files dropped on a folder: the model takes them for the folder under the pointer.</summary>
     private void Folders_DragOver(object sender, DragEventArgs e)
     {
-        e.Effects = FolderDropEffects(e);
+        e.Effects = DragListBox.DropEffects(ViewModel, FolderUnder(e), e);
         e.Handled = e.Effects != DragDropEffects.None;
     }
 
     private void Folders_Drop(object sender, DragEventArgs e)
     {
-        e.Effects = FolderDropEffects(e);
+        e.Effects = DragListBox.DropEffects(ViewModel, FolderUnder(e), e);
         if (e.Effects != DragDropEffects.None)
         {
-            ViewModel.DropData(e.Data, (e.OriginalSource as FrameworkElement)?.DataContext as IDropableElement);
+            ViewModel.DropData(e.Data, FolderUnder(e));
             e.Handled = true;
         }
     }
 
-    /// <summary>Move where the model takes moves and Ctrl is not held, copy otherwise; none when the model refuses.</summary>
-    private DragDropEffects FolderDropEffects(DragEventArgs e)
-    {
-        if (ViewModel == null || !ViewModel.CanDropData(e.Data, (e.OriginalSource as FrameworkElement)?.DataContext as IDropableElement))
-            return DragDropEffects.None;
-        bool move = ViewModel.DropSupportsMove() && (e.AllowedEffects & DragDropEffects.Move) != 0 && (e.KeyStates & DragDropKeyStates.ControlKey) == 0;
-        return move ? DragDropEffects.Move : e.AllowedEffects & DragDropEffects.Copy;
-    }
+    private static IDropableElement FolderUnder(DragEventArgs e) => (e.OriginalSource as FrameworkElement)?.DataContext as IDropableElement;
 
     private void Views_PreviewMouseDown(object sender, MouseButtonEventArgs e)
     {

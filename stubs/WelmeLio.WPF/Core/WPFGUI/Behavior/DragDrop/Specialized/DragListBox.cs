@@ -93,11 +93,16 @@ namespace WelmeLio.Core.WPFGUI.Behavior.DragDrop.Specialized
             e.Handled = true;
         }
 
-        /// <summary>Move where the target takes moves and Ctrl is not held, copy otherwise; none on the list itself or when refused.</summary>
+        /// <summary>None on the list itself, else as the view model takes the drop.</summary>
         private DragDropEffects DropEffects(DragEventArgs e)
         {
-            IDropable dropable = DataContext as IDropable;
-            if (_dragging || dropable == null || !dropable.CanDropData(e.Data, DropElement(e)))
+            return _dragging ? DragDropEffects.None : DropEffects(DataContext as IDropable, DropElement(e), e);
+        }
+
+        /// <summary>Move where the target takes moves and Ctrl is not held, copy otherwise; none when there is no target or it refuses.</summary>
+        public static DragDropEffects DropEffects(IDropable dropable, IDropableElement element, DragEventArgs e)
+        {
+            if (dropable == null || !dropable.CanDropData(e.Data, element))
             {
                 return DragDropEffects.None;
             }
