@@ -293,6 +293,8 @@ namespace VelriTro.Storage.Persistence.Macro
 							});
 					}
 
+					depthMax = DTOMacro.ExecuteScalar<int>(scopeInstance, @"SELECT MAX(Depth) FROM Folder");
+
 					depth = depthNext;
 				}
 			}
