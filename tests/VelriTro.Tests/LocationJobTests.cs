@@ -224,8 +224,8 @@ namespace VelriTro.Tests
             Assert.Equal(DeltaChange.Delta, delta.Change);
             Assert.Equal(new[] { "Delta" }, Names(delta));
             Assert.Equal(3, delta.LinkSync.Count);
-            // Reading is in the folder delta too: its link count changed.
-            Assert.Equal(new[] { "Later", "Reading" }, Run(document.AsyncRead.StartFetchDeltaFolders(folders.ChangeMonitor, false)).FoldersUpdate.Select(f => f.Name).OrderBy(n => n));
+            // Reading is in the folder delta too: its link count changed; Home always is.
+            Assert.Equal(new[] { "Home", "Later", "Reading" }, Run(document.AsyncRead.StartFetchDeltaFolders(folders.ChangeMonitor, false)).FoldersUpdate.Select(f => f.Name).OrderBy(n => n));
             Assert.Equal(new[] { "later" }, Run(document.AsyncRead.StartFetchDeltaTags(tags.ChangeMonitor, false)).TagsUpdate.Select(t => t.Name));
             document.Close();
         }

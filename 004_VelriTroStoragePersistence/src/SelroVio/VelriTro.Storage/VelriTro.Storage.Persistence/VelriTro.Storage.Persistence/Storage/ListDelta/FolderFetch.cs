@@ -131,6 +131,8 @@ namespace VelriTro.Storage.Persistence.Storage.ListDelta
                     null	                            as ActiveModified,
                     tempCount.LinkModified              as LinkModified
                 FROM
+	                (SELECT 1) homeRow
+	                LEFT JOIN
 	                (
 		                SELECT	FolderID,
 				                COUNT(PageID) as LinkCount,
@@ -138,7 +140,7 @@ namespace VelriTro.Storage.Persistence.Storage.ListDelta
 		                FROM FolderPage
                         WHERE   FolderID = X'00000000000000000000000000000000'
 		                GROUP BY FolderID
-	                ) tempCount
+	                ) tempCount ON 1 = 1
                 ) folderView"
 			);
 		}
