@@ -62,7 +62,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Update
 
       public override void DeleteItem(Contract.Model.Composite.LinkView item)
       {
-         _crudOperatorPage.DeleteWhere(Connection, new { ID=item.PageID, item.SiteID});
+         DeleteLink(item);
       }
    }
 }
