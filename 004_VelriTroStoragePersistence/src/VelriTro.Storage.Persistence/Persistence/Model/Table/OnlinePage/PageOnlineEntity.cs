@@ -32,7 +32,6 @@ namespace VelriTro.Storage.Persistence.Model.Table
 
         public DateTime? DatePublished { get; set; }
 
-        [MaxLength(128)]
         public HttpStatusCode? HTTPResponseCode { get; set; }
 
         public string MIMEType { get; set; }
