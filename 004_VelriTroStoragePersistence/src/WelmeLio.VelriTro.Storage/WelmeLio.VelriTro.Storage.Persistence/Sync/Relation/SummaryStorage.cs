@@ -76,9 +76,9 @@ namespace VelriTro.Storage.Persistence.Sync.Relation
                             PageIDMax = tag.PageIDMax,
                             PageIDMin = tag.PageIDMin,
                             PageIDCount = tag.PageIDCount,
-                            MinServerVersion = tag.PageVersionMax,
+                            MinServerVersion = tag.PageVersionMin,
                             CheckServerVersion = tag.PageVersionCount,
-                            MaxServerVersion = tag.PageVersionMin
+                            MaxServerVersion = tag.PageVersionMax
                         }).ToList(),
                     Folders = DTOMacro.FetchAll<LocationVersionSync>(scopeInstance, folders)
                         .Select(folder =>  new LocationSummarySync()
@@ -88,9 +88,9 @@ namespace VelriTro.Storage.Persistence.Sync.Relation
                             PageIDMax = folder.PageIDMax,
                             PageIDMin = folder.PageIDMin,
                             PageIDCount = folder.PageIDCount,
-                            MinServerVersion = folder.PageVersionMax,
+                            MinServerVersion = folder.PageVersionMin,
                             CheckServerVersion = folder.PageVersionCount,
-                            MaxServerVersion = folder.PageVersionMin
+                            MaxServerVersion = folder.PageVersionMax
                         }).ToList()
                 };
             }
