@@ -14,6 +14,7 @@ namespace VelriTro.MessageHost
    {
       static LogFile _lfAppLog;
       static string _rootPath = null;
+      static long _lastTicks = 0;
 
       public static void Main(string[] args)
       {
@@ -123,7 +124,8 @@ namespace VelriTro.MessageHost
       static string MakeOutputPath()
       {
          var root = GetOutputRoot();
-         return System.IO.Path.Combine(root, DateTime.Now.Ticks + ".json");
+         _lastTicks = Math.Max(DateTime.Now.Ticks, _lastTicks + 1);
+         return System.IO.Path.Combine(root, _lastTicks + ".json");
       }
 
       static string GetOutputRoot()
