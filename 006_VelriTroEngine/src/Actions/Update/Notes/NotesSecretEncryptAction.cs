@@ -39,6 +39,7 @@ namespace VelriTro.Engine.Actions.Update.Notes
 					List<PageNote> listNotes = VelriTroStorage.LinkEditStorage.FetchNotes(secretOnly:true);
 					monitor.Initialise(listNotes.Count);
 					int notesUpdated = 0;
+					int notesFailed = 0;
 
 					foreach (var note in listNotes)
 					{
@@ -52,11 +53,12 @@ namespace VelriTro.Engine.Actions.Update.Notes
 						}
 						catch
 						{
+							notesFailed++;
 						}
 						monitor.UpdateProgress(notesUpdated);
 					}
 
-					monitor.Result = new NotesSecretEncryptResult { Message = $"{notesUpdated} notes updates" };
+					monitor.Result = new NotesSecretEncryptResult { Message = notesFailed == 0 ? $"{notesUpdated} notes updates" : $"{notesUpdated} notes updates, {notesFailed} notes failed to re-encrypt" };
 				}
 			}
 		}
