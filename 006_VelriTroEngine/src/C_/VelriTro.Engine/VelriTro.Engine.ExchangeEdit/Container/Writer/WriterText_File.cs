@@ -179,7 +179,16 @@ namespace VelriTro.Engine.ExchangeEdit.Container.Writer
             }
             catch
             {
-                bSucessful = false;
+                if (!_originalExists || File.Exists(_strFileName))
+                {
+                    try
+                    {
+                        File.Delete(_strTempFileName);
+                    }
+                    catch
+                    { }
+                }
+                throw;
             }
 
             if (!bSucessful)
