@@ -222,6 +222,11 @@ namespace VelriTro.Engine.AsyncOperation.SiteScan.Extras
 
 		private SitePage.Status UpdateStatus(IResultScan resultFetch)
 		{
+			if (!resultFetch.HTTPResult.HasValue)
+			{
+				return SitePage.Status.TransportError;
+			}
+
 			int intStatus = (int) resultFetch.HTTPResult.Value;
 
 			if (intStatus >= 100 && intStatus < 300)
