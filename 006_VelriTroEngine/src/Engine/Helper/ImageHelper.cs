@@ -97,7 +97,8 @@ namespace VelriTro.Engine.Helper
 
 
 
-                        size = new Size((int)sKRect.Width, (int)sKRect.Height);
+                        SKImageInfo outInfo = SKBitmap.DecodeBounds(imageBytesOut);
+                        size = new Size(outInfo.Width, outInfo.Height);
                     }
                 }
             }
