@@ -222,7 +222,7 @@ namespace VelriTro.Tests
             string netscape = Path.Combine(folder, "one-line.html");
             File.WriteAllText(netscape, Netscape.Replace("\n", string.Empty));
             string exchange = Path.Combine(folder, "bad.lnkxch");
-            File.WriteAllText(exchange, "<?xml version=\"1.0\"?><Links><Link URL=\"not a link\" Name=\"Bad\"></Link><Link URL=\"https://good.example.com/\" Name=\"Good\"></Link></Links>");
+            File.WriteAllText(exchange, "<?xml version=\"1.0\"?><Links><Link URL=\"not a link\" Name=\"Bad\"></Link><Link URL=\"https://good.example.com/\" Name=\"Good\"></Link><Link URL=\"https://empty.example.com/\" Name=\"Empty\"/></Links>");
             string chrome = Path.Combine(folder, "Bookmarks");
             File.WriteAllText(chrome, @"{ ""roots"": { ""bookmark_bar"": { ""children"": [ { ""id"": ""2"", ""name"": ""Bar"", ""type"": ""url"", ""url"": ""https://bar.example.com/"" } ], ""id"": ""1"", ""name"": ""Bar"", ""type"": ""folder"" } }, ""version"": 1 }");
             VelriTroDocument document = NewDocument(folder);
@@ -232,6 +232,7 @@ namespace VelriTro.Tests
 
             Assert.Equal(new[] { "Quick/Dev" }, FolderPaths(document, "https://ns.example.com/"));
             Assert.Equal("Good", document.VelriTroStorage.LinkEditStorage.OpenLink("https://good.example.com/").Page.Name);
+            Assert.Equal("Empty", document.VelriTroStorage.LinkEditStorage.OpenLink("https://empty.example.com/").Page.Name);
             Assert.Equal(new[] { "Quick/Bookmarks bar" }, FolderPaths(document, "https://bar.example.com/"));
             document.Close();
         }

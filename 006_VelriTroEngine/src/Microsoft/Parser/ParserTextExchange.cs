@@ -60,6 +60,15 @@ namespace VelriTro.Engine.Exchange.Import.Parser
                         {
                             if (xmlReader.IsEmptyElement)
                             {
+                                if (xmlReader.Name == "Link")
+                                {
+                                    LinkEx emptyLinkEx = Target.AddLink(new Url(xmlReader.GetAttribute("URL"), "http"));
+                                    if (emptyLinkEx != null)
+                                    {
+                                        emptyLinkEx.Name = xmlReader.GetAttribute("Name");
+                                        _intCurrentLinks++;
+                                    }
+                                }
                                 strLastName = string.Empty;
                             }
                             else

@@ -101,7 +101,6 @@ namespace VelriTro.Engine.Exchange.Export.TargetEx
                 _xmlWriter.WriteElementString("Folders", lnkExport.Folders.Compile(","));
             }
 
-            // always a full end element: the reader skips empty Link elements
             _xmlWriter.WriteFullEndElement();
 
             base.OnExportLink(lnkExport);
