@@ -75,7 +75,14 @@ namespace VelriTro.Engine.Actions.Exchange.Export
                     }
                     catch (Exception)
                     {
-                        //failure to throw error so delete the file.
+                        //failure to throw error so close the storage and delete the file.
+                        try
+                        {
+                            _storageText?.Close();
+                        }
+                        catch (Exception)
+                        {
+                        }
                         try
                         {
                             if (System.IO.File.Exists(monitor.Parameter.TargetPath))
