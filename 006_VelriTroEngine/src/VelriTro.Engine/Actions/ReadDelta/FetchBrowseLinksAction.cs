@@ -81,7 +81,7 @@ namespace VelriTro.Engine.Actions.ReadDelta
                 {
                     RetryHelper.Execute(() =>
                     {
-                        listLinks = viewStorage.FetchTopBrowseURLs(monitor.Parameter.LinkCount).ToList();
+                        listLinks = viewStorage?.FetchTopBrowseURLs(monitor.Parameter.LinkCount).ToList() ?? new List<LinkBrowse>();
                     });
 
                     monitor.Result = new FetchBrowseLinksResult
