@@ -206,6 +206,12 @@ namespace VelriTro.Engine.Exchange.Import
 			// Decrypt
 			string tempNote = _secretManager.DecryptMessage(pageNote.NoteSecret);
 
+			// No duplicates
+			if (string.Equals(tempNote, noteSecret))
+			{
+				return;
+			}
+
 			// Append
 			if (!string.IsNullOrEmpty(tempNote))
 			{
