@@ -103,6 +103,11 @@ namespace VelriTro.Engine.Exchange.Model
 		{
 			foreach (LinkEx linkEx in linkCollection)
 			{
+				if (_dictLinks.ContainsKey(linkEx.PageURL))
+				{
+					continue;
+				}
+
 				_dictLinks.Add(linkEx.PageURL, linkEx);
 
 				AfterUpdate();
