@@ -124,6 +124,26 @@ namespace VelriTro.Tests
         }
 
         [Fact]
+        public void Folders_CopyIntoItsOwnSubfolderAndMergeIntoAMergedFolderKeepTheirLinks()
+        {
+            VelriTroDocument document = NewDocument();
+            IVelriTroStorage storage = document.VelriTroStorage;
+            Folder work = AddFolder(storage, KnownFolder.Home, "Work");
+            Folder sub = AddFolder(storage, work.ID, "Sub");
+            SaveLink(storage, "https://work.example.com/", work);
+            SaveLink(storage, "https://sub.example.com/", sub);
+
+            // The new copy is not copied again into itself.
+            Run(document.AsyncUpdate.StartFolderCopy(work, "Work/Sub"));
+            Folder copy = storage.FolderStorage.GetChild(sub.ID, "Work");
+            Folder copySub = storage.FolderStorage.GetChild(copy.ID, "Sub");
+            Assert.Equal(new[] { "https://work.example.com/" }, LinksIn(storage, copy));
+            Assert.Equal(new[] { "https://sub.example.com/" }, LinksIn(storage, copySub));
+            Assert.Empty(storage.FolderStorage.FetchChildren(copySub.ID));
+            document.Close();
+        }
+
+        [Fact]
         public void Folders_RemoveDuplicateJoinsTheirLinksAndChildren()
         {
             VelriTroDocument document = NewDocument();

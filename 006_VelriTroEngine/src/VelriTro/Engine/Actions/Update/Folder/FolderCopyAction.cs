@@ -12,6 +12,7 @@ namespace VelriTro.Engine.Actions.Update.Folder
 {
     class FolderCopyAction : IAsynAction<FolderCopyParams, FolderCopyResult>
     {
+        private Guid _guidCopyRoot = Guid.Empty;
         public void Initialise(Monitor<FolderCopyParams, FolderCopyResult> monitor)
         {
             monitor.SetMessageTemplate("Folder Copy: <%Status%>");
@@ -44,6 +45,7 @@ namespace VelriTro.Engine.Actions.Update.Folder
                     treeNavigator.MoveTo(folderSource.ID);
                     string strPath = treeNavigator.MakePath();
                     treeNavigator.MoveTo(monitor.Parameter.FolderDest + "/" + folderSource.Name, true);
+                    _guidCopyRoot = treeNavigator.Location.ID;
 
                     _CopyFolder(monitor, linkerStorage, treeNavigator, folderSource);
                     monitor.Result = new FolderCopyResult { FolderCopy = monitor.Parameter.FolderCopy, Message = "Folder '" + strPath + "' copied to '" + monitor.Parameter.FolderDest + "', '" + folderSource.Name + "'" };
@@ -83,6 +85,10 @@ namespace VelriTro.Engine.Actions.Update.Folder
                     // Cancel operation if required
                     if (!monitor.Running)
                         return;
+
+                    // Do not copy the new copy into itself
+                    if (folderChild.ID == _guidCopyRoot)
+                        continue;
 
                     treeNavigator.Enter(folderChild.Name);
                     _CopyFolder(monitor, linkerStorage, treeNavigator, folderChild);
