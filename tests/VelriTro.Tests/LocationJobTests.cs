@@ -140,6 +140,15 @@ namespace VelriTro.Tests
             Assert.Equal(new[] { "https://work.example.com/" }, LinksIn(storage, copy));
             Assert.Equal(new[] { "https://sub.example.com/" }, LinksIn(storage, copySub));
             Assert.Empty(storage.FolderStorage.FetchChildren(copySub.ID));
+
+            // Merged into one of the merged folders: that folder stays, with the links of both.
+            Folder news = AddFolder(storage, KnownFolder.Home, "News");
+            Folder old = AddFolder(storage, KnownFolder.Home, "Old");
+            SaveLink(storage, "https://news.example.com/", news);
+            SaveLink(storage, "https://old.example.com/", old);
+            Run(document.AsyncUpdate.StartFolderMerge(new[] { news, old }, "News"));
+            Assert.Equal(new[] { "https://news.example.com/", "https://old.example.com/" }, LinksIn(storage, storage.FolderStorage.GetItem(news.ID)));
+            Assert.Null(storage.FolderStorage.GetItem(old.ID));
             document.Close();
         }
 

@@ -59,12 +59,14 @@ namespace VelriTro.Engine.Actions.Update.Folder
                     {
                         foreach (VelriTro.Storage.Contract.Model.Storage.Folder folderMerge in monitor.Parameter.FoldersMerge)
                         {
-                            linkerStorage.LinkFolderStorage.TransferPages(folderMerge.ID, folder.ID, true);
+                            if (folderMerge.ID != folder.ID)
+                                linkerStorage.LinkFolderStorage.TransferPages(folderMerge.ID, folder.ID, true);
                         }
 
                         foreach (VelriTro.Storage.Contract.Model.Storage.Folder folderMerge in monitor.Parameter.FoldersMerge)
                         {
-                            linkerStorage.FolderStorage.DeleteItem(folderMerge);
+                            if (folderMerge.ID != folder.ID)
+                                linkerStorage.FolderStorage.DeleteItem(folderMerge);
                         }
 
                         linkerStorage.LinkEditStorage.UpdateLinksModified(monitor.Parameter.FoldersMerge);
