@@ -117,9 +117,9 @@ namespace VelriTro.Storage.Contract.Model.Composite {
             if (!string.Equals(this._strNoteUnlocked, newNote)) {
                 this.NoteUnlocked = newNote;
                 if (string.IsNullOrEmpty(this._strNoteUnlocked)) {
-                    this._noteSecret = null;
+                    this.NoteSecret = null;
                 } else {
-                    this._noteSecret = funcEncrypt(newNote);
+                    this.NoteSecret = funcEncrypt(newNote);
                 }
             }
             return this.HaveNoteSecret;
