@@ -79,6 +79,7 @@ namespace VelriTro.WPFGUI.WindowView.AutoFile.Component
         if (this.SetAndNotify(ref _matchAllStates, !value, nameof(StatesMatchSpecific)))
         {
           RaisePropertyChanged(nameof(StatesMatchAll));
+          _ruleBase.LinkMatch.StatesMatch = _matchAllStates ? null : _onlineStateList.GetCheckedItems().Select(item => item.Value).ToList();
         }
       }
     }
