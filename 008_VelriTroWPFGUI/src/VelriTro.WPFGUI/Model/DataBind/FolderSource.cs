@@ -172,6 +172,13 @@ namespace VelriTro.WPFGUI.Model.DataBind
             // Done
             _trackerLoad = null;
 
+            // Reprocess
+            if (_bReprocess)
+            {
+                StartFetchDeltaFolders(true, false);
+                return;
+            }
+
             // Process Result
             var result = tracker.Result;
             switch (result.Change)
@@ -180,6 +187,7 @@ namespace VelriTro.WPFGUI.Model.DataBind
 
                     // Sync
                     _folderTree.Children.Clear();
+                    _folderTree.Load(result.FoldersUpdate,(s, d) => d.UpdateFrom(s));
                     break;
 
                 case DeltaChange.LastMoment:
