@@ -130,7 +130,8 @@ public class WindowEditRuleSetModel : VelriTroWindowViewModel
 
    public bool? CompleteOperation(string parameter) {
       if (parameter == "Save") {
-         RuleSet_Save();
+         if (!RuleSet_Save())
+            return null;
 
          return true;
       }
