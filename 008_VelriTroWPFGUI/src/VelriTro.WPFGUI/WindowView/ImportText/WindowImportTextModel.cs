@@ -374,7 +374,7 @@ namespace VelriTro.WPFGUI.WindowView.ImportText
       get
       {
         SecretManager secrets = this._importParams?.Document?.Secrets;
-        return secrets != null && !secrets.HaveHash;
+        return secrets != null && secrets.HaveKey;
       }
     }
 
