@@ -1257,6 +1257,9 @@ namespace VelriTro.WPFGUI.WindowView.Import
 			if (_linksAnchorModel == null)
 				return;
 
+			if (tracker != _trackerLinks)       // we have created a new tracker or cancelled
+				return;
+
 			ImportExtractResult result = null;
 
 			TaskTrack = null;
