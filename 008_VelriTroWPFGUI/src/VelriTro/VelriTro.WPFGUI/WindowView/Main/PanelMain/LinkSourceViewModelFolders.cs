@@ -115,8 +115,9 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
             get { return _folderEditing; }
             set
             {
-                SetAndNotify(ref _folderEditing, value, "_folderEditing");
+                SetAndNotify(ref _folderEditing, value, "FolderEditing");
                 _folderNameEditing = _folderEditing?.Name;
+                RaisePropertyChanged("FolderNameEditing");
             }
         }
 
@@ -368,7 +369,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
             if (!DocumentCapabilities.CanUpdate(VelriTroDocument))
                 return false;
 
-            return InteractiveExchange.HasClipboardData();
+            return ResolveContextFolder(objParams) != null && InteractiveExchange.HasClipboardData();
         }
 
         private RelayCommand _relayCmdAddFolder;
