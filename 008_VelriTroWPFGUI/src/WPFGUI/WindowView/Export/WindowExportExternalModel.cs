@@ -382,7 +382,7 @@ namespace VelriTro.WPFGUI.WindowView.Export
             set => SetAndNotify(ref _strPasswordStatus, value);
         }
 
-        public bool HavePassword => _exportParams?.Document?.Secrets is { HaveHash: false };
+        public bool HavePassword => _exportParams?.Document?.Secrets is { HaveKey: true };
 
         public TreeRoot<LinkEx> AnchorLinks
         {
