@@ -1147,7 +1147,6 @@ namespace VelriTro.WPFGUI.WindowView.Import
             {
                 _documentOpened = false;
                 _linkerDocument.Close();
-                _linkerDocument = null;
             }
 
             VelriTroDocument = null;
