@@ -408,7 +408,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
                 if (secrets == null)
                     return false;
 
-                return !secrets.HaveHash;
+                return secrets.HaveKey;
             }
         }
 
