@@ -124,6 +124,35 @@ namespace VelriTro.Tests
         }
 
         [Fact]
+        public void Folders_CopyIntoItsOwnSubfolderAndMergeIntoAMergedFolderKeepTheirLinks()
+        {
+            VelriTroDocument document = NewDocument();
+            IVelriTroStorage storage = document.VelriTroStorage;
+            Folder work = AddFolder(storage, KnownFolder.Home, "Work");
+            Folder sub = AddFolder(storage, work.ID, "Sub");
+            SaveLink(storage, "https://work.example.com/", work);
+            SaveLink(storage, "https://sub.example.com/", sub);
+
+            // The new copy is not copied again into itself.
+            Run(document.AsyncUpdate.StartFolderCopy(work, "Work/Sub"));
+            Folder copy = storage.FolderStorage.GetChild(sub.ID, "Work");
+            Folder copySub = storage.FolderStorage.GetChild(copy.ID, "Sub");
+            Assert.Equal(new[] { "https://work.example.com/" }, LinksIn(storage, copy));
+            Assert.Equal(new[] { "https://sub.example.com/" }, LinksIn(storage, copySub));
+            Assert.Empty(storage.FolderStorage.FetchChildren(copySub.ID));
+
+            // Merged into one of the merged folders: that folder stays, with the links of both.
+            Folder news = AddFolder(storage, KnownFolder.Home, "News");
+            Folder old = AddFolder(storage, KnownFolder.Home, "Old");
+            SaveLink(storage, "https://news.example.com/", news);
+            SaveLink(storage, "https://old.example.com/", old);
+            Run(document.AsyncUpdate.StartFolderMerge(new[] { news, old }, "News"));
+            Assert.Equal(new[] { "https://news.example.com/", "https://old.example.com/" }, LinksIn(storage, storage.FolderStorage.GetItem(news.ID)));
+            Assert.Null(storage.FolderStorage.GetItem(old.ID));
+            document.Close();
+        }
+
+        [Fact]
         public void Folders_RemoveDuplicateJoinsTheirLinksAndChildren()
         {
             VelriTroDocument document = NewDocument();
@@ -224,8 +253,8 @@ namespace VelriTro.Tests
             Assert.Equal(DeltaChange.Delta, delta.Change);
             Assert.Equal(new[] { "Delta" }, Names(delta));
             Assert.Equal(3, delta.LinkSync.Count);
-            // Reading is in the folder delta too: its link count changed.
-            Assert.Equal(new[] { "Later", "Reading" }, Run(document.AsyncRead.StartFetchDeltaFolders(folders.ChangeMonitor, false)).FoldersUpdate.Select(f => f.Name).OrderBy(n => n));
+            // Reading is in the folder delta too: its link count changed; Home always is.
+            Assert.Equal(new[] { "Home", "Later", "Reading" }, Run(document.AsyncRead.StartFetchDeltaFolders(folders.ChangeMonitor, false)).FoldersUpdate.Select(f => f.Name).OrderBy(n => n));
             Assert.Equal(new[] { "later" }, Run(document.AsyncRead.StartFetchDeltaTags(tags.ChangeMonitor, false)).TagsUpdate.Select(t => t.Name));
             document.Close();
         }

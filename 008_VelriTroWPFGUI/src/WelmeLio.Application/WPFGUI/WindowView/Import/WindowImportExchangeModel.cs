@@ -408,7 +408,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
                 if (secrets == null)
                     return false;
 
-                return !secrets.HaveHash;
+                return secrets.HaveKey;
             }
         }
 
@@ -1147,7 +1147,6 @@ namespace VelriTro.WPFGUI.WindowView.Import
             {
                 _documentOpened = false;
                 _linkerDocument.Close();
-                _linkerDocument = null;
             }
 
             VelriTroDocument = null;
