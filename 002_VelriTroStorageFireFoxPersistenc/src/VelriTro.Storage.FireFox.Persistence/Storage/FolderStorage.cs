@@ -12,9 +12,9 @@ namespace VelriTro.Storage.FireFox.Persistence.Storage
 	{
 		private readonly IScopeConnection _scopeConnection;
 
-		internal FolderStorage(IScopeConnection contextNavigation)
+		internal FolderStorage(IScopeConnection scopeConnection)
 		{
-			_scopeConnection = contextNavigation;
+			_scopeConnection = scopeConnection;
 		}
 
 		public String GetPath(int intLinkID)

@@ -18,9 +18,9 @@ namespace VelriTro.Storage.Persistence.Storage.ListDelta
 	{
 		private readonly IScopeConnection _scopeConnection;
 
-		internal FolderFetch( IScopeConnection contextNavigation )
+		internal FolderFetch( IScopeConnection scopeConnection )
 		{
-			_scopeConnection = contextNavigation;
+			_scopeConnection = scopeConnection;
 		}
 
 		/// <summary>

@@ -15,10 +15,10 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Update
       private readonly Guid _guidFolderID;
       private readonly ICRUDOperator<FolderPageEntity> _crudOperator;
 
-      internal LinkViewUpdateFolder(IScopeConnection scopeInstance, Guid guidFolderId)
-         : base(scopeInstance)
+      internal LinkViewUpdateFolder(IScopeConnection scopeConnection, Guid guidFolderId)
+         : base(scopeConnection)
       {
-         _crudOperator = CRUDOperatorCache.Operator<FolderPageEntity>(scopeInstance);
+         _crudOperator = CRUDOperatorCache.Operator<FolderPageEntity>(scopeConnection);
          _guidFolderID = guidFolderId;
       }
 
