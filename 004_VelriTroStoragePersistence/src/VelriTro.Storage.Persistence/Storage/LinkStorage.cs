@@ -399,10 +399,10 @@ namespace VelriTro.Storage.Persistence.Storage
 		/// <summary> 
 		/// Generate link fetch
 		/// </summary>
-		public ILinkViewFetch CreateLinkViewFetchFolder( Folder? foldenOpen, ListFilterQP listFilter )
+		public ILinkViewFetch CreateLinkViewFetchFolder( Folder? folderOpen, ListFilterQP listFilter )
 		{
 			ThrowIfDisposed();
-			return new LinkViewFetchFolder( _scopeConnection!, listFilter, ( foldenOpen is null ) ? Guid.Empty : foldenOpen.ID );
+			return new LinkViewFetchFolder( _scopeConnection!, listFilter, ( folderOpen is null ) ? Guid.Empty : folderOpen.ID );
 		}
 
 		/// <summary>

@@ -53,7 +53,7 @@ namespace VelriTro.Storage.Persistence.Storage.Batch
             }
         }
 
-        public void SetTag(IEnumerable<ILinkID> enumLinks, Guid guiTag)
+        public void SetTag(IEnumerable<ILinkID> enumLinks, Guid guidTag)
         {
             using (IScopeInstance instance = _scopeConnection.EnterUpdate())
             {
@@ -63,16 +63,16 @@ namespace VelriTro.Storage.Persistence.Storage.Batch
                     _crudOperator.FetchUpdate(Connection,
                         new
                         {
-                            tagID = guiTag,
+                            tagID = guidTag,
                             pageID = linkUrl.PageID
                         },
                         () =>
                         {
-                            return TagMapper.CreateEntity(guiTag, linkUrl.PageID);
+                            return TagMapper.CreateEntity(guidTag, linkUrl.PageID);
                         },
                         (dto) =>
                         {
-                            TagMapper.UpdateEntity(guiTag, linkUrl.PageID, dto);
+                            TagMapper.UpdateEntity(guidTag, linkUrl.PageID, dto);
                         }, true);
                 }
 
@@ -107,7 +107,7 @@ namespace VelriTro.Storage.Persistence.Storage.Batch
             }
         }
 
-        public void ClearTag(IEnumerable<ILinkID> enumLinks, Guid guiTag)
+        public void ClearTag(IEnumerable<ILinkID> enumLinks, Guid guidTag)
         {
             using (IScopeInstance instance = _scopeConnection.EnterUpdate())
             {
@@ -115,7 +115,7 @@ namespace VelriTro.Storage.Persistence.Storage.Batch
                 {
                     _crudOperator.DeleteWhere(Connection, new
                     {
-                        tagID = guiTag,
+                        tagID = guidTag,
                         pageID = linkUrl.PageID
                     });
                 }
