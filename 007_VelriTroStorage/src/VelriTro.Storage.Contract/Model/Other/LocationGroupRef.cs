@@ -16,9 +16,9 @@ namespace VelriTro.Storage.Contract.Model.Other {
         /// <summary>
         /// Copy Constructor
         /// </summary>
-        private LocationGroupRef(LocationGroupRef autoFilerCopy) {
-            this._guidID = autoFilerCopy._guidID;
-            this._strName = autoFilerCopy._strName;
+        private LocationGroupRef(LocationGroupRef locationGroupCopy) {
+            this._guidID = locationGroupCopy._guidID;
+            this._strName = locationGroupCopy._strName;
         }
 
         /* Public Properties */
@@ -40,8 +40,8 @@ namespace VelriTro.Storage.Contract.Model.Other {
             return this._guidID == Guid.Empty;
         }
 
-        public void UpdateFrom(LocationGroupRef autoFiler) {
-            this.Name = autoFiler.Name;
+        public void UpdateFrom(LocationGroupRef locationGroup) {
+            this.Name = locationGroup.Name;
         }
 
         /* Public - ICloneable */

@@ -70,25 +70,25 @@ namespace VelriTro.Storage.Contract.Model.Storage
         public bool HaveNote => ! string.IsNullOrEmpty(_strNote);
 
 
-        public void AppendIfDifferent(string nodeAppend)
+        public void AppendIfDifferent(string noteAppend)
         {
-            if (string.IsNullOrEmpty(nodeAppend))
+            if (string.IsNullOrEmpty(noteAppend))
             {
                 return;
             }
 
-            if (string.Equals(_strNote, nodeAppend))
+            if (string.Equals(_strNote, noteAppend))
             {
                 return;
             }
 
             if (string.IsNullOrEmpty(_strNote))
             {
-                _strNote = nodeAppend;
+                _strNote = noteAppend;
                 return;
             }
 
-            _strNote = _strNote + "\n\n" + nodeAppend;
+            _strNote = _strNote + "\n\n" + noteAppend;
         }
     }
 }
