@@ -56,9 +56,9 @@ namespace VelriTro.Storage.Persistence.Storage.Location
 
             using (var scopeInstance = _scopeConnection.EnterUpdate())
             {
-                foreach (var tag in scopeInstance.FetchAll<FolderEntity>(qry, new { pageID = lngPageID }))
+                foreach (var folder in scopeInstance.FetchAll<FolderEntity>(qry, new { pageID = lngPageID }))
                 {
-                    yield return tag.ToDTO();
+                    yield return folder.ToDTO();
                 }
             }
         }
@@ -71,13 +71,13 @@ namespace VelriTro.Storage.Persistence.Storage.Location
 
             using (var scopeInstance = _scopeConnection.EnterUpdate())
             {
-                var tagLocations = FetchFolderLocations(lngPageID).ToDictionary(tl => tl.LocationID);
+                var folderLocations = FetchFolderLocations(lngPageID).ToDictionary(tl => tl.LocationID);
 
                 var setNew = new HashSet<Guid>(enumFolders);
 
                 if (bReset)
                 {
-                    foreach (var kvp in tagLocations)
+                    foreach (var kvp in folderLocations)
                     {
                         if (!setNew.Contains(kvp.Key))
                         {
@@ -89,16 +89,16 @@ namespace VelriTro.Storage.Persistence.Storage.Location
 
                 foreach (var newFolder in setNew)
                 {
-                    if (tagLocations.TryGetValue(newFolder, out var tag))
+                    if (folderLocations.TryGetValue(newFolder, out var folderLocation))
                     {
                         ++iUpdated;
                         continue;
                     }
                     else
                     {
-                        var tagPage = FolderMapper.CreateEntity(newFolder, lngPageID);
+                        var folderPage = FolderMapper.CreateEntity(newFolder, lngPageID);
 
-                        internalOperator.Insert(_scopeConnection, tagPage);
+                        internalOperator.Insert(_scopeConnection, folderPage);
                         ++iUpdated;
                     }
                 }
