@@ -26,7 +26,7 @@ namespace VelriTro.Storage.Persistence.Storage.LinkView.Update
 
             _locationGroup = locationGroup;
         }
-        public LocationGroupCompiled ViewType
+        public LocationGroupCompiled LocationGroup
         {
             get
             {
