@@ -59,7 +59,7 @@ namespace VelriTro.Storage.Persistence.Storage.Batch
                     DTOMacro.Execute(scope, strQuery,
                         new
                         {
-                            pageIDList = enLinks.Select(p => (long)p.PageID),
+                            pageIDList = enLinks.Select(p => p.PageID),
                         });
                 }
 
@@ -103,7 +103,7 @@ namespace VelriTro.Storage.Persistence.Storage.Batch
         object MakeWHEREParams(IEnumerable<ILinkIDEquate> enumLinks)
         {
             dynamic dItem = new System.Dynamic.ExpandoObject();
-            dItem.pageIDList = enumLinks.Select(p => (long)p.PageID);
+            dItem.pageIDList = enumLinks.Select(p => p.PageID);
             return dItem;
         }
         #endregion
