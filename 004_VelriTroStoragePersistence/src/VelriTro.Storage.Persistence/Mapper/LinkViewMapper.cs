@@ -58,7 +58,7 @@ namespace VelriTro.Storage.Persistence.Mapper
                 return null;
             }
 
-            var dto = new LinkView(entity)
+            return new LinkView(entity)
             {
                 Name = entity.Name,
                 Description = entity.Description,
@@ -87,8 +87,6 @@ namespace VelriTro.Storage.Persistence.Mapper
                 ContentTypeName     = entity.ContentTypeName,
                 LastCheck           = entity.LastCheck
             };
-
-            return dto;
         }
 
         internal static Tag ToTag(LinkViewConstruct entity)

@@ -29,8 +29,6 @@ namespace VelriTro.Storage.Persistence.Storage.Batch
 
         public IEnumerable<LinkContent> FetchItems(IEnumerable<ILinkIDEquate> enumLinks)
         {
-            LinkContent LinkContent = null;
-
             using (IScopeInstance scope = _scopeConnection.EnterUpdate())
             {
                 string strQuery = MakeDTOFetchQuery();
@@ -41,8 +39,7 @@ namespace VelriTro.Storage.Persistence.Storage.Batch
 
                     foreach (dynamic dItemOlcResults in DTOMacro.FetchAll<VelriTro.Storage.Persistence.Model.View.LinkContentConstruct>(scope, strQuery, dParams))
                     {
-                        LinkContent = LinkViewMapper.ToDTO((VelriTro.Storage.Persistence.Model.View.LinkContentConstruct)dItemOlcResults);
-                        yield return LinkContent;
+                        yield return LinkViewMapper.ToDTO((VelriTro.Storage.Persistence.Model.View.LinkContentConstruct)dItemOlcResults);
                     }
                 }
             }

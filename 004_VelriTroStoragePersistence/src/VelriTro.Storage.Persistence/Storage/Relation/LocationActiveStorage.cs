@@ -86,10 +86,7 @@ namespace VelriTro.Storage.Persistence.Storage.Relation
             var selectSql = _crudOperator.SelectStatement +
                 " WHERE SourcePath = @feedUrl";
 
-            var unPubArticleUpdatedLessCacheDays = _crudOperator.FetchWhere(
-                _scopeConnection, selectSql, new { feedUrl });
-
-            foreach (var eLocationActive in unPubArticleUpdatedLessCacheDays)
+            foreach (var eLocationActive in _crudOperator.FetchWhere(_scopeConnection, selectSql, new { feedUrl }))
             {
                 yield return LocationActiveMapper.ToDTO(eLocationActive);
             }
