@@ -20,18 +20,18 @@ namespace VelriTro.Storage.FireFox.Persistence.Storage
 
 		public String GetTags(int intLinkID)
 		{
-			StringBuilder pathBuilder = new StringBuilder();
+			StringBuilder tagsBuilder = new StringBuilder();
 			Stack<String> tagStack = new Stack<string>(FetchNames(intLinkID));
 			while (tagStack.Count > 0)
 			{
-				if (pathBuilder.Length > 0)
+				if (tagsBuilder.Length > 0)
 				{
-					pathBuilder.Append(',');
+					tagsBuilder.Append(',');
 				}
-				pathBuilder.Append(tagStack.Pop());
+				tagsBuilder.Append(tagStack.Pop());
 			}
 
-			return pathBuilder.ToString();
+			return tagsBuilder.ToString();
 		}
 
 		public IEnumerable<String> FetchNames(int intLinkID)
