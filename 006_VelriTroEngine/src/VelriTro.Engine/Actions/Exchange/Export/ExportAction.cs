@@ -55,10 +55,10 @@ namespace VelriTro.Engine.Actions.Exchange.Export
                             bool includeFolders = CreateFolderTree(monitor.Parameter.ExportFormat, monitor.Parameter.IncludeFolderTree);
                             VelriTro.Engine.Exchange.Export.Helper.ExportOptions exportOptions = IncludeFolders(monitor.Parameter);
 
-                            InternalTargetCompiled q = new InternalTargetCompiled(extraSource, exportOptions);
-                            LinkExShaper q2 = new LinkExShaper(includeFolders);
-                            _internalSource.Export(monitor, q);
-                            TreeRoot<LinkEx> export = q2.Transform(q.Result);
+                            InternalTargetCompiled targetCompiled = new InternalTargetCompiled(extraSource, exportOptions);
+                            LinkExShaper linkExShaper = new LinkExShaper(includeFolders);
+                            _internalSource.Export(monitor, targetCompiled);
+                            TreeRoot<LinkEx> export = linkExShaper.Transform(targetCompiled.Result);
 
                             _target.OnStartExport();
                             this.ExportChildren(monitor, export);
@@ -174,35 +174,35 @@ namespace VelriTro.Engine.Actions.Exchange.Export
 
         private InternalSource CreateSource(IVelriTroStorage linkerStorage, ExportParams exportParams)
         {
-            InternalSource public_ = null;
+            InternalSource exportSource = null;
 
             switch (exportParams.ExportSource)
             {
                 case ExportSource.Document:
-                    public_ = ExchangeProcessor.ResolveDataSource(linkerStorage, $"[{OpenType.Public}]");
+                    exportSource = ExchangeProcessor.ResolveDataSource(linkerStorage, $"[{OpenType.Public}]");
                     break;
                 case ExportSource.Selection:
                 case ExportSource.View:
-                    public_ = new InternalSourceList(linkerStorage, null, exportParams.SelectedLinks);
+                    exportSource = new InternalSourceList(linkerStorage, null, exportParams.SelectedLinks);
                     break;
                 case ExportSource.Construct:
-                    public_ = ExchangeProcessor.ResolveDataSource(linkerStorage, "{CON}");
+                    exportSource = ExchangeProcessor.ResolveDataSource(linkerStorage, "{CON}");
                     break;
                 case ExportSource.LandingZone:
-                    public_ = ExchangeProcessor.ResolveDataSource(exportParams.Exchange.LandingZoneStorageOpen(), "{CON}");
+                    exportSource = ExchangeProcessor.ResolveDataSource(exportParams.Exchange.LandingZoneStorageOpen(), "{CON}");
                     break;
                 case ExportSource.Folder:
                 case ExportSource.Tags:
-                    public_ = ExchangeProcessor.ResolveDataSource(linkerStorage, exportParams.SourcePath);
+                    exportSource = ExchangeProcessor.ResolveDataSource(linkerStorage, exportParams.SourcePath);
                     break;
             }
 
-            if (public_ is InternalSourceFolder)
+            if (exportSource is InternalSourceFolder)
             {
-                (public_ as InternalSourceFolder).Recurse = exportParams.IncludeFolderTree;
+                (exportSource as InternalSourceFolder).Recurse = exportParams.IncludeFolderTree;
             }
 
-            return public_;
+            return exportSource;
         }
 
         private LinkStorageText CreateStorage(ExportParams exportParams)
