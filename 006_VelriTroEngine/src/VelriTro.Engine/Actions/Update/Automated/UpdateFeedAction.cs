@@ -113,8 +113,8 @@ namespace VelriTro.Engine.Actions.Update.Automated
                         if (updateFolderName && !string.IsNullOrEmpty(sourceActive.Title))
                         {
                             var folder = linkerStorage.FolderStorage.GetItem(lref.Record.FolderID);
-                            var otherName = FolderHelper.CleanFolderName(sourceActive.Title);
-                            var validName = linkerStorage.FolderStorage.FindUniqueName(folder.ParentID, otherName);
+                            var cleanName = FolderHelper.CleanFolderName(sourceActive.Title);
+                            var validName = linkerStorage.FolderStorage.FindUniqueName(folder.ParentID, cleanName);
 
                             folder.Name = validName;
                             linkerStorage.FolderStorage.UpdateItem(folder);

@@ -41,7 +41,7 @@ namespace VelriTro.Engine.Actions.Update.NewDocument
                     };
 
                     // ################
-                    string[] URLayout = new string[]
+                    string[] URLProducts = new string[]
                                         {
             "https://www.welmelio.example/Products/GarridorEditor",
             "https://www.welmelio.example/Products/GarridorDataGear",
@@ -100,7 +100,7 @@ namespace VelriTro.Engine.Actions.Update.NewDocument
                     {
                         // Update Folder
                         LinkViewCollection linkViewCollection = new LinkViewCollection();
-                        linkViewCollection.Add(URLayout);
+                        linkViewCollection.Add(URLProducts);
 
                         // ################
                         treeNavigator.MoveTo(@"Software\WelmeLio Software");
@@ -114,7 +114,7 @@ namespace VelriTro.Engine.Actions.Update.NewDocument
                         var tag = storage.TagStorage.AddItem(Storage.Contract.Model.Storage.Tag.Create("Applications", DisplayColor.ColorToInt(Colors.Gold)));
                         linkViewUpdate = storage.CreateLinkViewUpdateTags(new Storage.Contract.Model.Storage.Tag[] { tag });
                         linkViewCollection = new LinkViewCollection();
-                        linkViewCollection.Add(URLayout);
+                        linkViewCollection.Add(URLProducts);
                         foreach (LinkView view in linkViewCollection)
                         {
                             linkViewUpdate.AddItem(view);

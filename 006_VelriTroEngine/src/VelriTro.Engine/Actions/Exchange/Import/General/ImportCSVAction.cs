@@ -37,11 +37,11 @@ namespace VelriTro.Engine.Actions.Exchange.Import.General
 
       foreach (string sourcePath in monitor.Parameter.SourcePaths)
       {
-        ISource nome = ImportHelper.CreateStack(sourcePath,
+        ISource stack = ImportHelper.CreateStack(sourcePath,
           monitor.Parameter.SourceText, monitor.Parameter.Configuration, monitor.Parameter.SourceMappings,
           linkCollection);
 
-        nome?.Process(monitor);
+        stack?.Process(monitor);
 
       }
       linkCollection.ActionAdd = null;

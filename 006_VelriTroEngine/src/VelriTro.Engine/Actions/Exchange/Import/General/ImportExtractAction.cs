@@ -36,8 +36,8 @@ namespace VelriTro.Engine.Actions.Exchange.Import.General
 
       foreach (string sourcePath in monitor.Parameter.SourcePaths)
       {
-        ISource nome = ImportHelper.CreateStack(sourcePath, monitor.Parameter, linkCollection);
-        nome?.Process(monitor);
+        ISource stack = ImportHelper.CreateStack(sourcePath, monitor.Parameter, linkCollection);
+        stack?.Process(monitor);
 
       }
       linkCollection.ActionAdd = null;
