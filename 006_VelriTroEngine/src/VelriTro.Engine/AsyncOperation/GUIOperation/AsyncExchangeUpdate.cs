@@ -143,12 +143,12 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateFeedResult> StartUpdateFeed( FeedInfo pageInfo, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateFeedResult>> actComplete = null )
+    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateFeedResult> StartUpdateFeed( FeedInfo feedInfo, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateFeedResult>> actComplete = null )
       {
       UpdateFeedParams spParams = new UpdateFeedParams
                                     {
                                     Exchange = this,
-                                    FeedInfo = pageInfo,
+                                    FeedInfo = feedInfo,
                                     };
 
       WelmeLio.Core.Architecture.Interface.ITracker<UpdateFeedResult> iTracker
@@ -158,12 +158,12 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateImageResult> StartUpdateImage( ImageInfo onlineImage, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateImageResult>> actComplete = null )
+    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateImageResult> StartUpdateImage( ImageInfo imageInfo, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateImageResult>> actComplete = null )
       {
       UpdateImageParams spParams = new UpdateImageParams
                                     {
                                     Exchange = this,
-                                    ImageInfo = onlineImage
+                                    ImageInfo = imageInfo
                                     };
 
       WelmeLio.Core.Architecture.Interface.ITracker<UpdateImageResult> iTracker
@@ -205,12 +205,12 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkNoteResult> StartUpdateLinkNote( LinkNote linkUrl, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkNoteResult>> actComplete = null )
+    public WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkNoteResult> StartUpdateLinkNote( LinkNote linkNote, Action<WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkNoteResult>> actComplete = null )
       {
       UpdateLinkNoteParams spParams = new UpdateLinkNoteParams
                                         {
                                         Exchange  = this,
-                                        LinkNote = linkUrl
+                                        LinkNote = linkNote
                                         };
 
       WelmeLio.Core.Architecture.Interface.ITracker<UpdateLinkNoteResult> iTracker
@@ -704,13 +704,13 @@ namespace VelriTro.Engine.AsyncOperation.GUIOperation
       return iTracker;
       }
 
-    public WelmeLio.Core.Architecture.Interface.ITracker<ImportTagsResult> StartImportTags( ReadOnlySet<Tag>   linksSelected, 
+    public WelmeLio.Core.Architecture.Interface.ITracker<ImportTagsResult> StartImportTags( ReadOnlySet<Tag>   tagsImport, 
                                                                                               Action<WelmeLio.Core.Architecture.Interface.ITracker<ImportTagsResult>> actComplete = null )
       {
       ImportTagsParams spParams = new ImportTagsParams
                                {
                                Exchange     = this,
-                               TagsImport  = linksSelected
+                               TagsImport  = tagsImport
                                };
 
       WelmeLio.Core.Architecture.Interface.ITracker<ImportTagsResult> iTracker

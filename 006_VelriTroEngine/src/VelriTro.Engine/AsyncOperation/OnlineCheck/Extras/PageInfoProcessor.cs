@@ -26,9 +26,9 @@ namespace VelriTro.Engine.AsyncOperation.OnlineCheck.Extras
         private readonly HTMLTextDecoder _htmlDecoder = new HTMLTextDecoder();
         private Boolean _useHostSchemaIfOpen = true;
 
-        internal PageInfoProcessor(PageInfo linkEdit)
+        internal PageInfoProcessor(PageInfo pageInfo)
         {
-            _pageInfo = linkEdit;
+            _pageInfo = pageInfo;
         }
 
         public PageInfo PageInfo => _pageInfo;

@@ -30,9 +30,9 @@ namespace VelriTro.Engine.AsyncOperation.OnlineCheck.Result
 
         // ==================== Methods ==================== //
 
-        public ResultPageImage(IResourceReader resourceReader, PageInfoParams iconParams) : base(resourceReader)
+        public ResultPageImage(IResourceReader resourceReader, PageInfoParams pageParams) : base(resourceReader)
         {
-            _pageParams = iconParams;
+            _pageParams = pageParams;
         }
 
         protected override void OnFetchInitialise()

@@ -165,13 +165,13 @@ namespace VelriTro.Engine.AsyncOperation.SiteScan.Extras
 
 		#region Private Methods
 
-		private bool IsLocationEnabled(IResultScan scanParams)
+		private bool IsLocationEnabled(IResultScan resultScan)
 		{
-			bool bVisible = scanParams.Params.Internal ? _bIncludeInternal : _bIncludeExternal;
+			bool bVisible = resultScan.Params.Internal ? _bIncludeInternal : _bIncludeExternal;
 
 			if (bVisible)
 			{
-				string strURL = GetBestURL(scanParams);
+				string strURL = GetBestURL(resultScan);
 
 				if (string.IsNullOrEmpty(_linkFilter))
 				{
