@@ -467,7 +467,7 @@ namespace VelriTro.Engine.AsyncOperation.OnlineCheck
                 if (executorTaskCount == 0)
                 {
                     List<string> checkFeedLinkUrls = null;
-                    bool bWokeTask = true;
+                    bool bIdle = true;
 
                     #region AL Links
 
@@ -482,7 +482,7 @@ namespace VelriTro.Engine.AsyncOperation.OnlineCheck
                             _linkerStorage.LocationActiveStorage
                                 .SetCheckLock(checkFeedLinkUrls);
                             this._CheckFeeds(checkFeedLinkUrls);
-                            bWokeTask = false;
+                            bIdle = false;
                         }
                     }
 
@@ -533,7 +533,7 @@ namespace VelriTro.Engine.AsyncOperation.OnlineCheck
                             {
                                 _linkerStorage.SetLoadingStatus(linkUrls);
                                 this._CheckPages(linkUrls.Select(l => l.FullPath), false);
-                                bWokeTask = false;
+                                bIdle = false;
                             }
                         }
                     }
@@ -542,7 +542,7 @@ namespace VelriTro.Engine.AsyncOperation.OnlineCheck
 
                     #region Intervals
 
-                    if (bWokeTask)
+                    if (bIdle)
                     {
                         TimeSpan? intervalSpan = TimeSpan.MaxValue;
 

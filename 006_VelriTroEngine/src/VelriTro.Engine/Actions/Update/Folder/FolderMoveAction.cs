@@ -92,13 +92,13 @@ namespace VelriTro.Engine.Actions.Update.Folder
 
         private void UpdateChildrensDepth(IFolderStorage folderStorage, VelriTro.Storage.Contract.Model.Storage.Folder folderParent)
         {
-            HashSet<Guid> pageids;
+            HashSet<Guid> parentIDs;
             List<VelriTro.Storage.Contract.Model.Storage.Folder> lstChildren;
 
             int iDepth = folderParent.Depth + 1;
-            pageids = new HashSet<Guid>(new Guid[] { folderParent.ID });
+            parentIDs = new HashSet<Guid>(new Guid[] { folderParent.ID });
 
-            lstChildren = folderStorage.FetchChildren(pageids).ToList();
+            lstChildren = folderStorage.FetchChildren(parentIDs).ToList();
 
             while (lstChildren.Count > 0)
             {
@@ -110,9 +110,9 @@ namespace VelriTro.Engine.Actions.Update.Folder
 
                 iDepth++;
 
-                pageids = new HashSet<Guid>(lstChildren.Select((fld) => { return (fld.ID); }));
+                parentIDs = new HashSet<Guid>(lstChildren.Select((fld) => { return (fld.ID); }));
 
-                lstChildren = folderStorage.FetchChildren(pageids).ToList();
+                lstChildren = folderStorage.FetchChildren(parentIDs).ToList();
             }
         }
 

@@ -48,7 +48,7 @@ namespace VelriTro.Engine.AsyncOperation.OnlineAquisition.Result
 
         protected override void OnFetchComplete()
         {
-            byte[] pngImage = null;
+            byte[] image = null;
             Size bitmapSize = Size.Empty;
 
             if (EnableLogging)
@@ -68,11 +68,11 @@ namespace VelriTro.Engine.AsyncOperation.OnlineAquisition.Result
             {
                 if (buffer != null)
                 {
-                    pngImage = ProcessImage(buffer, ContentType, SKEncodedImageFormat.Jpeg, 128, out bitmapSize);
+                    image = ProcessImage(buffer, ContentType, SKEncodedImageFormat.Jpeg, 128, out bitmapSize);
                 }
             }
 
-            if (pngImage != null)
+            if (image != null)
             {
                 Url urlFetched = new Url(_pageInfo.ResponseUrl);
 
