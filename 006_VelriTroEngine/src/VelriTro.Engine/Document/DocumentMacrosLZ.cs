@@ -9,7 +9,7 @@ using VelriTro.Storage.Contract.Model.Storage;
 using VelriTro.Storage.Persistence.Macro;
 using VelriTro.Storage.Persistence.Storage;
 
-using _HLP = VelriTro.Storage.Contract.Common.FolderHelper;
+using FolderHelper = VelriTro.Storage.Contract.Common.FolderHelper;
 
 namespace VelriTro.Engine.Document
 {
@@ -127,7 +127,7 @@ namespace VelriTro.Engine.Document
             using (var bag = linkerStorage.EnterLargeLinkUpdate())
             {
                 var treeNavigator = new TreeNavigator<Guid, Folder>(
-                        linkerStorage.FolderStorage, Folder.CreateHome(), CreateFolder, _HLP.CleanFolderPath);
+                        linkerStorage.FolderStorage, Folder.CreateHome(), CreateFolder, FolderHelper.CleanFolderPath);
 
                 Folder linkerFolderLZ;
 
