@@ -224,9 +224,9 @@ namespace VelriTro.Engine.Browser
                             result.Path = StripQuotes(GetKeyValue(shellCommand));
                         }
 
-                        using (var svgIconKey = browserKey?.OpenSubKey(@"DefaultIcon"))
+                        using (var iconKey = browserKey?.OpenSubKey(@"DefaultIcon"))
                         {
-                            result.IconPath = StripQuotes(GetKeyValue(svgIconKey));
+                            result.IconPath = StripQuotes(GetKeyValue(iconKey));
                         }
                     }
 

@@ -248,14 +248,14 @@ namespace VelriTro.Engine.Document
             return SettingStoreHelper.GetValue<T>(_linkerStorage.SettingsStorage, SettingType.General, strName, tDefault);
         }
 
-        private bool UpdateSetting<T>(string strName, T strValue)
+        private bool UpdateSetting<T>(string strName, T tValue)
         {
             if (_linkerStorage == null)
             {
                 return false;
             }
 
-            return SettingStoreHelper.SetValue<T>(_linkerStorage.SettingsStorage, SettingType.General, strName, strValue);
+            return SettingStoreHelper.SetValue<T>(_linkerStorage.SettingsStorage, SettingType.General, strName, tValue);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace VelriTro.Engine.Exchange
         private static string _strTempDataPath;
         public const string LinkExCollectionFormat = "DynamicTable.LinkExCollection";
 
-        public static string SaveLinkExCollection(LinkExCollection cellSave)
+        public static string SaveLinkExCollection(LinkExCollection linkExCollection)
         {
             string strCellPath = Path.Combine(TempDataPath, "ClipData.bin");
             int intAttempt = 10;
@@ -43,7 +43,7 @@ namespace VelriTro.Engine.Exchange
 
         public static LinkExCollection LoadLinkExCollection(string strBlockPath, bool bNewIDs)
         {
-            LinkExCollection ruleElement = null;
+            LinkExCollection linkExCollection = null;
 
             int intAttempt = 10;
             do
@@ -61,7 +61,7 @@ namespace VelriTro.Engine.Exchange
             } while (intAttempt > 0);
 
             CheckClipboardData();
-            return ruleElement;
+            return linkExCollection;
         }
 
         public static string GetLinkExCollectionPath()

@@ -10,7 +10,7 @@ namespace VelriTro.Engine.Helper
 {
     public static class IdentityFunctions
     {
-        private const int AesKeySize = 16;
+        private const int AesIVSize = 16;
 
         public static bool ValidatePassword(string storedHash, string password, string salt)
         {
@@ -118,9 +118,9 @@ namespace VelriTro.Engine.Helper
 
                 using (var msDecrypt = new MemoryStream(cipherText))
                 {
-                    byte[] ivs = new byte[AesKeySize];
+                    byte[] ivs = new byte[AesIVSize];
 
-                    msDecrypt.Read(ivs, 0, AesKeySize); // Read IV from beginning
+                    msDecrypt.Read(ivs, 0, AesIVSize); // Read IV from beginning
 
                     using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, aesAlg.CreateDecryptor(key, ivs), CryptoStreamMode.Read))
                     {

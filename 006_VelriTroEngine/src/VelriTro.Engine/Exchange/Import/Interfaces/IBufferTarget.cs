@@ -7,7 +7,7 @@ namespace VelriTro.Engine.Exchange.Import.Interfaces
   public interface IBufferTarget
   {
     LinkExCollection Links { get; }
-    LinkEx AddLink(Url strURL);
+    LinkEx AddLink(Url urlLink);
     void AddLinks(LinkCollection linkCollection);
     bool MoveTo(string strFolderPath);
     bool Enter(string strFolder);

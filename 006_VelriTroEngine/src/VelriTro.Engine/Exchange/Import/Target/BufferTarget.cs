@@ -51,11 +51,11 @@ namespace VelriTro.Engine.Exchange.Import.Target
 
       #region ILinkTarget Members
 
-      public LinkEx AddLink(Url strURL)
+      public LinkEx AddLink(Url urlLink)
       {
-         if (_LinkValid(strURL))
+         if (_LinkValid(urlLink))
          {
-            LinkEx linkExtended = _linkExCollection.Add(strURL.ToString());
+            LinkEx linkExtended = _linkExCollection.Add(urlLink.ToString());
 
             if (HavePath)
             {
