@@ -83,8 +83,7 @@ namespace VelriTro.Engine.Exchange.Export.Helper
         /// <returns>Copy of object.</returns>
         public ExportOptions Clone()
         {
-            var opOptions = new ExportOptions(this);
-            return opOptions;
+            return new ExportOptions(this);
         }
 
         /// <summary>

@@ -126,7 +126,6 @@ namespace VelriTro.Engine.Exchange.Import.Parser
 
                         case XmlNodeType.EndElement:
                         {
-                            LinkEx localLinkEx;
                             switch (xmlReader.Name)
                             {
                                 case "Folder":
@@ -134,8 +133,7 @@ namespace VelriTro.Engine.Exchange.Import.Parser
                                     break;
 
                                 case "Link":
-                                    localLinkEx = linkEx;
-                                    if (localLinkEx != null)
+                                    if (linkEx != null)
                                     {
                                         _intCurrentLinks++;
                                         linkEx = null;
