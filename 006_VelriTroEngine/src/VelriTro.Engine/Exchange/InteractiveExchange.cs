@@ -194,9 +194,9 @@ namespace VelriTro.Engine.Exchange
 						ParameterBag dicExchangeHeader =
 							Functions.ExtractHTMLExchangeHeaders(strHTML);
 
-						string strSourceUrl = ((ValueListBase<string, string>)dicExchangeHeader)["SourceURL"];
+						string strSourceUrl = dicExchangeHeader["SourceURL"];
 						document.AsyncUpdate.StartImportText(strTargetPath, strSourceUrl,
-							((ValueListBase<string, string>)dicExchangeHeader)["#Content#"],
+							dicExchangeHeader["#Content#"],
 							TextDisposition.HTML, null);
 						return null;
 					}

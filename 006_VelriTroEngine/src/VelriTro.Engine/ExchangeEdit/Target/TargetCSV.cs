@@ -99,7 +99,7 @@ namespace VelriTro.Engine.ExchangeEdit.Target
                     _textStorage.Output.Write(_strFieldSeparate);
                 }
 
-                string strValue = dataRow[(IColumnEx)col];
+                string strValue = dataRow[col];
                 Output_Cell(strValue);
             }
 

@@ -50,7 +50,7 @@ namespace VelriTro.Engine.Exchange.Import.Target
 
       public LinkEdit OpenLink(ILinkIDEquate linkID)
       {
-         return EditLinkStorage.OpenLink((ILinkID)linkID);
+         return EditLinkStorage.OpenLink(linkID);
       }
 
       /// <summary>
