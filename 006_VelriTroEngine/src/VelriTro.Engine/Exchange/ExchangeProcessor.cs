@@ -18,7 +18,7 @@ namespace VelriTro.Engine.Exchange
 				return false;
 			}
 
-			if((int)exportFormat < 0 || (int)exportFormat > 5)
+			if((int)exportFormat < 0 || (int)exportFormat > (int)ExportFormat.Content)
 			{
 				return false;
 			}
