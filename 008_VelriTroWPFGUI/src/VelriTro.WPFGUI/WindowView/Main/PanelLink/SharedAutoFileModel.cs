@@ -696,12 +696,12 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
 
     private void ShowAutoFilerEdit( ItemCheckSync<string, AutoFilerEntry> itemCheck )
       {
-      if( itemCheck?.Owner is CheckAutoFilerCollection eclipseCheck )
+      if( itemCheck?.Owner is CheckAutoFilerCollection autoFilerCollection )
         {
         IAutoFileStore currentSource;
 
         // Determine where the edit comes from 
-        if( eclipseCheck == this._viewAutoFilesDocument )
+        if( autoFilerCollection == this._viewAutoFilesDocument )
           currentSource = this._autoFilerSourceDocument;
         else
           currentSource = this._autoFilerSourceShared;

@@ -462,11 +462,11 @@ public partial class LinkSourcePanelFolders : UserControl, IViewModelContainer
         if (ViewModel == null || sender is not Fluent.MenuItem menuItem ||
             !_refreshBrowsers) return;
 
-        IVelriTroResourceService serviceWindowAppearance =
+        IVelriTroResourceService resourceService =
             ZoneApplication.Current.Services.Locate<IVelriTroResourceService>();
         MenuHelper.AddMenuBrowsers(
             menuItem,
-            serviceWindowAppearance.InstalledBrowsers,
+            resourceService.InstalledBrowsers,
             ViewModel.CommandLinkOpen
         );
         _refreshBrowsers = false;

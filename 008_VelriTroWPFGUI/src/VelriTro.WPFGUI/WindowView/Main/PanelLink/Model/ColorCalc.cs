@@ -191,9 +191,9 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink.Model
         { return; }
       if ( _tagView.Count == 0 )
         { return; }
-      double dblMax = _saturationMax-_saturationMin;
-      double dblMin = _luminanceMax-_luminanceMin;
-      double dblStep = ( dblMax+dblMin ) / _tagView.Count;
+      double dblSaturationRange = _saturationMax-_saturationMin;
+      double dblLuminanceRange = _luminanceMax-_luminanceMin;
+      double dblStep = ( dblSaturationRange+dblLuminanceRange ) / _tagView.Count;
       int intCounter = 0;
       double dblCurH = _colorOffset;
       double dblCurS = _saturationMin;

@@ -93,14 +93,14 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain.LinkListView
 
 		private CacheEntry Cache_LoadImage(string imagePath)
 		{
-			CacheEntry gvImage;
-			if (!_dictImages.TryGetValue(imagePath, out gvImage))
+			CacheEntry cacheEntry;
+			if (!_dictImages.TryGetValue(imagePath, out cacheEntry))
 			{
-				gvImage = new CacheEntry();
-				gvImage.CacheState = ImageCacheState.CacheIdle;
-				_dictImages.Add(imagePath, gvImage);
+				cacheEntry = new CacheEntry();
+				cacheEntry.CacheState = ImageCacheState.CacheIdle;
+				_dictImages.Add(imagePath, cacheEntry);
 			}
-			return (gvImage);
+			return (cacheEntry);
 		}
 
 		private void Cache_LoadComplete(ITracker<FetchImageResult> tracker)
