@@ -69,6 +69,7 @@ using VelriTro.WPFGUI.WindowView.ImportOther;
 using VelriTro.WPFGUI.WindowView.ImportOther.Params;
 using VelriTro.WPFGUI.WindowView.ImportText;
 using VelriTro.WPFGUI.WindowView.ImportText.Params;
+using VelriTro.WPFGUI.WindowView.Main.Constant;
 using VelriTro.WPFGUI.WindowView.Main.Control;
 using VelriTro.WPFGUI.WindowView.Main.Interface;
 using VelriTro.WPFGUI.WindowView.Main.Model;
@@ -1333,8 +1334,8 @@ namespace VelriTro.WPFGUI.WindowView.Main
 			_threadActivity.RefreshStatus();
 
 			//purge old notifications
-			_trackerCollection.PurgeOldMessages(2000);
-			if (_trackerCollection.PurgeOldTasks(1000))
+			_trackerCollection.PurgeOldMessages(VisualTiming.TIME_KEEP_MESSAGES);
+			if (_trackerCollection.PurgeOldTasks(VisualTiming.TIME_KEEP_TASKS))
 			{
 				RaisePropertyChanged(nameof(BackgroundTaskCount));
 			}
