@@ -646,7 +646,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelLink
       {
       if( this._autoFilerEditing != null )
         {
-        if( sender as CheckAutoFilerCollection is CheckAutoFilerCollection autoEditCollection )
+        if( sender is CheckAutoFilerCollection autoEditCollection )
           {
           AutoFilerEntry autoEditEntry = autoEditCollection.Find( this._autoFilerEditing.ID );
           if( autoEditEntry != null )
