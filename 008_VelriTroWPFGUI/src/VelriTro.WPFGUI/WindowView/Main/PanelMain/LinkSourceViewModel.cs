@@ -226,9 +226,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.PanelMain
             }
             if (layoutLoad == null)
             {
-                LocationLayout layout = LocationMetaHelper.CreateDefaultLayout(Selection);
-
-                layoutLoad = layout;
+                layoutLoad = LocationMetaHelper.CreateDefaultLayout(Selection);
             }
 
             return layoutLoad;
