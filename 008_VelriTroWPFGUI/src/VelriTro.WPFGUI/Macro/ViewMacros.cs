@@ -1,6 +1,3 @@
-using oo = VelriTro.Engine.Document.DocumentMacros;
-using moo = VelriTro.WPFGUI.Macro.ViewMacros;
-
 namespace VelriTro.WPFGUI.Macro {
     using WelmeLio.ApplicationCore.Boot.Interfaces;
     using WelmeLio.ApplicationCore.WPF.Banner.Helper;
@@ -24,7 +21,7 @@ namespace VelriTro.WPFGUI.Macro {
     using VelriTro.WPFGUI.WindowView.FileRecover.Params;
     using VelriTro.WPFGUI.WindowView.Options;
     using VelriTro.WPFGUI.WindowView.Options.Params;
-    using ps = VelriTro.Engine.Exchange.ImportSource;
+    using ImportSource = VelriTro.Engine.Exchange.ImportSource;
     using VelriTro.Storage.Chrome.Contract.Constants;
     using VelriTro.WPFGUI.Constant;
     using WelmeLio.Core.MVVM.ViewModel;
@@ -57,7 +54,7 @@ namespace VelriTro.WPFGUI.Macro {
 
                 var landingZone = DocumentMacrosLZ.LandingZone;
                 if (landingZone != null) {
-                    oo.ApplySettings(landingZone, facilitiesService.UserSettings.GotoPath("LandingZone"));
+                    DocumentMacros.ApplySettings(landingZone, facilitiesService.UserSettings.GotoPath("LandingZone"));
                     landingZone.StartServices();
                 }
 
@@ -252,32 +249,32 @@ namespace VelriTro.WPFGUI.Macro {
             if (linkerDocument != null) {
                 List<string> listAdd = GetFouritesFiles();   // Includes personal favorites
                 if (listAdd.Count > 0) {
-                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ps.Favorites, @"Import\Favorites", true, null);
+                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ImportSource.Favorites, @"Import\Favorites", true, null);
                 }
 
                 listAdd = FirefoxStorage.GetLinkFiles();
                 if (listAdd.Count > 0) {
-                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ps.Firefox, @"Import\Firefox", true, null);
+                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ImportSource.Firefox, @"Import\Firefox", true, null);
                 }
 
                 listAdd = ChromeStorage.GetLinkFiles(BrowserClass.Google);
                 if (listAdd.Count > 0) {
-                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ps.Google, @"Import\Chrome", true, null);
+                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ImportSource.Google, @"Import\Chrome", true, null);
                 }
 
                 listAdd = ChromeStorage.GetLinkFiles(BrowserClass.Edge);
                 if (listAdd.Count > 0) {
-                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ps.Edge, @"Import\Edge", true, null);
+                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ImportSource.Edge, @"Import\Edge", true, null);
                 }
 
                 listAdd = ChromeStorage.GetLinkFiles(BrowserClass.Brave);
                 if (listAdd.Count > 0) {
-                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ps.Brave, @"Import\Brave", true, null);
+                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ImportSource.Brave, @"Import\Brave", true, null);
                 }
 
                 listAdd = ChromeStorage.GetLinkFiles(BrowserClass.Vivaldi);
                 if (listAdd.Count > 0) {
-                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ps.Vivaldi, @"Import\Vivaldi", true, null);
+                    linkerDocument.AsyncUpdate.StartImportExtractDirect(listAdd, null, ImportSource.Vivaldi, @"Import\Vivaldi", true, null);
                 }
             }
 
