@@ -265,7 +265,7 @@ namespace VelriTro.WPFGUI.WindowView.EnterPassword
 		{
 			bool ready = false;
 			bool passwordOldBlank = string.IsNullOrEmpty(_passwordOld);
-			bool passwordComplex = (IdentityFunctions.PasswordComplexity(_passwordEntry) < 3);
+			bool passwordTooSimple = (IdentityFunctions.PasswordComplexity(_passwordEntry) < 3);
 			bool passwordMatch = string.Equals(_passwordEntry, _passwordConfirm);
 
 			// determine if ready to change password
@@ -274,17 +274,17 @@ namespace VelriTro.WPFGUI.WindowView.EnterPassword
 				case PasswordMode.Initialise:
 				default:
 				{
-					ready = (!passwordComplex && passwordMatch);
+					ready = (!passwordTooSimple && passwordMatch);
 					break;
 				}
 				case PasswordMode.Change:
 				{
-					ready = ((!passwordOldBlank && !passwordComplex) && passwordMatch);
+					ready = ((!passwordOldBlank && !passwordTooSimple) && passwordMatch);
 					break;
 				}
 				case PasswordMode.Enter:
 				{
-					ready = !passwordComplex;
+					ready = !passwordTooSimple;
 					break;
 				}
 			}
@@ -322,7 +322,7 @@ namespace VelriTro.WPFGUI.WindowView.EnterPassword
 		private void Entry_UpdateMessage()
 		{
 			StringBuilder sbMessage = new();
-			bool passwordComplex = (IdentityFunctions.PasswordComplexity(_passwordEntry) < 3);
+			bool passwordTooSimple = (IdentityFunctions.PasswordComplexity(_passwordEntry) < 3);
 			bool passwordMatch = string.Equals(_passwordEntry, _passwordConfirm);
 
 			// determine if ready to change password
@@ -333,7 +333,7 @@ namespace VelriTro.WPFGUI.WindowView.EnterPassword
 				default:
 				{
 					// indicate choices available
-					if (passwordComplex) { sbMessage.AppendNewLine("The new password needs to be more complex."); }
+					if (passwordTooSimple) { sbMessage.AppendNewLine("The new password needs to be more complex."); }
 					if (!passwordMatch) { sbMessage.AppendNewLine("The two new passwords must match."); }
 					break;
 				}
