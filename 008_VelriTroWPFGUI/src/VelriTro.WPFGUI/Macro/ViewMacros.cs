@@ -98,14 +98,14 @@ namespace VelriTro.WPFGUI.Macro {
                 try {
                     Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
 
-                    FileRecoverParams exportParams = new FileRecoverParams() { ExistingHandles = handlesRecovery };
-                    var exportedFiles = viewManager.ShowViewInline<WindowFileRecoverModel>(null,
+                    FileRecoverParams recoverParams = new FileRecoverParams() { ExistingHandles = handlesRecovery };
+                    var recoverResult = viewManager.ShowViewInline<WindowFileRecoverModel>(null,
                         re => {
-                            re.Parameters = exportParams;
+                            re.Parameters = recoverParams;
                         });
 
-                    if (exportedFiles == true) {   // may not have been successful
-                        foreach (LocalFileHandle selected in exportParams.SelectedHandles) {
+                    if (recoverResult == true) {   // may not have been successful
+                        foreach (LocalFileHandle selected in recoverParams.SelectedHandles) {
                             selected.RestoreCachedCopy();
                         }
                     }

@@ -891,7 +891,7 @@ namespace VelriTro.WPFGUI.WindowView.Export
                 {
                     // enter password
 
-                    EnterPasswordParams importParams = new EnterPasswordParams
+                    EnterPasswordParams passwordParams = new EnterPasswordParams
                         {
                             Mode = PasswordMode.Enter,
                             Document = _exportParams.Document,
@@ -899,7 +899,7 @@ namespace VelriTro.WPFGUI.WindowView.Export
 
                     ViewManager.ShowViewInline<WindowEnterPasswordModel>(this, re =>
                         {
-                            re.Parameters = importParams;
+                            re.Parameters = passwordParams;
                         }
                     );
                 }

@@ -1073,12 +1073,12 @@ namespace VelriTro.WPFGUI.WindowView.ImportText
       {
         if (secrets.HaveHash)
         {
-          EnterPasswordParams importParams = new EnterPasswordParams()
+          EnterPasswordParams passwordParams = new EnterPasswordParams()
           {
             Mode = PasswordMode.Enter,
             Document = this._importParams.Document
           };
-          this.ViewManager.ShowViewInline<WindowEnterPasswordModel>((BaseViewModel) this, (Action<WindowEnterPasswordModel>) (re => re.Parameters = importParams));
+          this.ViewManager.ShowViewInline<WindowEnterPasswordModel>((BaseViewModel) this, (Action<WindowEnterPasswordModel>) (re => re.Parameters = passwordParams));
         }
         else
           ZoneApplication.Current.Mediator.SendOne<MsgShowOptions>((object) this, (Func<MsgShowOptions>) (() => new MsgShowOptions(OptionPage.Doc_Maintenance)));

@@ -179,7 +179,7 @@ public class OptionPageMaintenanceModel : OptionPageBase
     {
         if (_secretManager == null) return;
 
-        WL_ENTERPASSWORD.Params.EnterPasswordParams importParams = new()
+        WL_ENTERPASSWORD.Params.EnterPasswordParams passwordParams = new()
         {
             Mode = WL_ENTERPASSWORD.Constant.PasswordMode.Initialise,
             Document = SettingsContainer?.Document
@@ -187,7 +187,7 @@ public class OptionPageMaintenanceModel : OptionPageBase
 
         SettingsContainer?.ViewManager.ShowViewInline<WL_ENTERPASSWORD.WindowEnterPasswordModel>(SettingsContainer, (re) =>
         {
-            re.Parameters = importParams;
+            re.Parameters = passwordParams;
         });
         UpdateDisclaimer();
     }
@@ -202,7 +202,7 @@ public class OptionPageMaintenanceModel : OptionPageBase
     {
         if (_secretManager == null) return;
 
-        WL_ENTERPASSWORD.Params.EnterPasswordParams importParams = new()
+        WL_ENTERPASSWORD.Params.EnterPasswordParams passwordParams = new()
         {
             Mode = WL_ENTERPASSWORD.Constant.PasswordMode.Change,
             Document = SettingsContainer?.Document
@@ -210,13 +210,13 @@ public class OptionPageMaintenanceModel : OptionPageBase
 
         SettingsContainer?.ViewManager.ShowViewInline<WL_ENTERPASSWORD.WindowEnterPasswordModel>(SettingsContainer, (re) =>
         {
-            re.Parameters = importParams;
+            re.Parameters = passwordParams;
         });
         UpdateDisclaimer();
 
-        if (importParams.OldKey != null && _secretManager.Key != null && !importParams.OldKey.SequenceEqual(_secretManager.Key))
+        if (passwordParams.OldKey != null && _secretManager.Key != null && !passwordParams.OldKey.SequenceEqual(_secretManager.Key))
         {
-            StartNotesSecretEncrypt(importParams.OldKey, _secretManager.Key);
+            StartNotesSecretEncrypt(passwordParams.OldKey, _secretManager.Key);
         }
     }
 
