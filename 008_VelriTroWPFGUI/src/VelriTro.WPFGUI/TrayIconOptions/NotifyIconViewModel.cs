@@ -379,7 +379,7 @@ namespace VelriTro.WPFGUI.TrayIconOptions
         {
             StartupFileMode startUpMode = _facilitiesService.UserSettings.GetValue<StartupFileMode>("Application/StartupFileMode", StartupFileMode.None);
 
-            List<String> findAll = _velriTroWindowManager.OpenWindows.Where(win => win.VelriTroDocument != null).Select(win => win.VelriTroDocument.FileName).ToList();
+            List<String> openFileNames = _velriTroWindowManager.OpenWindows.Where(win => win.VelriTroDocument != null).Select(win => win.VelriTroDocument.FileName).ToList();
             List<String> startUpFiles = new List<String>();
             Boolean loadMRU = true;
 
@@ -409,12 +409,12 @@ namespace VelriTro.WPFGUI.TrayIconOptions
             {
                 if (_listStartUpFiles.Any(s => String.Equals(s.FileName, fileName, StringComparison.CurrentCultureIgnoreCase)) == false)
                 {
-                    Int32 index = findAll.FindIndex(s => String.Equals(s, fileName, StringComparison.CurrentCultureIgnoreCase));
+                    Int32 index = openFileNames.FindIndex(s => String.Equals(s, fileName, StringComparison.CurrentCultureIgnoreCase));
                     _listStartUpFiles.Add(new Model.DocumentItem(fileName, index != -1 ? true : false));
                 }
             }
 
-            foreach (String fileName in findAll)
+            foreach (String fileName in openFileNames)
             {
                 if (_listStartUpFiles.Any(s => String.Equals(s.FileName, fileName, StringComparison.CurrentCultureIgnoreCase)) == false)
                 {

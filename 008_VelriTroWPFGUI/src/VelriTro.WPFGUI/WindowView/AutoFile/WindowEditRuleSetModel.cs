@@ -343,9 +343,9 @@ public class WindowEditRuleSetModel : VelriTroWindowViewModel
 
 
    private void RuleSet_UpdateTitle() {
-      string stPath = this._autoFileEditParams?.Name;
+      string strName = this._autoFileEditParams?.Name;
 
-      InstanceTitle = TitleHelper.MakeFileTitle("Edit Automatic Filing Rules", string.IsNullOrEmpty(stPath) ? "New Filer" : stPath, false);
+      InstanceTitle = TitleHelper.MakeFileTitle("Edit Automatic Filing Rules", string.IsNullOrEmpty(strName) ? "New Filer" : strName, false);
    }
 
    private bool RuleSet_Save() {

@@ -885,8 +885,8 @@ namespace VelriTro.WPFGUI.WindowView.Import
 
         private void TestManager_ThreadStopped(object sender, EventArgs e)
         {
-            EventHandler pageUpdatedSync = TestManager_ThreadStopped_Sync;
-            Application.Current.Dispatcher.BeginInvoke(pageUpdatedSync, new object[] {sender, e});
+            EventHandler threadStoppedSync = TestManager_ThreadStopped_Sync;
+            Application.Current.Dispatcher.BeginInvoke(threadStoppedSync, new object[] {sender, e});
         }
 
         private void TestManager_ThreadStopped_Sync(object sender, EventArgs e)

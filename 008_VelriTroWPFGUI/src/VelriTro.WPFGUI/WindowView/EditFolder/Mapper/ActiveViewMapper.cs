@@ -17,13 +17,13 @@ public static class ActiveViewMapper
         s_objectMapOperationToOperationModel.Register<ActiveConfigFeed, PanelActiveFeedModel>();
     }
 
-    public static IActivePanel CreateActiveViewModel(ActiveConfigBase tRule)
+    public static IActivePanel CreateActiveViewModel(ActiveConfigBase activeConfig)
     {
         object objReturn = null;
 
-        if (tRule != null)
+        if (activeConfig != null)
         {
-            objReturn = s_objectMapOperationToOperationModel.Create(tRule, tRule);
+            objReturn = s_objectMapOperationToOperationModel.Create(activeConfig, activeConfig);
         }
 
         if (objReturn == null)

@@ -19,20 +19,20 @@ namespace VelriTro.WPFGUI.WindowView.Import.Mapper
         {
             ImportLinkTree linkDirectoryRoot = [];
             string strPath,strPage;
-            foreach ( SitePage linkEx in scanResult )
+            foreach ( SitePage sitePage in scanResult )
             {
-                if ( linkEx.Internal )
+                if ( sitePage.Internal )
                 {
-                    GetPathAndPage ( linkEx.URL , out strPath , out strPage );
+                    GetPathAndPage ( sitePage.URL , out strPath , out strPage );
                 }
                 else
                 {
                     strPath = "External";
-                    strPage = linkEx.URL;
+                    strPage = sitePage.URL;
                 }
 
                 (bInlcudeFolders ? linkDirectoryRoot.EnsurePath ( strPath ) : linkDirectoryRoot)
-                    .Children.Add ( strPage , CreateLink(linkEx) , Update ).Model.Folders.Add ( strPath );
+                    .Children.Add ( strPage , CreateLink(sitePage) , Update ).Model.Folders.Add ( strPath );
             }
 
             return linkDirectoryRoot;
