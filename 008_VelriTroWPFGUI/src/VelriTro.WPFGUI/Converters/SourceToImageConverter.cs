@@ -48,7 +48,7 @@ namespace VelriTro.WPFGUI.Converters
                         {
                             resName = @"home-small";
                         }
-                        else if ((ss.Folder as Folder).ID == KnownFolder.Home)
+                        else if (ss.Folder.ID == KnownFolder.Home)
                         {
                             resName = @"home-small";
                         }

@@ -430,7 +430,7 @@ namespace VelriTro.WPFGUI.WindowView.ImportText
         this._viewGridModel.DataSource = this._bufferTable;
         this._viewGridModel.AutoSizeColumns(true);
         this._columnMappings.Clear();
-        this._columnMappings.Load((IEnumerable<ColumnMapping>) ((IEnumerable<Column>) this._bufferTable?.Columns)?.Select<Column, ColumnMapping>((Func<Column, ColumnMapping>) (col => new ColumnMapping(col.Name, col.Ordinal)
+        this._columnMappings.Load(((IEnumerable<Column>) this._bufferTable?.Columns)?.Select<Column, ColumnMapping>((Func<Column, ColumnMapping>) (col => new ColumnMapping(col.Name, col.Ordinal)
         {
           TargetIndex = defaultTarget
         })));
