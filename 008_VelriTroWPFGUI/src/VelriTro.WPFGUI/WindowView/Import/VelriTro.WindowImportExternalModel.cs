@@ -816,8 +816,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
 
 		private void ActionExpandFolders(object objParams)
 		{
-			var which = objParams.GetParameter<string>("none");
-			switch (which)
+			switch (objParams.GetParameter<string>("none"))
 			{
 				case "all":
 					_folderSelectSingle.ExpandLayers(int.MaxValue);

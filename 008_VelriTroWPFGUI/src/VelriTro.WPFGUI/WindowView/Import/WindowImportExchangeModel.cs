@@ -808,9 +808,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
         //------------------------------------------------------------------------
         private void ActionExpandFolders(object objParams)
         {
-            var res = objParams.GetParameter( "none" );
-
-            switch (res)
+            switch (objParams.GetParameter( "none" ))
             {
                 case "all":
                     _folderSelectSingle.ExpandLayers( int.MaxValue );
@@ -1111,9 +1109,7 @@ namespace VelriTro.WPFGUI.WindowView.Import
                     {
                         try
                         {
-                            var document = DocumentMacros.CreateDocument( targetFileName );
-
-                            return document;
+                            return DocumentMacros.CreateDocument( targetFileName );
                         }
                         catch (Exception ex)
                         {

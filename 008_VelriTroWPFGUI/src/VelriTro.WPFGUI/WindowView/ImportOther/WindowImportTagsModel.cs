@@ -194,9 +194,7 @@ namespace VelriTro.WPFGUI.WindowView.ImportOther
 
         private void UpdateReturnParams()
         {
-            ImportParamsTags paras = _importParams;
-
-            paras.TagsImport = new ReadOnlySet<Storage.Contract.Model.Storage.Tag>(_viewTags.Select(item => item.Model));
+            _importParams.TagsImport = new ReadOnlySet<Storage.Contract.Model.Storage.Tag>(_viewTags.Select(item => item.Model));
         }
 
         #endregion Helpers

@@ -14,8 +14,7 @@ namespace VelriTro.WPFGUI.WindowView.ImportText.Model
         {
             foreach (var tColumn in columnCollection)
             {
-                var tCopy = new ColumnMapping(tColumn);
-                Add(tCopy);
+                Add(new ColumnMapping(tColumn));
             }
         }
 
