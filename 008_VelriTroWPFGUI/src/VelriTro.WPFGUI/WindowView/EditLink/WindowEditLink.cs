@@ -406,7 +406,7 @@ namespace VelriTro.WPFGUI.WindowView.EditLink
         {
             bool bResult = true;
 
-            if (_editCheckDiffs != 0)
+            if (_editCheckDiffs != EditCheck.None)
             {
                 MsgActionConfirmSingle msg = new MsgActionConfirmSingle()
                 {
