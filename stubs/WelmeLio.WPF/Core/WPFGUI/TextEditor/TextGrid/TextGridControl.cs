@@ -20,7 +20,7 @@ namespace WelmeLio.Core.WPFGUI.TextEditor.TextGrid
             typeof(TextGridControl), new PropertyMetadata(null, OnModelChanged));
 
         private const double CellPadding = 12;
-        private const double MaxColumnWidth = 400;
+        private const double MaxAutoSizeWidth = 400;
 
         private TextGridColorScheme _colorScheme;
 
@@ -161,7 +161,7 @@ namespace WelmeLio.Core.WPFGUI.TextEditor.TextGrid
                     dWidth = Math.Max(dWidth, MeasureText(cell.CellText));
                 }
 
-                Columns[iColumn].Width = Math.Min(dWidth + CellPadding, MaxColumnWidth);
+                Columns[iColumn].Width = Math.Min(dWidth + CellPadding, MaxAutoSizeWidth);
             }
 
             if (iRows > 0)
