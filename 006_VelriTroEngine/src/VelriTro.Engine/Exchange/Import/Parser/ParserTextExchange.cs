@@ -58,17 +58,8 @@ namespace VelriTro.Engine.Exchange.Import.Parser
                     {
                         case XmlNodeType.Element:
                         {
-                            if (xmlReader.IsEmptyElement)
+                            if (xmlReader.IsEmptyElement && xmlReader.Name != "Link")
                             {
-                                if (xmlReader.Name == "Link")
-                                {
-                                    LinkEx emptyLinkEx = Target.AddLink(new Url(xmlReader.GetAttribute("URL"), "http"));
-                                    if (emptyLinkEx != null)
-                                    {
-                                        emptyLinkEx.Name = xmlReader.GetAttribute("Name");
-                                        _intCurrentLinks++;
-                                    }
-                                }
                                 strLastName = string.Empty;
                             }
                             else
@@ -85,6 +76,12 @@ namespace VelriTro.Engine.Exchange.Import.Parser
                                         if (linkEx != null)
                                         {
                                             linkEx.Name = xmlReader.GetAttribute("Name");
+                                        }
+                                        // an empty Link element has no end element: the link is complete now
+                                        if (xmlReader.IsEmptyElement && linkEx != null)
+                                        {
+                                            _intCurrentLinks++;
+                                            linkEx = null;
                                         }
                                         break;
 
