@@ -103,12 +103,10 @@ namespace VelriTro.Engine.Exchange.Model
 		{
 			foreach (LinkEx linkEx in linkCollection)
 			{
-				if (_dictLinks.ContainsKey(linkEx.PageURL))
+				if (!_dictLinks.TryAdd(linkEx.PageURL, linkEx))
 				{
 					continue;
 				}
-
-				_dictLinks.Add(linkEx.PageURL, linkEx);
 
 				AfterUpdate();
 			}
