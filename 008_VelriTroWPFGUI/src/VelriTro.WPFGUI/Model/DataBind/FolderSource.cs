@@ -207,12 +207,6 @@ namespace VelriTro.WPFGUI.Model.DataBind
 
             // Update
             _deltaRecord = result.ChangeMonitor;
-
-            // Reprocess
-            if (_bReprocess)
-            {
-                StartFetchDeltaFolders(false, (result.FoldersSync != null));
-            }
         }
     }
 }
