@@ -72,6 +72,17 @@ namespace VelriTro.Tests
             }
             Assert.Contains(Query(path, "SELECT name FROM pragma_table_info('Tag')"), column => column == "DisplayColor");
             Assert.DoesNotContain(Query(path, "SELECT name FROM pragma_table_info('Tag')"), column => column == "DateDeleted");
+
+            // Copying the tables into another document brings the rows; a copy that meets rows already there fails.
+            string copyPath = NewPath();
+            using (SQLiteScopeConnection copyFrom = SQLiteScopeConnection.OpenDataBase(path))
+            using (SQLiteScopeConnection copyTo = SQLiteScopeConnection.CreateDataBase(copyPath))
+            {
+                DatabaseOperations.CheckCreateTables(copyTo);
+                DatabaseOperations.CopyTables(copyFrom, copyTo);
+                Assert.Equal(new[] { "kept" }, Query(copyPath, "SELECT Name FROM Tag"));
+                Assert.ThrowsAny<InvalidOperationException>(() => DatabaseOperations.CopyTables(copyFrom, copyTo));
+            }
         }
 
         [Fact]

@@ -491,7 +491,7 @@ namespace VelriTro.Storage.Persistence.Macro
 			}
 			catch (Exception ex)
 			{
-				// fail silently
+				throw new InvalidOperationException("Copying table " + typeof(TTable).Name + " failed after " + count + " rows", ex);
 			}
 
 			return count;

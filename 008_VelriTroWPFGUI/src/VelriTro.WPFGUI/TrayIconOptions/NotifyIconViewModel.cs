@@ -67,15 +67,15 @@ namespace VelriTro.WPFGUI.TrayIconOptions
         {
             _timerUpdate.Tick -= _timerUpdate_Tick;
 
+            if (VelriTroDocumentLZ != null)
+            {
+                VelriTroDocumentLZ = null;
+            }
+
             if (_linkViewIconCollection != null)
             {
                 _linkViewIconCollection.ImageCache = null;
                 _linkViewIconCollection = null;
-            }
-
-            if (VelriTroDocumentLZ != null)
-            {
-                VelriTroDocumentLZ = null;
             }
         }
 

@@ -13,6 +13,10 @@ namespace VelriTro.WPFGUI.WindowView.Main.Behaviours
 			                                    typeof (RibbonCurrentTabProperty),
 			                                    new UIPropertyMetadata(false, OnSyncCurrentTabIndexChanged));
 
+		//The handlers attached to a ribbon, so that detaching removes those same handlers.
+		private static readonly DependencyProperty SyncHandlersProperty =
+			DependencyProperty.RegisterAttached("SyncHandlers", typeof (object[]), typeof (RibbonCurrentTabProperty));
+
 		//Must define get and set for this to work properly
 		public static bool GetSyncCurrentTabIndex(Ribbon ribbon)
 		{
@@ -63,6 +67,7 @@ namespace VelriTro.WPFGUI.WindowView.Main.Behaviours
 			if((bool) e.NewValue)
 			{
 				//They're attaching the property.
+				ribbon.SetValue(SyncHandlersProperty, new object[] { tabChangeHandler, vmChangeHandler, vm });
 				ribbon.SelectedTabChanged += tabChangeHandler;
 
 				//Propagate events if the ViewModel changes or raises PropertyChange events.
@@ -73,7 +78,12 @@ namespace VelriTro.WPFGUI.WindowView.Main.Behaviours
 			}
 			else
 			{
-				//They're detaching the property - clean up the event handlers.
+				//They're detaching the property - clean up the event handlers attached before.
+				var attached = (object[]) ribbon.GetValue(SyncHandlersProperty);
+				tabChangeHandler = (SelectionChangedEventHandler) attached[0];
+				vmChangeHandler = (PropertyChangedEventHandler) attached[1];
+				vm = (WindowMainModel) attached[2];
+				ribbon.ClearValue(SyncHandlersProperty);
 				ribbon.SelectedTabChanged -= tabChangeHandler;
 				if(vm != null)
 				{
